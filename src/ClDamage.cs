@@ -1,0 +1,6 @@
+/// <summary>
+/// Client side of a thrown object that deals damage.
+/// </summary>
+public class ClDamage : ClThrown
+{
+}

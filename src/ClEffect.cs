@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Client side of a thrown object that spreads an effect.
+/// </summary>
+public class ClEffect : ClThrown
+{
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ClThrown : ClPhysical
+{
+	[SerializeField]
+	private GameObject destroyPrefab;
+
+	public override void Destroy()
+	{
+		if ((bool)destroyPrefab)
+		{
+			// The effect object is cleaned up after 5 seconds.
+			Object.Destroy(Object.Instantiate(destroyPrefab, entity.GetPosition(), entity.GetRotation()), 5f);
+		}
+		base.Destroy();
+	}
+}

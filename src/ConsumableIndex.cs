@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of consumable item.
+/// </summary>
+public enum ConsumableIndex {
+	Food,
+	Drink,
+	Drug,
+	Medical
+}

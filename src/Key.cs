@@ -1,0 +1,37 @@
+/// <summary>
+/// Bindable input actions; the order fixes each value.
+/// </summary>
+public enum Key {
+	Fire1,
+	Zoom,
+	Use,
+	Forward,
+	Backward,
+	Left,
+	Right,
+	Jump,
+	Slow,
+	Fast,
+	Crouch,
+	Item1,
+	Item2,
+	Item3,
+	Item4,
+	Hands,
+	Surrender,
+	Reload,
+	VoiceChat,
+	GlobalChat,
+	LocalChat,
+	MissonMenu,
+	ChangeCamera,
+	CameraUp,
+	CameraDown,
+	CameraLeft,
+	CameraRight,
+	CameraIn,
+	CameraOut,
+	CameraZoomIn,
+	CameraZoomOut,
+	Screenshot
+}

@@ -1,0 +1,5 @@
+public class ShConsumable : ShPlaceable
+{
+  public float healthBoost;
+  public float[] statBoost;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Role a player spawns as.
+/// </summary>
+public enum SpawnType {
+	Citizen,
+	Criminal,
+	Police
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SvContact : SvDamage
+{
+	protected void OnCollisionEnter()
+	{
+		// Any collision at all destroys the object and so triggers its damage.
+		physical.Destroy();
+	}
+}

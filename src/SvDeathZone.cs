@@ -1,0 +1,26 @@
+using System.Collections;
+using UnityEngine;
+
+public class SvDeathZone : SvEntity {
+
+    public ShDeathZone deathZone;
+
+    protected override void OnEnable() {
+        base.OnEnable();
+        StartCoroutine(DamageOutside());
+    }
+	/// <summary>
+	/// Every 3 seconds, each mission player farther from the centre than the radius takes 10
+	/// damage.
+	/// </summary>
+	IEnumerator DamageOutside() {
+        while (true) {
+            yield return new WaitForSeconds(3.0f);
+            foreach (ShPlayer p in netMan.missionPlayers) {
+                if (Vector3.Distance(p.GetPosition(), entity.GetPosition()) > deathZone.radius) {
+                    p.svPlayer.Damage(DamageIndex.Null, 10.0f, null, p.colliders[0]);
+                }
+            }
+        }
+    }
+}

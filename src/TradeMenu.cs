@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TradeMenu : InventoryMenu
+{
+		[SerializeField]
+		private RectTransform myTradePanel;
+
+		public Button confirmButton;
+
+		public Text confirmButtonText;
+
+		public void FinalizeTrade()
+		{
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.FinalizeTrade, new object[0]);
+		}
+
+		public void ConfirmTrade()
+		{
+				// Buttons are locked before the confirmation is sent.
+				this.gameMan.clNetMan.myPlayer.clPlayer.ClLockButtons();
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.TradeConfirm, new object[0]);
+		}
+
+		public override void CloseMenu()
+		{
+				// The trade is finished with false before the base close.
+				this.gameMan.clNetMan.myPlayer.FinishTrade(false);
+				base.CloseMenu();
+		}
+
+		protected override void FillOtherItems(ShItem item)
+		{
+				// Own offered items go in myTradePanel; the other party's go in otherPanel as
+				// disabled buttons.
+				foreach (ShInventoryItem current in this.gameMan.clNetMan.myPlayer.playerInventory.tradeItems.Values) {
+						// A null item lists everything; otherwise only items with a matching
+						// index.
+						if (!item || current.item.index == item.index) {
+								if (current.item.clItem.showInventory) {
+										this.CreateButton(new ItemInfo(this.gameMan, this.myTradePanel, current, false, ButtonType.Others));
+								}
+						}
+				}
+				foreach (ShInventoryItem current2 in this.gameMan.clNetMan.myPlayer.otherEntity.inventory.tradeItems.Values) {
+						if (!item || current2.item.index == item.index) {
+								if (current2.item.clItem.showInventory) {
+										this.CreateButton(new ItemInfo(this.gameMan, this.otherPanel, current2, false, ButtonType.Disabled));
+								}
+						}
+				}
+		}
+}

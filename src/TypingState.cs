@@ -1,0 +1,9 @@
+/// <summary>
+/// Which chat box, if any, has input.
+/// </summary>
+public enum TypingState {
+	None,
+	Local,
+	Global,
+	Other
+}
