@@ -17,12 +17,12 @@ public class ATMMenu : Menu {
     public void Deposit() {
         // int.Parse throws on empty or non-numeric text, and the amount is sent without a range
         // check here.
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)ClientToServerHeader.DEPOSIT, int.Parse(inputField.text));
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Deposit, int.Parse(inputField.text));
         inputField.text = "0";
     }
     
     public void Withdraw() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)ClientToServerHeader.WITHDRAW, int.Parse(inputField.text));
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Withdraw, int.Parse(inputField.text));
         inputField.text = "0";
     }
 }

@@ -36,7 +36,7 @@ public class ClCrimeButton : ClButton {
     /// </summary>
     public void ViewDetailsAction() {
         ShOffense offense = crimeInfo.offense;
-        int timeSinceCrime = offense.GetCrime().timeLimit - offense.GetTimeLeft();
+        int timeSinceCrime = (int)(offense.GetCrime().timeLimit - offense.GetTimeLeft());
         TimeSpan ts = TimeSpan.FromSeconds((timeSinceCrime));
         string message = string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
         buttonInfo.gameMan.UI.ShowGameMessage("Commited " + message + " ago");

@@ -72,14 +72,14 @@ public class ClEmergencyVehicle : ClVehicle
     public void SirenOnAction()
     {
         // Only a request; the siren flag changes when the server answers and SetSiren runs.
-        netMan.SendToServer(Channel.Reliable, RequestType.SetSiren, true);
+        netMan.SendToServer(Channel.Reliable, SvPacket.SetSiren, true);
     }
 
     public bool SirenOffTest() { return emergencyVehicle.GetDriver() == netMan.myPlayer && emergencyVehicle.siren; }
 
     public void SirenOffAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.SetSiren, false);
+        netMan.SendToServer(Channel.Reliable, SvPacket.SetSiren, false);
     }
 
     #endregion

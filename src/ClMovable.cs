@@ -40,21 +40,21 @@ public abstract class ClMovable : ClPhysical
     }
     if (movable.gameMan.GetKeyDown(Key.Slow))
     {
-      movable.mode = StancesIndex.Walking;
+      movable.mode = MoveMode.Slow;
     }
     else if (movable.gameMan.GetKeyDown(Key.Fast))
     {
-      movable.mode = StancesIndex.Running;
+      movable.mode = MoveMode.Fast;
     }
     else
     {
-      movable.mode = StancesIndex.None;
+      movable.mode = MoveMode.Normal;
     }
     // A message is sent only when input or mode differs from the last one sent, which keeps
     // reliable traffic low.
     if (movable.forwardInput != movable.lastForwardInput || movable.sidewaysInput != movable.lastSidewaysInput || movable.mode != movable.lastMode)
     {
-      netMan.SendToServer(Channel.Reliable, (int)MessageIndex.MovableUpdateInput, movable.forwardInput, movable.sidewaysInput, movable.mode);
+      netMan.SendToServer(Channel.Reliable, (int)SvPacket.UpdateInput, movable.forwardInput, movable.sidewaysInput, movable.mode);
       movable.lastForwardInput = movable.forwardInput;
       movable.lastSidewaysInput = movable.sidewaysInput;
       movable.lastMode = movable.mode;

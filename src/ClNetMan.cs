@@ -28,76 +28,74 @@ public class ClNetMan : NetMan
     protected override void UpdateHandlers() // Registers the client packet handlers
     {
         
-        handler.Add((byte)Packet.VoiceChat, VoiceChat);
-        handler.Add((byte)Packet.UpdateTime, UpdateTime);
-        handler.Add((byte)Packet.SpawnEntity, AddEntity);
-        handler.Add((byte)Packet.DestroyEntity, DestroyEntity);
-        handler.Add((byte)Packet.DeactivateEntity, DeactivateEntity);
-        handler.Add((byte)Packet.ActivateEntity, ActivateEntity);
-        handler.Add((byte)Packet.SetDoor, SetDoor);
-        handler.Add((byte)Packet.UpdateSmooth, UpdateSmooth);
-        handler.Add((byte)Packet.GetJob, GetJob);
-        handler.Add((byte)Packet.LoseJob, LoseJob);
-        handler.Add((byte)Packet.GameMessage, GameMessage);
-        handler.Add((byte)Packet.TransferItem, TransferItem);
-        handler.Add((byte)Packet.View, View);
-        handler.Add((byte)Packet.Searching, Searching);
-        handler.Add((byte)Packet.Shopping, Shopping);
-        handler.Add((byte)Packet.ShowTradeInventory, ShowTradeInventory);
-        handler.Add((byte)Packet.ShowSearchedInventory, ShowSearchedInventory);
-        handler.Add((byte)Packet.SetEquipable, SetEquipable);
-        handler.Add((byte)Packet.SetWearable, SetWearable);
-        handler.Add((byte)Packet.OtherConfirmed, OtherConfirmed);
-        handler.Add((byte)Packet.SelfFinalized, SelfFinalized);
-        handler.Add((byte)Packet.OtherFinalized, OtherFinalized);
-        handler.Add((byte)Packet.FinishTrade, FinishTrade);
-        handler.Add((byte)Packet.UpdateShopValue, UpdateShopValue);
-        handler.Add((byte)Packet.Fire, Fire);
-        handler.Add((byte)Packet.EnterVehicle, EnterVehicle);
-        handler.Add((byte)Packet.ExitVehicle, ExitVehicle);
-        handler.Add((byte)Packet.VehicleState, VehicleState);
-        handler.Add((byte)Packet.Owner, Owner);
-        handler.Add((byte)Packet.UpdateHealth, UpdateHealth);
-        handler.Add((byte)Packet.HandsUp, HandsUp);
-        handler.Add((byte)Packet.ShowCrimes, ShowCrimes);
-        handler.Add((byte)Packet.DestroyMenu, DestroyMenu);
-        handler.Add((byte)Packet.ClearCrimes, ClearCrimes);
-        handler.Add((byte)Packet.AddCrime, AddCrime);
-        handler.Add((byte)Packet.SetAdmin, SetAdmin);
-        handler.Add((byte)Packet.Spawn, Spawn);
-        handler.Add((byte)Packet.Effect, Effect);
-        handler.Add((byte)Packet.UpdateHard, UpdateHard);
-        handler.Add((byte)Packet.Jail, Jail);
-        handler.Add((byte)Packet.ShowATMMenu, ShowATMMenu);
-        handler.Add((byte)Packet.UpdateBalance, UpdateBalance);
-        handler.Add((byte)Packet.GlobalChatMessage, GlobalChatMessage);
-        handler.Add((byte)Packet.LocalChatMessage, LocalChatMessage);
-        handler.Add((byte)Packet.Reload, Reload);
-        handler.Add((byte)Packet.Timer, Timer);
-        handler.Add((byte)Packet.StopTimer, StopTimer);
-        handler.Add((byte)Packet.Repair, Repair);
-        handler.Add((byte)Packet.SetSiren, SetSiren);
-        handler.Add((byte)Packet.FailPassword, FailPassword);
-        handler.Add((byte)Packet.ServerInfo, ServerInfo);
-        handler.Add((byte)Packet.JailScores, JailScores);
-        handler.Add((byte)Packet.Jump, Jump);
-        handler.Add((byte)Packet.Stance, Stance);
-        handler.Add((byte)Packet.EnterPlace, EnterPlace);
-        handler.Add((byte)Packet.ExitPlace, ExitPlace);
-        handler.Add((byte)Packet.SerializedItems, SerializedItems);
-        handler.Add((byte)Packet.SerializedWearables, SerializedWearables);
-        handler.Add((byte)Packet.SerializedOffenses, SerializedOffenses);
-        handler.Add((byte)Packet.Timescale, Timescale);
-        handler.Add((byte)Packet.StartVote, StartVote);
-        handler.Add((byte)Packet.VoteUpdate, VoteUpdate);
-        handler.Add((byte)Packet.StartMission, StartMission);
-        handler.Add((byte)Packet.EndMission, EndMission);
-        // The UpdateMission packet is routed to CounterUpdate; the handler name and packet name
-        // differ on purpose of routing only, not behaviour.
-        handler.Add((byte)Packet.UpdateMission, CounterUpdate);
-        handler.Add((byte)Packet.Reset, Reset);
-        handler.Add((byte)Packet.Stat, Stat);
-        handler.Add((byte)Packet.Murder, Murder);
+        handler.Add((byte)ClPacket.VoiceChat, VoiceChat);
+        handler.Add((byte)ClPacket.UpdateTime, UpdateTime);
+        handler.Add((byte)ClPacket.AddEntity, AddEntity);
+        handler.Add((byte)ClPacket.DestroyEntity, DestroyEntity);
+        handler.Add((byte)ClPacket.DeactivateEntity, DeactivateEntity);
+        handler.Add((byte)ClPacket.ActivateEntity, ActivateEntity);
+        handler.Add((byte)ClPacket.SetDoor, SetDoor);
+        handler.Add((byte)ClPacket.UpdateSmooth, UpdateSmooth);
+        handler.Add((byte)ClPacket.GetJob, GetJob);
+        handler.Add((byte)ClPacket.LoseJob, LoseJob);
+        handler.Add((byte)ClPacket.GameMessage, GameMessage);
+        handler.Add((byte)ClPacket.TransferItem, TransferItem);
+        handler.Add((byte)ClPacket.View, View);
+        handler.Add((byte)ClPacket.Searching, Searching);
+        handler.Add((byte)ClPacket.Shopping, Shopping);
+        handler.Add((byte)ClPacket.ShowTradeInventory, ShowTradeInventory);
+        handler.Add((byte)ClPacket.ShowSearchedInventory, ShowSearchedInventory);
+        handler.Add((byte)ClPacket.SetEquipable, SetEquipable);
+        handler.Add((byte)ClPacket.SetWearable, SetWearable);
+        handler.Add((byte)ClPacket.OtherConfirmed, OtherConfirmed);
+        handler.Add((byte)ClPacket.SelfFinalized, SelfFinalized);
+        handler.Add((byte)ClPacket.OtherFinalized, OtherFinalized);
+        handler.Add((byte)ClPacket.FinishTrade, FinishTrade);
+        handler.Add((byte)ClPacket.UpdateShopValue, UpdateShopValue);
+        handler.Add((byte)ClPacket.Fire, Fire);
+        handler.Add((byte)ClPacket.EnterVehicle, EnterVehicle);
+        handler.Add((byte)ClPacket.ExitVehicle, ExitVehicle);
+        handler.Add((byte)ClPacket.VehicleState, VehicleState);
+        handler.Add((byte)ClPacket.Owner, Owner);
+        handler.Add((byte)ClPacket.UpdateHealth, UpdateHealth);
+        handler.Add((byte)ClPacket.HandsUp, HandsUp);
+        handler.Add((byte)ClPacket.ShowCrimes, ShowCrimes);
+        handler.Add((byte)ClPacket.DestroyMenu, DestroyMenu);
+        handler.Add((byte)ClPacket.ClearCrimes, ClearCrimes);
+        handler.Add((byte)ClPacket.AddCrime, AddCrime);
+        handler.Add((byte)ClPacket.SetAdmin, SetAdmin);
+        handler.Add((byte)ClPacket.Spawn, Spawn);
+        handler.Add((byte)ClPacket.Effect, Effect);
+        handler.Add((byte)ClPacket.UpdateHard, UpdateHard);
+        handler.Add((byte)ClPacket.Jail, Jail);
+        handler.Add((byte)ClPacket.ShowATMMenu, ShowATMMenu);
+        handler.Add((byte)ClPacket.UpdateBalance, UpdateBalance);
+        handler.Add((byte)ClPacket.GlobalChatMessage, GlobalChatMessage);
+        handler.Add((byte)ClPacket.LocalChatMessage, LocalChatMessage);
+        handler.Add((byte)ClPacket.Reload, Reload);
+        handler.Add((byte)ClPacket.Timer, Timer);
+        handler.Add((byte)ClPacket.StopTimer, StopTimer);
+        handler.Add((byte)ClPacket.Repair, Repair);
+        handler.Add((byte)ClPacket.SetSiren, SetSiren);
+        handler.Add((byte)ClPacket.FailPassword, FailPassword);
+        handler.Add((byte)ClPacket.ServerInfo, ServerInfo);
+        handler.Add((byte)ClPacket.JailScores, JailScores);
+        handler.Add((byte)ClPacket.Jump, Jump);
+        handler.Add((byte)ClPacket.Stance, Stance);
+        handler.Add((byte)ClPacket.EnterPlace, EnterPlace);
+        handler.Add((byte)ClPacket.ExitPlace, ExitPlace);
+        handler.Add((byte)ClPacket.SerializedItems, SerializedItems);
+        handler.Add((byte)ClPacket.SerializedWearables, SerializedWearables);
+        handler.Add((byte)ClPacket.SerializedOffenses, SerializedOffenses);
+        handler.Add((byte)ClPacket.Timescale, Timescale);
+        handler.Add((byte)ClPacket.StartVote, StartVote);
+        handler.Add((byte)ClPacket.VoteUpdate, VoteUpdate);
+        handler.Add((byte)ClPacket.StartMission, StartMission);
+        handler.Add((byte)ClPacket.EndMission, EndMission);
+        handler.Add((byte)ClPacket.CounterUpdate, CounterUpdate);
+        handler.Add((byte)ClPacket.Reset, Reset);
+        handler.Add((byte)ClPacket.Stat, Stat);
+        handler.Add((byte)ClPacket.Murder, Murder);
     }
 
     private void UpdateSmooth(NetworkReader reader)
@@ -462,7 +460,7 @@ public class ClNetMan : NetMan
 
     private void ShowATMMenu(NetworkReader reader)
     {
-        myPlayer.clPlayer.ClShowATMMenu(reader.ReadInt16());
+        myPlayer.clPlayer.ClShowATMMenu(reader.ReadInt32());
     }
 
     private void UpdateBalance(NetworkReader reader)

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Net.NetworkInformation;
 using System.Runtime.Serialization.Formatters.Binary;
-using OpusDotNet;
 using FragLabs.Audio.Codecs.Opus;
 #endregion
 

@@ -52,7 +52,7 @@ public class ClVehicle : ClMovable
 
     public void DriveAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.Drive, vehicle.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Drive, vehicle.ID);
     }
 
     public bool PassengerTest()
@@ -66,7 +66,7 @@ public class ClVehicle : ClMovable
 
     public void PassengerAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.Passenger, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Passenger, entity.ID);
     }
 
     public bool GetOutTest()
@@ -76,7 +76,7 @@ public class ClVehicle : ClMovable
 
     public void GetOutAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.ExitVehicle);
+        netMan.SendToServer(Channel.Reliable, SvPacket.ExitVehicle);
     }
 
     public bool LockTest()
@@ -93,13 +93,13 @@ public class ClVehicle : ClMovable
     {
         // The state is set locally at once so the lock tests flip before the server answers.
         vehicle.state = 1;
-        netMan.SendToServer(Channel.Reliable, RequestType.SetVehicleState, entity.ID, vehicle.state);
+        netMan.SendToServer(Channel.Reliable, SvPacket.SetVehicle, entity.ID, vehicle.state);
     }
 
     public void UnlockAction()
     {
         vehicle.state = 0;
-        netMan.SendToServer(Channel.Reliable, RequestType.SetVehicleState, entity.ID, vehicle.state);
+        netMan.SendToServer(Channel.Reliable, SvPacket.SetVehicle, entity.ID, vehicle.state);
     }
 
     public bool BuyTest()
@@ -115,7 +115,7 @@ public class ClVehicle : ClMovable
 
     public void StealAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.CarJackVehicle, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.StealVehicle, entity.ID);
     }
 
     public bool RepairTest()
@@ -125,7 +125,7 @@ public class ClVehicle : ClMovable
 
     public void RepairAction()
     {
-        netMan.SendToServer(Channel.Reliable, RequestType.RepairVehicle, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Repair, entity.ID);
     }
 
     public bool PlayerControlled()

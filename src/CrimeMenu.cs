@@ -85,6 +85,6 @@ public class CrimeMenu : ListMenu {
     }
 
     public void OfferTicket() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)ClientToServerHeader.OFFER_TICKET, player.ID);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Ticket, player.ID);
     }
 }

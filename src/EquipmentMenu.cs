@@ -10,7 +10,7 @@ public class EquipmentMenu : InventoryMenu {
     public override void CloseMenu() { DestroyMenu(); /*No server call since we never left the inventory*/ }
     
     public void DropInventory() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)ClientToServerHeader.DROP_RAGDOLL, new object[0]);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Drop, new object[0]);
         DestroyMenu();
     }
     

@@ -9,7 +9,7 @@ public abstract class InventoryMenu : ListMenu {
     public MenuType menuType;
     [SerializeField] private GameObject myInventoryPrefab = null;
     [SerializeField] private GameObject amountPanel = null;
-    [SerializeField] protected ButtonType myButtonType = ButtonType.None;
+    [SerializeField] protected ButtonType myButtonType = ButtonType.Disabled;
     private ShPlayer myPlayer;
     private MyInventory myInventory;
     private AmountPanel currentAmountPanel;
@@ -120,7 +120,7 @@ public abstract class InventoryMenu : ListMenu {
     }
 
     public override void CloseMenu() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)ClientToServerHeader.CLOSE_INVENTORY);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.StopInventory);
         base.CloseMenu();
     }
     

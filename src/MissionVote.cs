@@ -34,7 +34,7 @@ public class MissionVote : MonoBehaviour
 						// F1 votes once and stops listening, but the panel stays until the timer
 						// expires.
 						if (Input.GetKeyDown(KeyCode.F1)) {
-								this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.MissionVote, new object[0]);
+								this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.VoteYes, new object[0]);
 								this.missionText.color = Color.green;
 								yield break;
 						}

@@ -12,7 +12,7 @@ public class MissionsPanel : MonoBehaviour
 		public void BattleRoyale()
 		{
 				// Requests the mission at index 0.
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.StartMission, new object[] {
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.StartVote, new object[] {
 						(byte)0
 				});
 				this.gameMan.UI.CloseCurrentMenu();

@@ -20,7 +20,7 @@ public class PauseMenu : Menu
 		public void Suicide()
 		{
 				// Reliable channel with an empty payload, so the request is not silently dropped.
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.Suicide, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Suicide, new object[0]);
 		}
 
 		public void Controls()

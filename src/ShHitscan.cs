@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// Base for usables that resolve a use as an instant ray from the player's view origin and then
@@ -31,7 +32,7 @@ public abstract class ShHitscan : ShUsable
       {
         // Only the locally controlled player sends; the rotation, burst index and timestamp go
         // with the target ID.
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (int)MessageIndex.HitscanTargeted, player.originT.rotation, target.ID, currentBurst, NetworkTransport.GetNetworkTimestamp());
+        gameMan.clNetMan.SendToServer(Channel.Reliable, (int)SvPacket.CheckHit, player.originT.rotation, target.ID, currentBurst, NetworkTransport.GetNetworkTimestamp());
       }
     }
     else

@@ -76,6 +76,11 @@ public class ShPlayer : ShMovable
 	[SerializeField]
 	public WearableOptions[] wearableOptions;
 
+	[Serializable]
+	public class WearableOptions {
+		public ShWearable[] options;
+	}
+
 	[NonSerialized]
 	public ShWearable[] curWearables = new ShWearable[Enum.GetNames(typeof(WearableType)).Length];
 	public CapsuleCollider capsule;
@@ -105,6 +110,14 @@ public class ShPlayer : ShMovable
 
 	[NonSerialized]
 	public float[] stats = new float[4]{1, 1, 1, 1};
+
+	public static class StatType {
+		public const byte Energy = 0;
+		public const byte Bladder = 1;
+		public const byte Stomach = 2;
+		public const byte Addiction = 3;
+	}
+
 	[NonSerialized]
 	public float armorLevel;
 	public const float useDistance = 8;
@@ -475,7 +488,7 @@ public class ShPlayer : ShMovable
 		
 		// Only wearable types up to and including VEST add protection. The total is capped at
 		// maxStat.
-		for(int i = 0; i <= (int)WearableType.VEST; i++)
+		for(int i = 0; i <= (int)WearableType.Armor; i++)
 		{
 			if (curWearables[i])
 			{
@@ -561,7 +574,7 @@ public class ShPlayer : ShMovable
 		// and addiction.
 		if (gameMan.isClient)
 		{
-			clPlayer.netMan.SendToServer(Channel.Reliable, (byte)MessageType.ToServerConsume, index);
+			clPlayer.netMan.SendToServer(Channel.Reliable, (byte)SvPacket.Consume, index);
 		}
 		
 		else
@@ -581,7 +594,7 @@ public class ShPlayer : ShMovable
 			if (consumable.illegal)
 			{
 				svPlayer.DeltaAddiction(.08f);
-				StartEffect((byte)EffectType.Drugbar);
+				StartEffect((byte)EffectIndex.Intoxicated);
 			}
 		}
 	}
@@ -599,7 +612,7 @@ public class ShPlayer : ShMovable
 	{
 		if (gameMan.isServer)
 		{
-			svPlayer.SendToSelf(Channel.Reliable, (byte)MessageType.RunPlayerEffect, effectIndex);
+			svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.Effect, effectIndex);
 		}
 		
 		currentEffect = effectIndex;
@@ -741,7 +754,7 @@ public class ShPlayer : ShMovable
 				svPlayer.SetState(0);
 			}
 			
-			svPlayer.SendToSelf(Channel.Reliable, (byte)MessageType.SetRespawnDelay, svPlayer.respawnDelay);
+			svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.Timer, svPlayer.respawnDelay);
 			
 			// On the server, death spawns a random briefcase at the body to hold a share of the
 			// dropped items.

@@ -30,16 +30,16 @@ public class ShPlayerInventory : ShInventory
     {
         switch (deltaType)
         {
-            case ShEntity.DTYPE_ME_TO_OTHER:
-                return ShEntity.DTYPE_OTHER_TO_ME;
-            case ShEntity.DTYPE_OTHER_TO_ME:
-                return ShEntity.DTYPE_ME_TO_OTHER;
-            case ShEntity.DTYPE_ME_TO_TRADE:
-                return ShPlayer.DTYPE_ME_TO_TRADE_TO_ME;
-            case ShPlayer.DTYPE_TRADE_TO_ME:
-                return ShPlayer.DTYPE_OTHER_TO_TRADE_TO_ME;
-            case ShEntity.DTYPE_RANSACK_ENTITY:
-                return ShEntity.DTYPE_ME_TO_TRADE;
+            case DeltaInv.MeToOther:
+                return DeltaInv.OtherToMe;
+            case DeltaInv.OtherToMe:
+                return DeltaInv.MeToOther;
+            case DeltaInv.MeToTrade:
+                return DeltaInv.OtherToTrade;
+            case DeltaInv.TradeToMe:
+                return DeltaInv.TradeToOther;
+            case DeltaInv.StealFromOther:
+                return DeltaInv.MeToTrade;
             default:
                 return 0;
         }
@@ -108,7 +108,7 @@ public class ShPlayerInventory : ShInventory
 
         switch (deltaType)
         {
-            case ShEntity.DTYPE_ME_TO_OTHER:
+            case DeltaInv.MeToOther:
                 // Only allow transfer if I have the requested item amount
                 if (MyItemCount(itemIndex) >= amount)
                 {
@@ -121,7 +121,7 @@ public class ShPlayerInventory : ShInventory
                 }
                 break;
 
-            case ShEntity.DTYPE_OTHER_TO_ME:
+            case DeltaInv.OtherToMe:
                 // Only allow transfer if the other entity has the requested item amount
                 if (player.otherEntity.inventory.MyItemCount(itemIndex) >= amount)
                 {
@@ -134,7 +134,7 @@ public class ShPlayerInventory : ShInventory
                 }
                 break;
 
-            case ShEntity.DTYPE_ME_TO_TRADE:
+            case DeltaInv.MeToTrade:
                 // Only allow transfer if I have the requested item amount
                 if (MyItemCount(itemIndex) >= amount)
                 {
@@ -147,7 +147,7 @@ public class ShPlayerInventory : ShInventory
                 }
                 break;
 
-            case ShPlayer.DTYPE_TRADE_TO_ME:
+            case DeltaInv.TradeToMe:
                 // Only allow transfer if I have the requested item amount in my trade items
                 if (TradeItemCount(itemIndex) >= amount)
                 {
@@ -160,25 +160,25 @@ public class ShPlayerInventory : ShInventory
                 }
                 break;
 
-            case ShEntity.DTYPE_ADD_ITEM:
+            case DeltaInv.AddToMe:
                 AddToMyItems(itemIndex, amount);
                 break;
 
-            case ShEntity.DTYPE_REMOVE_ITEM:
+            case DeltaInv.RemoveFromMe:
                 RemoveFromMyItems(itemIndex, amount);
                 break;
 
-            case ShEntity.DTYPE_ADD_TO_OTHER:
+            case DeltaInv.AddToOther:
                 player.otherEntity.inventory.AddToMyItems(itemIndex, amount);
                 break;
 
-            case ShEntity.DTYPE_REMOVE_FROM_OTHER:
+            case DeltaInv.RemoveFromOther:
                 player.otherEntity.inventory.RemoveFromMyItems(itemIndex, amount);
                 break;
 
             // Looting moves nothing, and says nothing, when the container holds less than the
             // amount asked for.
-            case ShEntity.DTYPE_RANSACK_ENTITY:
+            case DeltaInv.StealFromOther:
                 if (player.otherEntity.inventory.MyItemCount(itemIndex) >= amount)
                 {
                     if (player.gameMan.isServer)
@@ -200,7 +200,7 @@ public class ShPlayerInventory : ShInventory
 
             // This case applies a trade move from the other party's side. Only the server removes
             // from their own items, while every side adds to their trade offer.
-            case ShPlayer.DTYPE_ME_TO_TRADE_TO_ME:
+            case DeltaInv.OtherToTrade:
                 if (player.gameMan.isServer)
                 {
                     player.otherEntity.inventory.RemoveFromMyItems(itemIndex, amount);
@@ -210,7 +210,7 @@ public class ShPlayerInventory : ShInventory
 
             // This is the mirror of the case above. Every side takes the item off the offer, but
             // only the server puts it back into the other party's own items.
-            case ShPlayer.DTYPE_OTHER_TO_TRADE_TO_ME:
+            case DeltaInv.TradeToOther:
                 player.otherEntity.inventory.RemoveFromTradeItems(itemIndex, amount);
                 if (player.gameMan.isServer)
                 {
@@ -230,7 +230,7 @@ public class ShPlayerInventory : ShInventory
             // is watching.
             if (viewers.Count > 0)
             {
-                SendViewerDelta(GetViewerDelta(deltaType), itemIndex, amount);
+                SendViewerDelta(GetViewerDelta(deltaType), itemIndex, amount, null);
             }
 
             if (dispatch)

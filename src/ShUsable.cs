@@ -47,7 +47,7 @@ public abstract class ShUsable : ShEquipable
 
   public virtual bool CanUse()
   {
-    if (Time.time <= nextUsableTime || player.switching || player.mode == StancesIndex.Running || !player.stance.functional)
+    if (Time.time <= nextUsableTime || player.switching || player.mode == MoveMode.Fast || !player.stance.functional)
     {
       return false;
     }
@@ -78,7 +78,7 @@ public abstract class ShUsable : ShEquipable
   /// </summary>
   protected void RemoveAmmo(bool dispatch)
   {
-    player.playerInventory.TransferItem(InventoryIndex.Equipped, ammoItem.index, 1, dispatch);
+    player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, dispatch);
   }
 
   public virtual void UpdateStats(int delta)

@@ -202,7 +202,7 @@ public class ShVehicle : ShMovable
                 state = svVehicle.initialState;
             }
 
-            svVehicle.SendToLocalPlayers(Channel.Reliable, RequestType.ChangeState, ID, state);
+            svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, ID, state);
         }
     }
 

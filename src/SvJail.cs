@@ -69,7 +69,7 @@ public class SvJail : SvEntity
           ShPlayer player = (entity as ShPlayer);
           if (player && player.svPlayer.jailed && player.IsBlack() == white)
           {
-            player.inventory.TransferMoney(InventoryIndex.Holdings, 150, true);
+            player.inventory.TransferMoney(DeltaInv.AddToMe, 150, true);
           }
         }
       }
@@ -78,7 +78,7 @@ public class SvJail : SvEntity
       jail.blackScore = 0;
     }
 
-    SendToLocalPlayers(Channel.Reliable, (int)MessageIndex.JailSetScores, jail.ID, jail.whiteScore, jail.blackScore);
+    SendToLocalPlayers(Channel.Reliable, (int)ClPacket.JailScores, jail.ID, jail.whiteScore, jail.blackScore);
 
     ResetBall();
   }
@@ -100,7 +100,7 @@ public class SvJail : SvEntity
       {
         player.svPlayer.CommitCrime(CrimeIndex.PrisonBreak);
         player.svPlayer.jailed = false;
-        player.svPlayer.SendToSelf(Channel.Reliable, (int)MessageIndex.PlayerFree);
+        player.svPlayer.SendToSelf(Channel.Reliable, (int)ClPacket.StopTimer);
       }
     }
   }

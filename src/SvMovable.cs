@@ -52,7 +52,7 @@ public abstract class SvMovable : SvPhysical
         if (movable.health <= 0)
             movable.ShDie();
 
-        SendToLocalAndSelf(Channel.Reliable, RequestType.UpdateHealth, movable.ID, movable.health);
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.UpdateHealth, movable.ID, movable.health);
     }
 
     public void Heal(float amount)
@@ -61,7 +61,7 @@ public abstract class SvMovable : SvPhysical
         // check.
         movable.health = Mathf.Min(movable.health + amount, movable.maxStat);
 
-        SendToLocalAndSelf(Channel.Reliable, RequestType.UpdateHealth, movable.ID, movable.health);
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.UpdateHealth, movable.ID, movable.health);
     }
 
     public IEnumerator RespawnDelay()
@@ -102,12 +102,12 @@ public abstract class SvMovable : SvPhysical
         {
             // Clients are told first, then the server applies the same position, rotation and
             // place locally.
-            SendToLocalAndSelf(Channel.Reliable, RequestType.Spawn, movable.ID, originalPosition, originalRotation, GetOriginalPlaceIndex());
+            SendToLocalAndSelf(Channel.Reliable, ClPacket.Spawn, movable.ID, originalPosition, originalRotation, GetOriginalPlaceIndex());
             movable.Spawn(originalPosition, originalRotation, originalPlace);
         }
         else
         {
-            SendToLocalAndSelf(Channel.Reliable, RequestType.SetPosRotParent, movable.ID, originalPosition, originalRotation, GetOriginalPlaceIndex());
+            SendToLocalAndSelf(Channel.Reliable, ClPacket.Reset, movable.ID, originalPosition, originalRotation, GetOriginalPlaceIndex());
             movable.Reset(originalPosition, originalRotation, originalPlace);
         }
     }

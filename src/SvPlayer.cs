@@ -99,7 +99,7 @@ public class SvPlayer : SvMovable
             if (value != lastStats[index])
             {
                 lastStats[index] = value;
-                SendToSelf(Channel.Reliable, Message.UpdateStatC, index, value);
+                SendToSelf(Channel.Reliable, ClPacket.Stat, index, value);
             }
         }
     }
@@ -114,7 +114,7 @@ public class SvPlayer : SvMovable
         StartCoroutine(StatsDamage());
         while (!player.IsDead())
         {
-            if (player.mode == ShPlayer.Mode.Sprint)
+            if (player.mode == MoveMode.Fast)
             {
                 UpdateStat((byte)ShPlayer.StatType.Energy, -0.2f);
                 UpdateStat((byte)ShPlayer.StatType.Bladder, -0.2f);
@@ -147,7 +147,7 @@ public class SvPlayer : SvMovable
             }
             if (totalDamage > 0)
             {
-                Damage(ShPlayer.DamageIndex.Null, totalDamage, null, player.colliders[0]);
+                Damage(DamageIndex.Null, totalDamage, null, player.colliders[0]);
             }
             yield return new WaitForSeconds(5);
         }
@@ -176,19 +176,19 @@ public class SvPlayer : SvMovable
         targetVehicle = null;
         if (player.IsHandcuffed())
         {
-            SetState(States.Arrested);
+            SetState(StateIndex.Arrested);
         }
         else if (jailed)
         {
-            SetState(States.Waypoint);
+            SetState(StateIndex.Waypoint);
         }
         else if (stop)
         {
-            SetState(States.Stop);
+            SetState(StateIndex.Stop);
         }
         else if (player.IsDriving())
         {
-            SetState(States.Drive);
+            SetState(StateIndex.Drive);
         }
         else if (player.IsPassenger())
         {
@@ -196,7 +196,7 @@ public class SvPlayer : SvMovable
         }
         else
         {
-            SetState(States.Waypoint);
+            SetState(StateIndex.Waypoint);
         }
         SvTrySetEquipable(player.gameMan.hands.index);
     }
@@ -213,7 +213,7 @@ public class SvPlayer : SvMovable
                 if (j as ShPlayer is ShPlayer i && !i.IsHandcuffed() && i.offenses.Count > 0 && CanSeeEntity(i))
                 {
                     targetPlayer = i;
-                    SetState(States.Attack);
+                    SetState(StateIndex.Attack);
                     return;
                 }
             }
@@ -232,7 +232,7 @@ public class SvPlayer : SvMovable
                 if (j as ShPlayer is ShPlayer i && !i.curVehicle && !i.IsHandcuffed() && CanSeeEntity(i))
                 {
                     targetPlayer = i;
-                    SetState(States.Rob);
+                    SetState(StateIndex.Rob);
                     return;
                 }
             }
@@ -265,7 +265,7 @@ public class SvPlayer : SvMovable
         }
     }
 
-    public void TryWearables(ShWearable.WearableType type)
+    public void TryWearables(WearableType type)
     {
         int index = (int)type;
         if (player.curWearables[index].index == player.gameMan.nullWearable[index].index)
@@ -368,8 +368,8 @@ public class SvPlayer : SvMovable
     public void SvEnterVehicle(ShVehicle vehicle, byte seat)
     {
         player.EnterVehicle(vehicle, seat);
-        player.SetStance(ShPlayer.StanceIndex.Crouch);
-        SendToLocalAndSelf(Channel.Reliable, Message.EnterVehicleS, player.ID, vehicle.ID, seat);
+        player.SetStance(StanceIndex.Crouch);
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.EnterVehicle, player.ID, vehicle.ID, seat);
     }
 
     public bool TargetInRange()
@@ -474,13 +474,13 @@ public class SvPlayer : SvMovable
                 object[] args = null;
                 if (!entity.missionEntity)
                 {
-                    netMan.SendToConnection(GetConnection(), Channel.Reliable, Message.Initialize, entity.svEntity.InitializeParameters(ref args, false));
+                    netMan.SendToConnection(GetConnection(), Channel.Reliable, ClPacket.AddEntity, entity.svEntity.InitializeParameters(ref args, false));
                 }
             }
         }
         object[] args2 = null;
-        netMan.SendToConnection(GetConnection(), Channel.Reliable, Message.Initialize, InitializeParameters(ref args2, true));
-        SendToSelf(Channel.Fragmented, Message.ServerInfo, File.ReadAllText(netMan.serverInfoFile));
+        netMan.SendToConnection(GetConnection(), Channel.Reliable, ClPacket.AddEntity, InitializeParameters(ref args2, true));
+        SendToSelf(Channel.Fragmented, ClPacket.ServerInfo, File.ReadAllText(netMan.serverInfoFile));
         ReleasePackets();
     }
 
@@ -646,7 +646,7 @@ public class SvPlayer : SvMovable
 
     public void SendTime()
     {
-        SendToSelf(Channel.Reliable, Message.Time, Time.timeScale, World.time, NetworkTransport.GetNetworkTimestamp());
+        SendToSelf(Channel.Reliable, ClPacket.UpdateTime, Time.timeScale, World.time, NetworkTransport.GetNetworkTimestamp());
     }
 
     protected override void ActivateParameters(ref object[] args)
@@ -677,7 +677,7 @@ public class SvPlayer : SvMovable
         if (!player.curEquipable || player.curEquipable.index != equipableIndex)
         {
             player.SetEquipable(equipableIndex);
-            SendToLocalAndSelf(Channel.Reliable, Message.SetEquipableS, player.ID, equipableIndex);
+            SendToLocalAndSelf(Channel.Reliable, ClPacket.SetEquipable, player.ID, equipableIndex);
         }
     }
 
@@ -698,14 +698,14 @@ public class SvPlayer : SvMovable
     public void SvSetWearable(short wearableIndex)
     {
         player.SetWearable(wearableIndex);
-        SendToLocalAndSelf(Channel.Reliable, Message.SetWearableS, player.ID, wearableIndex);
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.SetWearable, player.ID, wearableIndex);
     }
 
     public void SvFire()
     {
         if (!player.IsDead() && player.Fire())
         {
-            SendToLocalPlayers(Channel.Unreliable, Message.FireS, player.ID);
+            SendToLocalPlayers(Channel.Unreliable, ClPacket.Fire, player.ID);
         }
     }
 
@@ -736,7 +736,7 @@ public class SvPlayer : SvMovable
         ShMerchantInventory merchantInventory = player.otherEntity.inventory as ShMerchantInventory;
         if (!merchantInventory || !merchantInventory.MerchantBuys(itemIndex))
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "I dont want that!");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "I dont want that!");
             return;
         }
         int sign;
@@ -770,7 +770,7 @@ public class SvPlayer : SvMovable
         }
         else
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "Unable");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Unable");
         }
     }
 
@@ -818,13 +818,13 @@ public class SvPlayer : SvMovable
         }
         if (collected.inventory && collected.inventory.myItems.Count > 0)
         {
-            player.svPlayer.SendToSelf(Channel.Unsequenced, Message.Message, "Must be empty to collect");
+            player.svPlayer.SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Must be empty to collect");
             return;
         }
         player.playerInventory.TransferItem(1, collected.index, 1, true);
         if (collected.svEntity.respawnable)
         {
-            CommitCrime(CrimeIndex.Trash);
+            CommitCrime(CrimeIndex.Obstruction);
         }
         collected.Destroy();
     }
@@ -835,7 +835,7 @@ public class SvPlayer : SvMovable
         {
             if (IsTrading())
             {
-                other.svPlayer.SendToSelf(Channel.Reliable, Message.SetTradeStateC, false);
+                other.svPlayer.SendToSelf(Channel.Reliable, ClPacket.FinishTrade, false);
                 other.FinishTrade(false);
                 player.FinishTrade(false);
             }
@@ -844,7 +844,7 @@ public class SvPlayer : SvMovable
                 other.playerInventory.RemoveViewer(player);
                 if (other.playerInventory.viewers.Count == 0)
                 {
-                    other.svPlayer.SendToSelf(Channel.Reliable, Message.ExitInventoryC);
+                    other.svPlayer.SendToSelf(Channel.Reliable, ClPacket.DestroyMenu);
                 }
                 player.playerInventory.tradeItems.Clear();
                 other.playerInventory.tradeItems.Clear();
@@ -867,7 +867,7 @@ public class SvPlayer : SvMovable
                 if (i.hasJob)
                 {
                     // commit theft if they were caught by a police officer
-                    CommitCrime(CrimeIndex.Theft);
+                    CommitCrime(CrimeIndex.GrandLarceny);
                     break;
                 }
             }
@@ -885,7 +885,7 @@ public class SvPlayer : SvMovable
         ShEntity briefcase = netMan.AddNewEntity(player.gameMan.GetRandomBriefcase(), player.GetParent(), player.GetPosition(), player.GetPositionT().rotation, false, false);
         player.otherEntity = briefcase;
         briefcase.inventory.viewers.Add(player);
-        SendToSelf(Channel.Fragmented, Message.ViewC, briefcase.ID, briefcase.inventory.SerializeMyItems());
+        SendToSelf(Channel.Fragmented, ClPacket.View, briefcase.ID, briefcase.inventory.SerializeMyItems());
     }
 
     void SetOtherEntity(ShPlayer otherPlayer)
@@ -911,26 +911,26 @@ public class SvPlayer : SvMovable
             }
             if (otherPlayer.otherEntity) // probably in trade or searching a criminal (or being searched)
             {
-                SendToSelf(Channel.Unsequenced, Message.Message, "Player is occupied");
+                SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Player is occupied");
                 return;
             }
-            SendToSelf(Channel.Unsequenced, Message.Message, otherPlayer.svPlayer.buyerType.buyMessage);
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, otherPlayer.svPlayer.buyerType.buyMessage);
             if (otherPlayer.svPlayer.buyerType.type != null)
             {
                 SetOtherEntity(otherPlayer);
                 otherPlayer.svPlayer.SetState(0);
-                SendToSelf(Channel.Reliable, Message.SetViewTargetC, otherPlayer.ID);
+                SendToSelf(Channel.Reliable, ClPacket.ShowTradeInventory, otherPlayer.ID);
             }
         }
         else if (otherPlayer.svPlayer.tradePlayer == player)
         {
             SetOtherEntity(otherPlayer);
-            SendToSelf(Channel.Reliable, Message.SetViewTargetC, otherPlayer.ID);
-            otherPlayer.svPlayer.SendToSelf(Channel.Reliable, Message.SetViewTargetC, player.ID);
+            SendToSelf(Channel.Reliable, ClPacket.ShowTradeInventory, otherPlayer.ID);
+            otherPlayer.svPlayer.SendToSelf(Channel.Reliable, ClPacket.ShowTradeInventory, player.ID);
         }
         else
         {
-            SendToEntity(otherPlayer, Channel.Unsequenced, Message.Message, player.username + " wants to trade");
+            SendToEntity(otherPlayer, Channel.Unsequenced, ClPacket.GameMessage, player.username + " wants to trade");
         }
     }
 
@@ -945,15 +945,15 @@ public class SvPlayer : SvMovable
         // Cannot get to this point in trade unless AI has enough items
         if (other.svPlayer.IsServerside())
         {
-            SendToSelf(Channel.Reliable, Message.SetTradeStateC, true);
+            SendToSelf(Channel.Reliable, ClPacket.FinishTrade, true);
             other.svPlayer.ResetAI();
             other.FinishTrade(true);
             player.FinishTrade(true);
             return;
         }
         player.lockedTrade = true;
-        SendToSelf(Channel.Reliable, Message.ConfirmTradeC);
-        SendToEntity(other, Channel.Reliable, Message.OtherConfirmTradeC);
+        SendToSelf(Channel.Reliable, ClPacket.SelfFinalized);
+        SendToEntity(other, Channel.Reliable, ClPacket.OtherFinalized);
     }
 
     public void SvConfirmTrade()
@@ -967,14 +967,14 @@ public class SvPlayer : SvMovable
         {
             // Finish trade if they both agree
             other.svPlayer.tradeConfirmed = false;
-            SendToSelf(Channel.Reliable, Message.SetTradeStateC, true);
-            other.svPlayer.SendToSelf(Channel.Reliable, Message.SetTradeStateC, true);
+            SendToSelf(Channel.Reliable, ClPacket.FinishTrade, true);
+            other.svPlayer.SendToSelf(Channel.Reliable, ClPacket.FinishTrade, true);
             player.FinishTrade(true);
             other.FinishTrade(true);
             return;
         }
         tradeConfirmed = true;
-        other.svPlayer.SendToSelf(Channel.Reliable, Message.TradeConfirmedC);
+        other.svPlayer.SendToSelf(Channel.Reliable, ClPacket.OtherConfirmed);
     }
 
     public void SvGetItemValue(short itemIndex)
@@ -984,7 +984,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        SendToSelf(Channel.Unsequenced, Message.Message, "$" + other.playerInventory.GetMyItemValue(itemIndex, false).ToString());
+        SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "$" + other.playerInventory.GetMyItemValue(itemIndex, false).ToString());
     }
 
     void PerformHit(Quaternion direction, ShHitscan currentHitscan, byte burst)
@@ -1068,12 +1068,12 @@ public class SvPlayer : SvMovable
         if (netMan.FindByID(vehicleID) is ShVehicle vehicle && vehicle.IsDead() && player.playerInventory.MyItemCount(player.gameMan.toolkit.index) > 0)
         {
             vehicle.RestoreStats();
-            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, Message.SvRepairC, vehicle.ID);
+            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.Repair, vehicle.ID);
             player.playerInventory.TransferItem(2, player.gameMan.toolkit.index, 1, true);
         }
     }
 
-    public override void Damage(ShPlayer.DamageIndex type, float amount, ShPlayer attacker, Collider collider)
+    public override void Damage(DamageIndex type, float amount, ShPlayer attacker, Collider collider)
     {
         if (collider == player.colliders[1])
         {
@@ -1088,27 +1088,27 @@ public class SvPlayer : SvMovable
                 attacker.svPlayer.CommitCrime(CrimeIndex.Murder);
                 if (attacker.IsRealPlayer() && player.IsRealPlayer())
                 {
-                    attacker.svPlayer.SendToAllOthers(Channel.Reliable, Message.AddKill, attacker.ID, player.ID);
+                    attacker.svPlayer.SendToAllOthers(Channel.Reliable, ClPacket.Murder, attacker.ID, player.ID);
                 }
             }
             return;
         }
         if (player.stance.setable && Random.value < player.gameMan.damageTypes[(int)type].fallChance)
         {
-            SvForceStance(ShPlayer.StanceIndex.Fall);
+            SvForceStance(StanceIndex.Ragdoll);
             StartCoroutine(RecoverDelay());
         }
         if (IsServerside() && attacker)
         {
             //Begin attack on attacker if attacked
             targetPlayer = attacker;
-            SetState(States.Attack);
+            SetState(StateIndex.Attack);
         }
         if (attacker && attacker != player && player.offenses.Count == 0)
         {
             if (attacker.curEquipable as ShGun is ShGun)
             {
-                attacker.svPlayer.CommitCrime(CrimeIndex.Shoot);
+                attacker.svPlayer.CommitCrime(CrimeIndex.ArmedAssault);
             }
             else
             {
@@ -1123,22 +1123,22 @@ public class SvPlayer : SvMovable
         while (Time.time < endTime)
         {
             yield return null;
-            if (player.IsDead() || player.GetStance() != ShPlayer.StanceIndex.Fall)
+            if (player.IsDead() || player.GetStance() != StanceIndex.Ragdoll)
             {
                 yield break;
             }
         }
-        SvForceStance(ShPlayer.StanceIndex.GetUp);
+        SvForceStance(StanceIndex.Recovering);
         endTime = Time.time + 2f;
         while (Time.time < endTime)
         {
             yield return null;
-            if (player.IsDead() || player.GetStance() != ShPlayer.StanceIndex.GetUp)
+            if (player.IsDead() || player.GetStance() != StanceIndex.Recovering)
             {
                 yield break;
             }
         }
-        SvForceStance(ShPlayer.StanceIndex.Stand);
+        SvForceStance(StanceIndex.Stand);
     }
 
     /// <summary>
@@ -1164,7 +1164,7 @@ public class SvPlayer : SvMovable
             {
                 //Only seriously arrestable crimes will cause quit of job
                 player.hasJob = false;
-                SendToSelf(Channel.Reliable, Message.LoseJob);
+                SendToSelf(Channel.Reliable, ClPacket.LoseJob);
             }
             else
             {
@@ -1214,13 +1214,13 @@ public class SvPlayer : SvMovable
     public void SvAddCrime(byte crimeIndex)
     {
         player.AddCrime(crimeIndex);
-        SendToSelf(Channel.Reliable, Message.WantedUpdate, crimeIndex);
+        SendToSelf(Channel.Reliable, ClPacket.AddCrime, crimeIndex);
     }
 
     public void SvAddCrime(byte crimeIndex, float timeLeft)
     {
         player.AddCrime(crimeIndex, timeLeft);
-        SendToSelf(Channel.Reliable, Message.WantedUpdate, crimeIndex);
+        SendToSelf(Channel.Reliable, ClPacket.AddCrime, crimeIndex);
     }
 
     public void SvReload()
@@ -1231,7 +1231,7 @@ public class SvPlayer : SvMovable
             return;
         }
         gun.ReloadStart();
-        SendToLocalPlayers(Channel.Reliable, Message.ReloadS, player.ID);
+        SendToLocalPlayers(Channel.Reliable, ClPacket.Reload, player.ID);
     }
 
     public void SvExitVehicle()
@@ -1240,15 +1240,15 @@ public class SvPlayer : SvMovable
         {
             ShVehicle vehicle = player.curVehicle;
             player.ExitVehicle();
-            player.SetStance(ShPlayer.StanceIndex.Stand);
-            SendToLocalAndSelf(Channel.Reliable, Message.ExitVehicleS, player.ID);
+            player.SetStance(StanceIndex.Stand);
+            SendToLocalAndSelf(Channel.Reliable, ClPacket.ExitVehicle, player.ID);
             if (IsServerside())
             {
                 ResetWaypointGroup();
             }
             else
             {
-                SendToSelf(Channel.Reliable, Message.UpdateMovableC, vehicle.ID, vehicle.GetPosition(), vehicle.GetRotation());
+                SendToSelf(Channel.Reliable, ClPacket.UpdateHard, vehicle.ID, vehicle.GetPosition(), vehicle.GetRotation());
             }
         }
     }
@@ -1279,7 +1279,7 @@ public class SvPlayer : SvMovable
         if (!player.curVehicle && player.Grounded())
         {
             player.Jump();
-            SendToLocalPlayers(Channel.Reliable, Message.JumpS, player.ID);
+            SendToLocalPlayers(Channel.Reliable, ClPacket.Jump, player.ID);
         }
     }
 
@@ -1288,14 +1288,14 @@ public class SvPlayer : SvMovable
         if (player.stance.setable && player.stances[stance].setable)
         {
             player.SetStance(stance);
-            SendToLocalPlayers(Channel.Reliable, Message.SetStanceS, player.ID, player.GetStance());
+            SendToLocalPlayers(Channel.Reliable, ClPacket.Stance, player.ID, player.GetStance());
         }
     }
 
     public void SvForceStance(byte stance)
     {
         player.SetStance(stance);
-        SendToLocalAndSelf(Channel.Reliable, Message.SetStanceS, player.ID, player.GetStance());
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.Stance, player.ID, player.GetStance());
     }
 
     public void SvUpdateInput(sbyte forward, sbyte sideways, byte mode)
@@ -1341,7 +1341,7 @@ public class SvPlayer : SvMovable
             return;
         }
         vehicle.state = state;
-        vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, Message.SetVehicleS, vehicleID, vehicle.state);
+        vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicleID, vehicle.state);
     }
 
     bool BuyVehicle(ShVehicle v)
@@ -1351,14 +1351,14 @@ public class SvPlayer : SvMovable
             player.playerInventory.TransferMoney(2, v.value, true);
             return true;
         }
-        SendToSelf(Channel.Unsequenced, Message.Message, "Not enough funds");
+        SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Not enough funds");
         return false;
     }
 
     public void SvSetPlace(short placeID)
     {
         player.EnterPlace(netMan.FindByID<ShPlace>(placeID));
-        SendToSelf(Channel.Reliable, Message.SetPlaceC, placeID);
+        SendToSelf(Channel.Reliable, ClPacket.EnterPlace, placeID);
     }
 
     bool CanAccessPortal(short portalID)
@@ -1376,7 +1376,7 @@ public class SvPlayer : SvMovable
                     player.inventory.TransferItem(2, portal.svPortal.key.index, 1, true);
                     return true;
                 }
-                SendToSelf(Channel.Unsequenced, Message.Message, "Need Prison Key from Guard");
+                SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Need Prison Key from Guard");
                 return false;
             }
             return true;
@@ -1399,7 +1399,7 @@ public class SvPlayer : SvMovable
         {
             ShExit exit = netMan.FindByID<ShExit>(exitID);
             PlaceHard(exit.svPortal.other.spawnPoint);
-            SendToSelf(Channel.Reliable, Message.LeavePlaceC);
+            SendToSelf(Channel.Reliable, ClPacket.ExitPlace);
             player.ExitPlace();
         }
     }
@@ -1416,7 +1416,7 @@ public class SvPlayer : SvMovable
     public void SvGetEntityValue(short entityID)
     {
         ShEntity concerned = netMan.FindByID(entityID);
-        SendToSelf(Channel.Unsequenced, Message.Message, "$" + concerned.value.ToString());
+        SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "$" + concerned.value.ToString());
     }
 
     /// <summary>
@@ -1432,9 +1432,9 @@ public class SvPlayer : SvMovable
         {
             player.playerInventory.TransferItem(2, player.gameMan.lockpick.index, 1, true);
             vehicle.state = 0;
-            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, Message.SetVehicleS, vehicleID, vehicle.state);
+            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicleID, vehicle.state);
             SvEnterVehicle(vehicle, 0);
-            CommitCrime(CrimeIndex.Vehicular);
+            CommitCrime(CrimeIndex.GrandTheftAuto);
         }
     }
 
@@ -1445,10 +1445,10 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        CommitCrime(CrimeIndex.Rob);
+        CommitCrime(CrimeIndex.Robbery);
         if (victim.hasJob)
         {
-            CommitCrime(CrimeIndex.Theft);
+            CommitCrime(CrimeIndex.GrandLarceny);
             return;
         }
         if (victim.svPlayer.IsServerside())
@@ -1461,16 +1461,16 @@ public class SvPlayer : SvMovable
             if (Random.value < 0.2f)
             {
                 victim.svPlayer.targetPlayer = player;
-                victim.svPlayer.SetState(States.Attack);
+                victim.svPlayer.SetState(StateIndex.Attack);
             }
             else
             {
-                victim.svPlayer.SetState(States.Freeze);
+                victim.svPlayer.SetState(StateIndex.Freeze);
             }
         }
         else
         {
-            victim.svPlayer.SendToSelf(Channel.Reliable, Message.HandsUp);
+            victim.svPlayer.SendToSelf(Channel.Reliable, ClPacket.HandsUp);
         }
     }
 
@@ -1481,13 +1481,13 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        SendToEntity(player, Channel.Fragmented, Message.BadgeC, criminal.ID, criminal.SerializeOffenses());
+        SendToEntity(player, Channel.Fragmented, ClPacket.ShowCrimes, criminal.ID, criminal.SerializeOffenses());
     }
 
     public void SvRob(short otherID)
     {
         SvView(otherID);
-        CommitCrime(CrimeIndex.RobAccomplice);
+        CommitCrime(CrimeIndex.Robbery);
     }
 
     public void SvView(short otherID)
@@ -1498,13 +1498,13 @@ public class SvPlayer : SvMovable
             {
                 other.inventory.viewers.Add(player);
                 player.otherEntity = other;
-                SendToSelf(Channel.Fragmented, Message.ViewC, otherID, other.inventory.SerializeMyItems());
+                SendToSelf(Channel.Fragmented, ClPacket.View, otherID, other.inventory.SerializeMyItems());
             }
         }
         else
         {
             player.otherEntity = null;
-            SendToSelf(Channel.Unsequenced, Message.Message, "Inventory Locked");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Inventory Locked");
         }
     }
 
@@ -1521,11 +1521,11 @@ public class SvPlayer : SvMovable
         }
         searchee.playerInventory.viewers.Add(player);
         player.otherEntity = searchee;
-        SendToSelf(Channel.Fragmented, Message.SearchViewC, player.otherEntity.ID, player.otherEntity.inventory.SerializeMyItems());
+        SendToSelf(Channel.Fragmented, ClPacket.Searching, player.otherEntity.ID, player.otherEntity.inventory.SerializeMyItems());
         // if they're searching a real player, and no one else is searching
         if (!searchee.svPlayer.IsServerside() && searchee.inventory.viewers.Count == 1)
         {
-            searchee.svPlayer.SendToSelf(Channel.Reliable, Message.SearchC);
+            searchee.svPlayer.SendToSelf(Channel.Reliable, ClPacket.ShowSearchedInventory);
         }
         if (player.hasJob)
         {
@@ -1533,8 +1533,8 @@ public class SvPlayer : SvMovable
             {
                 if (i.item.illegal)
                 {
-                    searchee.svPlayer.CommitCrime(CrimeIndex.Contraband);
-                    SendToSelf(Channel.Unsequenced, Message.Message, "Illegal Contraband Found - Confiscate and Arrest");
+                    searchee.svPlayer.CommitCrime(CrimeIndex.IllegalContraband);
+                    SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Illegal Contraband Found - Confiscate and Arrest");
                     break;
                 }
             }
@@ -1556,7 +1556,7 @@ public class SvPlayer : SvMovable
         merchant.svPlayer.SetState(0);
         player.otherEntity = merchant;
         shop.viewers.Add(player);
-        SendToSelf(Channel.Fragmented, Message.ShopC, merchant.ID, shop.SerializeShop());
+        SendToSelf(Channel.Fragmented, ClPacket.Shopping, merchant.ID, shop.SerializeShop());
     }
 
     public void SvSetJob(bool addItems, bool collectCost)
@@ -1584,7 +1584,7 @@ public class SvPlayer : SvMovable
                 }
                 if (player.playerInventory.MyMoneyCount() < jobCost)
                 {
-                    SendToSelf(Channel.Unsequenced, Message.Message, "You need $" + jobCost + " for equipment");
+                    SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You need $" + jobCost + " for equipment");
                     return;
                 }
                 player.playerInventory.TransferMoney(2, jobCost, true);
@@ -1602,7 +1602,7 @@ public class SvPlayer : SvMovable
             }
         }
         player.hasJob = true;
-        SendToSelf(Channel.Reliable, Message.GetJob);
+        SendToSelf(Channel.Reliable, ClPacket.GetJob);
     }
 
     public void SvGetJob(short employerID)
@@ -1615,7 +1615,7 @@ public class SvPlayer : SvMovable
         }
         if (player.offenses.Count > 0)
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "We don't accept criminals!");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "We don't accept criminals!");
             return;
         }
         SvSetJob(true, true);
@@ -1630,7 +1630,7 @@ public class SvPlayer : SvMovable
             return;
         }
         player.hasJob = false;
-        SendToSelf(Channel.Reliable, Message.LoseJob);
+        SendToSelf(Channel.Reliable, ClPacket.LoseJob);
     }
 
     public void Arrest()
@@ -1642,11 +1642,11 @@ public class SvPlayer : SvMovable
         SvSetEquipable(player.gameMan.arrested.index);
         if (IsServerside())
         {
-            SetState(States.Arrested);
+            SetState(StateIndex.Arrested);
         }
         else
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "You've been arrested");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You've been arrested");
         }
     }
 
@@ -1670,7 +1670,7 @@ public class SvPlayer : SvMovable
         }
         else
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "You've been freed");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You've been freed");
         }
     }
 
@@ -1684,7 +1684,7 @@ public class SvPlayer : SvMovable
         arrested.svPlayer.SvSetEquipable(player.gameMan.restrained.index);
         if (!arrested.svPlayer.IsServerside())
         {
-            arrested.svPlayer.SendToSelf(Channel.Unsequenced, Message.Message, "You've been restrained");
+            arrested.svPlayer.SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You've been restrained");
         }
     }
 
@@ -1698,7 +1698,7 @@ public class SvPlayer : SvMovable
         arrested.svPlayer.SvSetEquipable(player.gameMan.arrested.index);
         if (!arrested.svPlayer.IsServerside())
         {
-            arrested.svPlayer.SendToSelf(Channel.Unsequenced, Message.Message, "You've been unrestrained");
+            arrested.svPlayer.SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You've been unrestrained");
         }
     }
 
@@ -1716,19 +1716,19 @@ public class SvPlayer : SvMovable
         int fine = criminal.GetFineAmount();
         if (fine == 0)
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "No crimes");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "No crimes");
             return;
         }
         if (criminal.playerInventory.MyMoneyCount() < fine)
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "Not enough Funds");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Not enough Funds");
             return;
         }
         criminal.playerInventory.TransferMoney(2, fine, true);
         player.playerInventory.TransferMoney(1, fine, true);
-        SendToSelf(Channel.Reliable, Message.ExitInventoryC);
+        SendToSelf(Channel.Reliable, ClPacket.DestroyMenu);
         criminal.ClearCrimes();
-        criminal.svPlayer.SendToSelf(Channel.Reliable, Message.TicketC, criminal.ID);
+        criminal.svPlayer.SendToSelf(Channel.Reliable, ClPacket.ClearCrimes, criminal.ID);
     }
 
     public void SvPlaceInCar(short passengerID, short vehicleID)
@@ -1783,10 +1783,10 @@ public class SvPlayer : SvMovable
         }
         Transform jailT = player.gameMan.jail.svJail.jailSpawn;
         player.Reset(jailT.position, jailT.rotation, null);
-        SendToLocalAndSelf(Channel.Reliable, Message.InitializeMovable, player.ID, jailT.position, jailT.rotation, (byte)0);
+        SendToLocalAndSelf(Channel.Reliable, ClPacket.Reset, player.ID, jailT.position, jailT.rotation, (byte)0);
         StartCoroutine(JailTimer(jailTime));
         player.SendToJail();
-        SendToSelf(Channel.Reliable, Message.JailC, jailTime);
+        SendToSelf(Channel.Reliable, ClPacket.Jail, jailTime);
         return fine;
     }
 
@@ -1828,7 +1828,7 @@ public class SvPlayer : SvMovable
                 return;
             }
         }
-        SendToSelf(Channel.Unsequenced, Message.Message, "Confirm criminal is handcuffed and near jail");
+        SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Confirm criminal is handcuffed and near jail");
     }
 
     public void SvAccessATM(short ATMID)
@@ -1842,7 +1842,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        SendToSelf(Channel.Reliable, Message.AccessATMC, bankBalance);
+        SendToSelf(Channel.Reliable, ClPacket.ShowATMMenu, bankBalance);
     }
 
     public void SvDeposit(int amount)
@@ -1853,7 +1853,7 @@ public class SvPlayer : SvMovable
         }
         player.playerInventory.TransferMoney(2, amount, true);
         bankBalance += amount;
-        SendToSelf(Channel.Reliable, Message.SetBankBalanceC, bankBalance);
+        SendToSelf(Channel.Reliable, ClPacket.UpdateBalance, bankBalance);
     }
 
     public void SvWithdraw(int amount)
@@ -1864,7 +1864,7 @@ public class SvPlayer : SvMovable
         }
         player.playerInventory.TransferMoney(1, amount, true);
         bankBalance -= amount;
-        SendToSelf(Channel.Reliable, Message.SetBankBalanceC, bankBalance);
+        SendToSelf(Channel.Reliable, ClPacket.UpdateBalance, bankBalance);
     }
 
     public IEnumerator JailTimer(float jailTime)
@@ -1911,14 +1911,14 @@ public class SvPlayer : SvMovable
             return;
         }
         player.playerInventory.TransferItem(2, player.gameMan.bomb.index, 1, true);
-        SendToSelf(Channel.Reliable, Message.BombDoorC, door.serverDoor.bombTimer);
-        CommitCrime(CrimeIndex.Explosives);
+        SendToSelf(Channel.Reliable, ClPacket.Timer, door.serverDoor.bombTimer);
+        CommitCrime(CrimeIndex.Demolition);
         door.serverDoor.SvSetDoor(2); // Syncs with clients
     }
 
     public void SvVoiceChat(byte[] data)
     {
-        SendToLocalPlayers(Channel.Unreliable, Message.VoiceC, player.ID, data);
+        SendToLocalPlayers(Channel.Unreliable, ClPacket.VoiceChat, player.ID, data);
     }
 
     public void SvTimescale(float timescale)
@@ -1929,7 +1929,7 @@ public class SvPlayer : SvMovable
         }
         timescale = Mathf.Clamp(timescale, 0f, 2f);
         player.gameMan.SetTimescale(timescale);
-        SendToAll(Channel.Reliable, Message.TimeScaleC, timescale);
+        SendToAll(Channel.Reliable, ClPacket.Timescale, timescale);
     }
 
     public void SvStartVote(byte missionIndox)
@@ -1939,7 +1939,7 @@ public class SvPlayer : SvMovable
             return;
         }
         player.gameMan.currentMission = player.gameMan.missions[missionIndox];
-        SendToAll(Channel.Reliable, Message.VoteStartC, missionIndox);
+        SendToAll(Channel.Reliable, ClPacket.StartVote, missionIndox);
         StartCoroutine(netMan.StartVote());
     }
 
@@ -1950,7 +1950,7 @@ public class SvPlayer : SvMovable
             if (!netMan.missionPlayers.Contains(player))
             {
                 netMan.missionPlayers.Add(player);
-                SendToAll(Channel.Reliable, Message.VoteYesC, (short)netMan.missionPlayers.Count);
+                SendToAll(Channel.Reliable, ClPacket.VoteUpdate, (short)netMan.missionPlayers.Count);
             }
         }
     }
@@ -1958,13 +1958,13 @@ public class SvPlayer : SvMovable
     public void SvGlobalChatMessage(string message)
     {
         Debug.Log(player.username + ": " + message);
-        SendToAllOthers(Channel.Unsequenced, Message.ChatMessage, player.ID, message);
+        SendToAllOthers(Channel.Unsequenced, ClPacket.GlobalChatMessage, player.ID, message);
     }
 
     public void SvLocalChatMessage(string message)
     {
         Debug.Log(player.username + ": " + message);
-        SendToLocalPlayers(Channel.Unsequenced, Message.LocalChatMessage, player.ID, message);
+        SendToLocalPlayers(Channel.Unsequenced, ClPacket.LocalChatMessage, player.ID, message);
     }
 
     public void SvProcess(short processingID)
@@ -1986,7 +1986,7 @@ public class SvPlayer : SvMovable
         if (vehicle.siren != setting && vehicle.GetDriver() == player)
         {
             vehicle.siren = setting;
-            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, Message.SetSirenC, vehicle.ID, setting);
+            vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.SetSiren, vehicle.ID, setting);
             if (setting)
             {
                 vehicle.StartCoroutine(vehicle.svEmergencyVehicle.ClearPath());
@@ -1997,7 +1997,7 @@ public class SvPlayer : SvMovable
     public void SvSetAdmin()
     {
         player.admin = true;
-        SendToSelf(Channel.Reliable, Message.SetAdmin);
+        SendToSelf(Channel.Reliable, ClPacket.SetAdmin);
     }
 
     public void SvKickPlayer(short kickeeID)
@@ -2009,7 +2009,7 @@ public class SvPlayer : SvMovable
         ShPlayer badPlayer = netMan.FindByID<ShPlayer>(kickeeID);
         if (!badPlayer || badPlayer.svPlayer.IsServerside())
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "Cannot kick NPC");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Cannot kick NPC");
             return;
         }
         badPlayer.Destroy();
@@ -2024,7 +2024,7 @@ public class SvPlayer : SvMovable
         ShPlayer badPlayer = netMan.FindByID<ShPlayer>(kickeeID);
         if (!badPlayer || badPlayer.svPlayer.IsServerside())
         {
-            SendToSelf(Channel.Unsequenced, Message.Message, "Cannot ban this player");
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Cannot ban this player");
             return;
         }
         netMan.AddBannedIP(netMan.GetAddress(badPlayer.svPlayer.GetConnection()));
@@ -2052,15 +2052,15 @@ public class SvPlayer : SvMovable
         {
             if (testee.recentVehicle)
             {
-                testee.svPlayer.CommitCrime(CrimeIndex.Dui);
-                SendToSelf(Channel.Unsequenced, Message.Message, "Test Positive: DUI Charged");
+                testee.svPlayer.CommitCrime(CrimeIndex.DUI);
+                SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Test Positive: DUI Charged");
                 return;
             }
-            testee.svPlayer.CommitCrime(CrimeIndex.Intoxicated);
-            SendToSelf(Channel.Unsequenced, Message.Message, "Test Positive: Intoxicated");
+            testee.svPlayer.CommitCrime(CrimeIndex.Intoxication);
+            SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Test Positive: Intoxicated");
             return;
         }
-        SendToSelf(Channel.Unsequenced, Message.Message, "Test Negative");
+        SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Test Negative");
     }
 
     public void SvSuicide()
@@ -2068,7 +2068,7 @@ public class SvPlayer : SvMovable
         if (!player.IsDead())
         {
             player.ShDie();
-            SendToLocalAndSelf(Channel.Reliable, Message.DieS, player.ID, player.health);
+            SendToLocalAndSelf(Channel.Reliable, ClPacket.UpdateHealth, player.ID, player.health);
         }
     }
 
@@ -2178,20 +2178,20 @@ public class SvPlayer : SvMovable
         {
             jailTimeLeft = playerData.jailTimeLeft;
             StartCoroutine(JailTimer(jailTimeLeft));
-            SendToSelf(Channel.Reliable, Message.BombDoorC, jailTimeLeft);
+            SendToSelf(Channel.Reliable, ClPacket.Timer, jailTimeLeft);
         }
         player.inventory.DeserializeMyItems(playerData.myItems);
-        SendToSelf(Channel.Fragmented, Message.SetItemsC, player.inventory.SerializeMyItems());
+        SendToSelf(Channel.Fragmented, ClPacket.SerializedItems, player.inventory.SerializeMyItems());
         player.DeserializeWearables(playerData.wearables);
-        SendToSelf(Channel.Fragmented, Message.SetWearablesC, player.SerializeWearables());
+        SendToSelf(Channel.Fragmented, ClPacket.SerializedWearables, player.SerializeWearables());
         player.DeserializeOffenses(playerData.offenses);
-        SendToSelf(Channel.Fragmented, Message.CrimeC, player.SerializeOffenses());
+        SendToSelf(Channel.Fragmented, ClPacket.SerializedOffenses, player.SerializeOffenses());
         SvSetEquipable(playerData.equipableIndex);
         bankBalance = playerData.bankBalance;
         float healthDifference = player.maxStat - playerData.health;
         if (healthDifference > 0)
         {
-            Damage(ShPlayer.DamageIndex.Null, healthDifference, null, player.colliders[0]);
+            Damage(DamageIndex.Null, healthDifference, null, player.colliders[0]);
         }
         for (byte i = 0; i < playerData.stats.Length; i++)
         {

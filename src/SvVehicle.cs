@@ -87,13 +87,13 @@ public class SvVehicle : SvMovable
     public void SvSetOwner(ShPlayer newOwner)
     {
         vehicle.owner = newOwner;
-        SendToLocalPlayers(Channel.Reliable, RequestType.SetOwner, vehicle.ID, newOwner ? newOwner.ID : (short)0);
+        SendToLocalPlayers(Channel.Reliable, ClPacket.Owner, vehicle.ID, newOwner ? newOwner.ID : (short)0);
         // Setting an owner always locks the car; clearing it always unlocks, even if it was for
         // sale.
         if (newOwner) vehicle.state = 1;
         else vehicle.state = (byte)0;
 
-        SendToLocalPlayers(Channel.Reliable, RequestType.ChangeState, vehicle.ID, vehicle.state);
+        SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicle.ID, vehicle.state);
     }
 
     bool IsBlocked(out RaycastHit raycastHit)

@@ -10,7 +10,7 @@ public class TimescaleMenu : Menu
 				float num;
 				// When the text fails to parse, nothing is sent and the menu stays open.
 				if (float.TryParse(this.inputField.text, out num)) {
-						this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.Timescale, new object[] {
+						this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Timescale, new object[] {
 								num
 						});
 						this.CloseMenu();

@@ -12,14 +12,14 @@ public class TradeMenu : InventoryMenu
 
 		public void FinalizeTrade()
 		{
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.FinalizeTrade, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.FinalizeTrade, new object[0]);
 		}
 
 		public void ConfirmTrade()
 		{
 				// Buttons are locked before the confirmation is sent.
 				this.gameMan.clNetMan.myPlayer.clPlayer.ClLockButtons();
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, MsgType.TradeConfirm, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.ConfirmTrade, new object[0]);
 		}
 
 		public override void CloseMenu()

@@ -274,7 +274,7 @@ public class UI : MonoBehaviour {
 	}
 
 	public void DestroyActionMenu() {
-		if (currentActionMenu) { Destroy(currentActionMenu); }
+		if (currentActionMenu) { Destroy(currentActionMenu.gameObject); }
 	}
 
 	public void CloseCurrentMenu() {

@@ -4,6 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
+    [System.Serializable]
     public struct Quaternion
     {
         public float x;
