@@ -85,7 +85,7 @@ namespace UnityEngine
 
         static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth = 0)
         {
-            for (Type t = source.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = source.GetType(); t != null && t != typeof(Object) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
