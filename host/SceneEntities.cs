@@ -57,7 +57,7 @@ static partial class Scene
         ShEquipable toolkit = Item<ShEquipable>("Toolkit", 100, 2, false);
         ShEquipable lockpick = Item<ShEquipable>("Lockpick", 50, 0.2f, true);
 
-        ShEntity crate = Entity<ShEntity>("Crate", GameMan.defaultLayer, Vector3.one, "View|View");
+        ShEntity crate = Entity<ShEntity>("Crate", GameMan.defaultLayer, new Vector3(2, 2, 2), "View|View");
         crate.gameObject.AddComponent<ShInventory>();
         crate.gameObject.AddComponent<MeshRenderer>();
         ShConsumable food = Consumable("Food", 10, false, ConsumableIndex.Food, 10, new float[] { 10, 0, 40, 0 }, crate);
@@ -127,18 +127,18 @@ static partial class Scene
         GameObject smoke = Obj("Smoke", prefabs), fire = Obj("Fire", prefabs);
         Vehicle<ShVehicle>("Car", smoke, fire);
         ShEmergencyVehicle police = Vehicle<ShEmergencyVehicle>("PoliceCar", smoke, fire, "Siren On|SirenOn", "Siren Off|SirenOff");
-        Transform siren = Child(police.transform, "Siren", new Vector3(0, 1.4f, 0));
+        Transform siren = Child(police.transform, "Siren", new Vector3(0, 3.2f, 0));
         Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren, "policeLights", new Light[] { Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>() });
 
         ShDoor door = Entity<ShDoor>("Door", GameMan.defaultLayer, Vector3.zero, "Plant Bomb|PlantBomb");
         Transform panel = Child(door.transform, "Panel", Vector3.zero);
-        Box(panel.gameObject, new Vector3(2, 3, 0.2f));
+        Box(panel.gameObject, new Vector3(3, 5, 0.3f));
         Set(door, "doorTransform", panel, "doorState", (byte)1);
-        Set(door.GetComponent<ClDoor>(), "bomb", Child(door.transform, "Bomb", new Vector3(0, 1, 0.2f), typeof(MeshRenderer)).GetComponent<MeshRenderer>());
-        ShPlace building = Entity<ShPlace>("Building", GameMan.defaultLayer, new Vector3(10, 6, 10), "Enter|EnterPlace");
-        Set(building, "spawnPoint", Child(building.transform, "Spawn", new Vector3(0, 0, 7)));
-        ShExit exit = Entity<ShExit>("Exit", GameMan.defaultLayer, new Vector3(2, 3, 0.2f), "Exit|ExitPlace");
-        Set(exit, "spawnPoint", Child(exit.transform, "Spawn", new Vector3(0, 0, 2)));
+        Set(door.GetComponent<ClDoor>(), "bomb", Child(door.transform, "Bomb", new Vector3(0, 2, 0.3f), typeof(MeshRenderer)).GetComponent<MeshRenderer>());
+        ShPlace building = Entity<ShPlace>("Building", GameMan.defaultLayer, new Vector3(20, 10, 20), "Enter|EnterPlace");
+        Set(building, "spawnPoint", Child(building.transform, "Spawn", new Vector3(0, 0, 13)));
+        ShExit exit = Entity<ShExit>("Exit", GameMan.defaultLayer, new Vector3(3, 5, 0.3f), "Exit|ExitPlace");
+        Set(exit, "spawnPoint", Child(exit.transform, "Spawn", new Vector3(0, 0, 3)));
 
         // The jail's own box is the trigger a prisoner leaves when breaking out; layer 2 keeps it out of the game's rays.
         ShJail jail = Entity<ShJail>("Jail", GameMan.firstPersonLayer, new Vector3(30, 10, 30));
@@ -148,7 +148,7 @@ static partial class Scene
         for (int i = 0; i < 2; i++)
         {
             Transform goal = Child(jail.transform, i == 0 ? "WhiteGoal" : "BlackGoal", new Vector3(i == 0 ? -12 : 12, 0, 0), typeof(Goal));
-            Box(goal.gameObject, new Vector3(1, 2, 4));
+            Box(goal.gameObject, new Vector3(2, 4, 8));
             goals[i] = Set(goal.GetComponent<Goal>(), "jail", jail);
         }
         Set(jail.GetComponent<ClJail>(), "goalScripts", goals, "whiteScoreText", Child(scores, "WhiteScore", Vector3.left, typeof(Text)).GetComponent<Text>(),
@@ -156,11 +156,13 @@ static partial class Scene
         Set(jail.GetComponent<SvJail>(), "whiteGoal", goals[0].gameObject, "blackGoal", goals[1].gameObject, "informationCanvasObject", scores.gameObject,
             "ballSpawn", Child(jail.transform, "BallSpawn", new Vector3(0, 1, 0)), "jailSpawn", Child(jail.transform, "JailSpawn", new Vector3(0, 0, -8)));
         ShPhysical ball = Entity<ShPhysical>("Ball", GameMan.physicalLayer, Vector3.zero);
-        ball.gameObject.AddComponent<SphereCollider>().center = new Vector3(0, 0.5f, 0);
+        SphereCollider sphere = ball.gameObject.AddComponent<SphereCollider>();
+        sphere.radius = 1;
+        sphere.center = new Vector3(0, 1, 0);
         ball.gameObject.AddComponent<Rigidbody>();
 
-        Entity<ShEntity>("ATM", GameMan.defaultLayer, new Vector3(1, 2, 1), "ATM|TrueTest|AccessATMAction");
-        ShEntity briefcase = Entity<ShEntity>("Briefcase", GameMan.defaultLayer, new Vector3(0.6f, 0.4f, 0.2f), "View|View");
+        Entity<ShEntity>("ATM", GameMan.defaultLayer, new Vector3(1.5f, 4, 1.5f), "ATM|TrueTest|AccessATMAction");
+        ShEntity briefcase = Entity<ShEntity>("Briefcase", GameMan.defaultLayer, new Vector3(1, 0.6f, 0.3f), "View|View");
         Set(briefcase.gameObject.AddComponent<ShInventory>(), "destroyEmpty", true);
         ShEntity deathZone = Entity<ShDeathZone>("DeathZone", GameMan.defaultLayer, Vector3.zero);
         Set(deathZone.GetComponent<SvEntity>(), "sectorRange", 30);
@@ -234,23 +236,24 @@ static partial class Scene
 
     static T Vehicle<T>(string name, GameObject smoke, GameObject fire, params string[] actions) where T : ShVehicle
     {
-        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(2.4f, 1.2f, 5), [.. vehicleActions, .. actions]);
+        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(4, 3, 9), [.. vehicleActions, .. actions]);
         GameObject go = vehicle.gameObject;
         go.AddComponent<Rigidbody>().mass = 1500;
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-1.2f, 0, -2.5f), new Vector3(1.2f, 1.2f, 2.5f) } };
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-2, 0, -4.5f), new Vector3(2, 3, 4.5f) } };
         Transform[] seats = new Transform[4], models = new Transform[4];
         WheelCollider[] wheels = new WheelCollider[4];
         for (int i = 0; i < 4; i++)
         {
-            float x = i % 2 == 0 ? -1 : 1, z = i < 2 ? 1.6f : -1.6f;
-            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x * 0.5f, 0.5f, i < 2 ? 0.3f : -0.9f));
-            wheels[i] = Child(go.transform, "Wheel" + i, new Vector3(x, 0.5f, z), typeof(WheelCollider)).GetComponent<WheelCollider>();
-            models[i] = Child(go.transform, "WheelModel" + i, new Vector3(x, 0.5f, z));
+            float x = i % 2 == 0 ? -1.7f : 1.7f, z = i < 2 ? 3 : -3;
+            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x / 2, 1, i < 2 ? 0.5f : -1.5f));
+            wheels[i] = Child(go.transform, "Wheel" + i, new Vector3(x, 0.7f, z), typeof(WheelCollider)).GetComponent<WheelCollider>();
+            wheels[i].radius = 0.7f;
+            models[i] = Child(go.transform, "WheelModel" + i, new Vector3(x, 0.7f, z));
         }
         Set(vehicle, "seats", seats, "wheels", wheels, "wheelsModels", models, "maxStat", 200f, "maxSpeed", 20f,
             "engineFactor", 4f, "brakeFactor", 4f, "value", 5000);
-        Set(go.GetComponent<ClVehicle>(), "engineTransform", Child(go.transform, "Engine", new Vector3(0, 0.8f, 2)), "smokePrefab", smoke, "firePrefab", fire,
-            "lights", new Light[] { Child(go.transform, "Headlight", new Vector3(0, 0.8f, 2.5f), typeof(Light)).GetComponent<Light>() }, "gears", 5, "gearRatio", 2f);
+        Set(go.GetComponent<ClVehicle>(), "engineTransform", Child(go.transform, "Engine", new Vector3(0, 1.5f, 4)), "smokePrefab", smoke, "firePrefab", fire,
+            "lights", new Light[] { Child(go.transform, "Headlight", new Vector3(0, 1.5f, 4.5f), typeof(Light)).GetComponent<Light>() }, "gears", 5, "gearRatio", 2f);
         Set(go.GetComponent<SvVehicle>(), "respawnDelay", 20f, "AIAcceleration", 0.5f);
         return vehicle;
     }

@@ -58,11 +58,12 @@ public class SettingsMenu : ListMenu
 
 		public void Confirm()
 		{
-				// Sensitivity is saved only when the text parses.
-				if (float.TryParse(this.sensitivityField.text, out this.gameMan.sensitivity)) {
+				float num;
+				// Sensitivity is applied and saved only when the text parses.
+				if (float.TryParse(this.sensitivityField.text, out num)) {
+						this.gameMan.sensitivity = num;
 						PlayerPrefs.SetFloat(this.gameMan.sensitivityKey, this.gameMan.sensitivity);
 				}
-				float num;
 				// Volume is applied and saved only when the text parses; otherwise the current
 				// volume stays.
 				if (float.TryParse(this.volumeField.text, out num)) {

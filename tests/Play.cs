@@ -16,7 +16,7 @@ using UnityEngine.UI;
 sealed class Play : IDisposable
 {
     static readonly System.Random random = new System.Random();
-    readonly List<Process> children = new List<Process>();
+    readonly List<Child> children = new List<Child>();
     public readonly int port = random.Next(20000, 60000) / 4 * 4;
     public readonly string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
     public readonly StringBuilder output = new StringBuilder();
@@ -31,7 +31,7 @@ sealed class Play : IDisposable
         Scene.webPort = port + 2;
     }
 
-    public Process Start(string program, string arguments, string folder)
+    public Child Start(string program, string arguments, string folder)
     {
         ProcessStartInfo info = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, program), arguments)
         {
@@ -40,13 +40,13 @@ sealed class Play : IDisposable
             RedirectStandardError = true
         };
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(data, folder);
-        Process process = Process.Start(info);
-        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-        process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-        process.BeginOutputReadLine();
-        process.BeginErrorReadLine();
-        children.Add(process);
-        return process;
+        Child child = new Child { process = Process.Start(info) };
+        child.process.OutputDataReceived += (s, e) => child.Print(e.Data, output);
+        child.process.ErrorDataReceived += (s, e) => child.Print(e.Data, output);
+        child.process.BeginOutputReadLine();
+        child.process.BeginErrorReadLine();
+        children.Add(child);
+        return child;
     }
 
     public void Master()
@@ -66,11 +66,18 @@ sealed class Play : IDisposable
     }
 
     /// <summary>A dedicated server; with the master running, it returns once the server is listed.</summary>
-    public void Server(bool listed = true)
+    public Child Server(bool listed = true)
     {
-        Start("Host", "-batchmode", "server");
+        Child server = Start("Host", "-batchmode", "server");
         if (listed)
             Until(() => Fetch(Scene.WebURL("servers")).Length > 0, 30);
+        return server;
+    }
+
+    /// <summary>Another client, a child process driven through its console.</summary>
+    public Child OtherClient(string folder)
+    {
+        return Start("Host", "", folder);
     }
 
     public void Client(string folder = "client")
@@ -83,13 +90,14 @@ sealed class Play : IDisposable
     public static bool Until(Func<bool> condition, float seconds = 15)
     {
         Stopwatch clock = Stopwatch.StartNew();
-        while (clock.Elapsed.TotalSeconds < seconds)
+        do
         {
             Engine.Step();
             if (condition())
                 return true;
             Thread.Sleep(5);
         }
+        while (clock.Elapsed.TotalSeconds < seconds);
         return false;
     }
 
@@ -119,11 +127,63 @@ sealed class Play : IDisposable
 
     public void Dispose()
     {
-        foreach (Process child in children)
+        foreach (Child child in children)
         {
-            if (!child.HasExited)
-                child.Kill(true);
-            child.WaitForExit();
+            if (!child.process.HasExited)
+                child.process.Kill(true);
+            child.process.WaitForExit();
         }
+    }
+}
+
+/// <summary>A child process: its console input, and what it printed.</summary>
+sealed class Child
+{
+    public Process process;
+    readonly StringBuilder printed = new StringBuilder();
+
+    public void Print(string line, StringBuilder all)
+    {
+        lock (printed)
+            printed.AppendLine(line);
+        lock (all)
+            all.AppendLine(line);
+    }
+
+    public void Send(string command)
+    {
+        process.StandardInput.WriteLine(command);
+    }
+
+    /// <summary>Whether it printed this since the last call that found something, stepping this client meanwhile.</summary>
+    public bool Printed(string text, float seconds = 15)
+    {
+        return Play.Until(() => Has(text), seconds);
+    }
+
+    bool Has(string text)
+    {
+        lock (printed)
+        {
+            int at = printed.ToString().IndexOf(text, StringComparison.Ordinal);
+            if (at >= 0)
+                printed.Remove(0, at + text.Length);
+            return at >= 0;
+        }
+    }
+
+    /// <summary>Whether its screen (the console's show) comes to hold this.</summary>
+    public bool Shows(string text, float seconds = 15)
+    {
+        float next = 0;
+        return Play.Until(() =>
+        {
+            if (Time.realtimeSinceStartup >= next)
+            {
+                next = Time.realtimeSinceStartup + 0.5f;
+                Send("show");
+            }
+            return Has(text);
+        }, seconds);
     }
 }

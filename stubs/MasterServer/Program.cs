@@ -1,10 +1,11 @@
 // Stand-in for the game's master server and web server (not part of the game's files): game servers
 // report themselves over the engine's transport (MasterPacket Info: name and max players; PlayerCount),
-// and the client reads over HTTP the server list (two strings and two bytes a server, as ServersMenu
-// reads them), the news text and the latest version.
+// and the client reads over HTTP the server list (the servers that sent their Info; two strings and two
+// bytes a server, as ServersMenu reads them), the news text and the latest version.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -13,7 +14,7 @@ using UnityEngine.Networking.Types;
 
 class GameServer
 {
-    public string name = "";
+    public string name;
     public string address;
     public byte players;
     public byte max;
@@ -106,7 +107,7 @@ static class Program
                     BinaryWriter writer = new BinaryWriter(stream);
                     lock (servers)
                     {
-                        foreach (GameServer server in servers.Values)
+                        foreach (GameServer server in servers.Values.Where(s => s.name != null))
                         {
                             writer.Write(server.name);
                             writer.Write(server.address);
@@ -127,8 +128,15 @@ static class Program
                     body = new byte[0];
                     break;
             }
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+            catch (HttpListenerException)
+            {
+                // The client hung up before the answer was written.
+            }
         }
     }
 }
