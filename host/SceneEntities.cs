@@ -63,13 +63,13 @@ static partial class Scene
         ShConsumable food = Consumable("Food", 10, false, ConsumableIndex.Food, 10, new float[] { 10, 0, 40, 0 }, crate);
         ShConsumable weed = Consumable("Weed", 40, true, ConsumableIndex.Drug, 0, new float[] { 20, 0, 0, 40 }, crate);
         weed.gameObject.AddComponent<MeshRenderer>();
-        Set(Tool(Item<ShSeed>("Seed", 20, 0.1f, true, equipActions)), "placeableEntity", weed.gameObject, "growTime", 20f, "useDelay", 1f);
-        Set(Tool(Item<ShPlaceable>("Crate Kit", 30, 5, false, equipActions)), "placeableEntity", crate.gameObject, "useDelay", 1f);
+        ShSeed seed = Set(Tool(Item<ShSeed>("Seed", 20, 0.1f, true, equipActions)), "placeableEntity", weed.gameObject, "growTime", 20f, "useDelay", 1f);
+        ShPlaceable crateKit = Set(Tool(Item<ShPlaceable>("Crate Kit", 30, 5, false, equipActions)), "placeableEntity", crate.gameObject, "useDelay", 1f);
         ShDamage thrown = Entity<ShDamage>("GrenadeThrown", GameMan.physicalLayer, Vector3.zero);
         thrown.gameObject.AddComponent<SphereCollider>().radius = 0.15f;
         thrown.gameObject.AddComponent<Rigidbody>().mass = 0.5f;
         Set(thrown.GetComponent<SvDamage>(), "damage", 80f, "range", 8f, "velocity", 12f, "destroyAfter", 3f);
-        Set(Tool(Item<ShProjectile>("Grenade", 200, 0.5f, true, equipActions)), "thrownEntity", thrown.gameObject, "useDelay", 1f);
+        ShProjectile grenade = Set(Tool(Item<ShProjectile>("Grenade", 200, 0.5f, true, equipActions)), "thrownEntity", thrown.gameObject, "useDelay", 1f);
 
         ShWearable[] wearables = new ShWearable[wearableNames.Length];
         ShWearable[] nullWearables = new ShWearable[wearableNames.Length];
@@ -82,17 +82,19 @@ static partial class Scene
         ShWearable prisonShirt = Wearable("Prison Shirt", WearableType.Body, 10, 0.5f, 0);
         ShWearable policeShirt = Wearable("Police Shirt", WearableType.Body, 80, 0.5f, 20);
 
+        // Bots' random belongings, and the merchant's stock (what it sells and buys).
         List<ShInventory.ItemOption> loot = new List<ShInventory.ItemOption> { Option(money, 0.8f, 10, 100), Option(food, 0.5f, 1, 3), Option(weed, 0.2f, 1, 3) };
         List<ShInventory.ItemOption> stock = new List<ShInventory.ItemOption>();
-        foreach (ShItem item in new ShItem[] { gun, ammo, food, bomb, toolkit, lockpick, Prefab("Seed").GetComponent<ShItem>(),
-            Prefab("Crate Kit").GetComponent<ShItem>(), Prefab("Grenade").GetComponent<ShItem>() })
+        foreach (ShItem item in new ShItem[] { gun, ammo, food, bomb, toolkit, lockpick, seed, crateKit, grenade })
             stock.Add(Option(item, 1, item == ammo ? 50 : 3, item == ammo ? 100 : 6));
         foreach (ShWearable wearable in wearables)
             stock.Add(Option(wearable, 1, 2, 4));
-        ShInventoryItem[] policeItems = { new ShInventoryItem(handcuffs, 3), new ShInventoryItem(gun, 1), new ShInventoryItem(ammo, 36), new ShInventoryItem(policeShirt, 1) };
+        ShInventoryItem[] policeItems = { new ShInventoryItem(handcuffs, 3), new ShInventoryItem(gun, 1), new ShInventoryItem(ammo, 36),
+            new ShInventoryItem(policeShirt, 1) };
         ShPlayer.WearableOptions[] wearableOptions = new ShPlayer.WearableOptions[wearableNames.Length];
         for (int i = 0; i < wearableOptions.Length; i++)
             wearableOptions[i] = new ShPlayer.WearableOptions { options = new ShWearable[] { nullWearables[i], wearables[i] } };
+        // One player class serves every person: skins, merchant (its merchant inventory), employer, police.
         ShPlayer Player(string name, bool black, bool merchant, List<ShInventory.ItemOption> options, int cash)
         {
             ShPlayer player = Entity<ShPlayer>(name, GameMan.playerLayer, Vector3.zero, playerActions);
@@ -120,15 +122,16 @@ static partial class Scene
         }
         GameObject[] skins = { Player("Player", false, false, loot, 1000).gameObject, Player("Player2", true, false, loot, 1000).gameObject };
         Set(Player("Merchant", false, true, stock, 1000).GetComponent<SvPlayer>(), "stop", true);
-        Set(Player("Employer", true, false, loot, 200), "isEmployer", true);
-        Set(Prefab("Employer").GetComponent<SvPlayer>(), "stop", true);
+        ShPlayer employer = Set(Player("Employer", true, false, loot, 200), "isEmployer", true);
+        Set(employer.GetComponent<SvPlayer>(), "stop", true);
         Set(Player("Police", false, false, loot, 200).GetComponent<SvPlayer>(), "spawnType", SpawnType.Police);
 
         GameObject smoke = Obj("Smoke", prefabs), fire = Obj("Fire", prefabs);
         Vehicle<ShVehicle>("Car", smoke, fire);
         ShEmergencyVehicle police = Vehicle<ShEmergencyVehicle>("PoliceCar", smoke, fire, "Siren On|SirenOn", "Siren Off|SirenOff");
-        Transform siren = Child(police.transform, "Siren", new Vector3(0, 3.2f, 0));
-        Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren, "policeLights", new Light[] { Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>() });
+        Transform siren = Child(police.transform, "Siren", new Vector3(0, 2.2f, 0));
+        Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren,
+            "policeLights", new Light[] { Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>() });
 
         ShDoor door = Entity<ShDoor>("Door", GameMan.defaultLayer, Vector3.zero, "Plant Bomb|PlantBomb");
         Transform panel = Child(door.transform, "Panel", Vector3.zero);
@@ -151,10 +154,12 @@ static partial class Scene
             Box(goal.gameObject, new Vector3(2, 4, 8));
             goals[i] = Set(goal.GetComponent<Goal>(), "jail", jail);
         }
-        Set(jail.GetComponent<ClJail>(), "goalScripts", goals, "whiteScoreText", Child(scores, "WhiteScore", Vector3.left, typeof(Text)).GetComponent<Text>(),
+        Set(jail.GetComponent<ClJail>(), "goalScripts", goals,
+            "whiteScoreText", Child(scores, "WhiteScore", Vector3.left, typeof(Text)).GetComponent<Text>(),
             "blackScoreText", Child(scores, "BlackScore", Vector3.right, typeof(Text)).GetComponent<Text>());
-        Set(jail.GetComponent<SvJail>(), "whiteGoal", goals[0].gameObject, "blackGoal", goals[1].gameObject, "informationCanvasObject", scores.gameObject,
-            "ballSpawn", Child(jail.transform, "BallSpawn", new Vector3(0, 1, 0)), "jailSpawn", Child(jail.transform, "JailSpawn", new Vector3(0, 0, -8)));
+        Set(jail.GetComponent<SvJail>(), "whiteGoal", goals[0].gameObject, "blackGoal", goals[1].gameObject,
+            "informationCanvasObject", scores.gameObject, "ballSpawn", Child(jail.transform, "BallSpawn", new Vector3(0, 1, 0)),
+            "jailSpawn", Child(jail.transform, "JailSpawn", new Vector3(0, 0, -8)));
         ShPhysical ball = Entity<ShPhysical>("Ball", GameMan.physicalLayer, Vector3.zero);
         SphereCollider sphere = ball.gameObject.AddComponent<SphereCollider>();
         sphere.radius = 1;
@@ -193,7 +198,8 @@ static partial class Scene
         Set(go.GetComponent(cl), "actions", Array.ConvertAll(actions, spec =>
         {
             string[] part = spec.Split('|');
-            return new global::Action { label = part[0], testName = part.Length > 2 ? part[1] : part[1] + "Test", actionName = part.Length > 2 ? part[2] : part[1] + "Action" };
+            return new global::Action { label = part[0], testName = part.Length > 2 ? part[1] : part[1] + "Test",
+                actionName = part.Length > 2 ? part[2] : part[1] + "Action" };
         }));
         T entity = Set(go.GetComponent<T>(), "index", (short)entityList.Count, "mainT", go.transform);
         entityList.Add(entity);
@@ -236,24 +242,25 @@ static partial class Scene
 
     static T Vehicle<T>(string name, GameObject smoke, GameObject fire, params string[] actions) where T : ShVehicle
     {
-        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(4, 3, 9), [.. vehicleActions, .. actions]);
+        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(4, 2, 9), [.. vehicleActions, .. actions]);
         GameObject go = vehicle.gameObject;
         go.AddComponent<Rigidbody>().mass = 1500;
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-2, 0, -4.5f), new Vector3(2, 3, 4.5f) } };
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-2, 0, -4.5f), new Vector3(2, 2, 4.5f) } };
         Transform[] seats = new Transform[4], models = new Transform[4];
         WheelCollider[] wheels = new WheelCollider[4];
         for (int i = 0; i < 4; i++)
         {
             float x = i % 2 == 0 ? -1.7f : 1.7f, z = i < 2 ? 3 : -3;
-            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x / 2, 1, i < 2 ? 0.5f : -1.5f));
+            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x / 2, 0.5f, i < 2 ? 0.5f : -1.5f));
             wheels[i] = Child(go.transform, "Wheel" + i, new Vector3(x, 0.7f, z), typeof(WheelCollider)).GetComponent<WheelCollider>();
             wheels[i].radius = 0.7f;
             models[i] = Child(go.transform, "WheelModel" + i, new Vector3(x, 0.7f, z));
         }
         Set(vehicle, "seats", seats, "wheels", wheels, "wheelsModels", models, "maxStat", 200f, "maxSpeed", 20f,
             "engineFactor", 4f, "brakeFactor", 4f, "value", 5000);
-        Set(go.GetComponent<ClVehicle>(), "engineTransform", Child(go.transform, "Engine", new Vector3(0, 1.5f, 4)), "smokePrefab", smoke, "firePrefab", fire,
-            "lights", new Light[] { Child(go.transform, "Headlight", new Vector3(0, 1.5f, 4.5f), typeof(Light)).GetComponent<Light>() }, "gears", 5, "gearRatio", 2f);
+        Set(go.GetComponent<ClVehicle>(), "engineTransform", Child(go.transform, "Engine", new Vector3(0, 1, 4)), "smokePrefab", smoke,
+            "firePrefab", fire, "gears", 5, "gearRatio", 2f,
+            "lights", new Light[] { Child(go.transform, "Headlight", new Vector3(0, 1, 4.5f), typeof(Light)).GetComponent<Light>() });
         Set(go.GetComponent<SvVehicle>(), "respawnDelay", 20f, "AIAcceleration", 0.5f);
         return vehicle;
     }
@@ -275,8 +282,9 @@ static partial class Scene
     }
 
     /// <summary>Links an entity's components as its prefab would: every empty serialized field whose type is
-    /// one of its root components gets that component, each sound or particle field a source of its own,
-    /// each empty array or list an empty one; its scripts are disabled until Initialize enables them.</summary>
+    /// one of its root components gets that component (but for the links the scene or the kind sets: other,
+    /// key, ammoItem, ball), each sound or particle field a source of its own, each empty array or list an
+    /// empty one; its scripts are disabled until Initialize enables them.</summary>
     static void Wire(GameObject go)
     {
         Component[] parts = go.GetComponents<Component>();
