@@ -17,7 +17,7 @@ sealed class Play : IDisposable
 {
     static readonly System.Random random = new System.Random();
     readonly List<Child> children = new List<Child>();
-    public readonly int port = random.Next(20000, 60000) / 4 * 4;
+    public readonly int port = random.Next(10000, 32000) / 4 * 4;
     public readonly string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
     public readonly StringBuilder output = new StringBuilder();
 
@@ -51,8 +51,7 @@ sealed class Play : IDisposable
 
     public void Master()
     {
-        Start("MasterServer", (port + 1) + " " + (port + 2) + " \"Hello from the news\" 1.0", "master");
-        Until(() => Fetch(Scene.WebURL("version")).Length > 0);
+        Start("MasterServer", (port + 1) + " " + (port + 2) + " \"Hello from the news\" 1.0", "master").Printed("Master server on port");
     }
 
     static byte[] Fetch(string url)

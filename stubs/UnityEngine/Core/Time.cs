@@ -7,7 +7,9 @@ namespace UnityEngine
         static float frameDelta;
 
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        static float fixedDelta = 0.02f;
+        /// <summary>At least 0.0001, as in Unity, so a timescale of 0 stops the fixed steps instead of looping on a zero step.</summary>
+        public static float fixedDeltaTime { get { return fixedDelta; } set { fixedDelta = System.Math.Max(value, 0.0001f); } }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float fixedTime { get; internal set; }
         public static float unscaledTime { get; private set; }
