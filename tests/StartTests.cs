@@ -34,6 +34,7 @@ public class StartTests
             Play.Do("key Escape tap");
             Play.Do("click Disconnect");
             Assert.True(Play.Until(() => Play.Shows("v1.0")), "back at the title" + play);
+            Assert.True(Play.Until(() => System.IO.File.Exists(System.IO.Path.Combine(play.data, "server", "PlayerData", "carl.dat"))), "saved on leaving" + play);
             Play.Do("click Multiplayer");
             Play.Do("click Localhost");
             Assert.True(Play.Until(() => Object.FindObjectsOfType<LoginMenu>().Length > 0), "login menu again" + play);

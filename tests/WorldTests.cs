@@ -210,6 +210,7 @@ public class WorldTests
             Play.Do("key Escape tap");
             Play.Do("click Disconnect");
             Assert.True(World.time < 725 && Time.timeScale == 1, "a new start" + play);
+            Assert.True(Play.Until(() => File.Exists(Path.Combine(play.data, "server", "PlayerData", "carl.dat"))), "saved on leaving" + play);
             Carl(play, false);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(stopped, World.time, 2f);
