@@ -138,7 +138,7 @@ namespace UnityEngine
             if (!includeInactive && !t.gameObject.activeInHierarchy)
                 return;
             found.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform child in t.Children())
+            foreach (Transform child in t.children)
                 Collect(child, includeInactive, found);
         }
 
