@@ -110,7 +110,7 @@ static partial class Scene
             go.AddComponent<SkinnedMeshRenderer>().rootBone = skeleton;
             Transform rotation = Child(go.transform, "Rotation", new Vector3(0, 3.3f, 0), typeof(SphereCollider));
             rotation.gameObject.layer = GameMan.playerLayer;
-            rotation.GetComponent<SphereCollider>().radius = 0.4f;
+            rotation.GetComponent<SphereCollider>().radius = 0.55f;
             Transform text = Child(go.transform, "Name", new Vector3(0, 4.2f, 0), typeof(Text));
             Set(player, "rotationT", rotation, "originT", rotation, "weaponBone", Child(rotation, "Weapon", new Vector3(0.3f, -0.3f, 0.5f)),
                 "maxStat", 100f, "maxSpeed", 6f, "jumpVelocity", 5f, "force", 5f, "drag", 5f, "black", black, "wearableOptions", wearableOptions,
