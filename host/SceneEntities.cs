@@ -29,7 +29,7 @@ static partial class Scene
     static readonly string[] wearableNames = { "Hat", "Glasses", "Shirt", "Backpack", "Vest", "Pants", "Shoes", "Gloves" };
 
     /// <summary>An entity prefab by its name: Player, Player2, Merchant, Employer, Police, Car, PoliceCar,
-    /// Door, Building, Exit, Jail, Ball, ATM, Briefcase, Crate, DeathZone, GrenadeThrown, or an item's
+    /// Door, Building, Exit, Jail, Ball, ATM, Briefcase, Crate, DeathZone, GrenadeThrown, FlashbangThrown, or an item's
     /// name (Hands, Gun, Ammo, Money, Food, Weed, Seed, ...).</summary>
     public static GameObject Prefab(string name)
     {
@@ -65,11 +65,19 @@ static partial class Scene
         weed.gameObject.AddComponent<MeshRenderer>();
         ShSeed seed = Set(Tool(Item<ShSeed>("Seed", 20, 0.1f, true, equipActions)), "placeableEntity", weed.gameObject, "growTime", 20f, "useDelay", 1f);
         ShPlaceable crateKit = Set(Tool(Item<ShPlaceable>("Crate Kit", 30, 5, false, equipActions)), "placeableEntity", crate.gameObject, "useDelay", 1f);
-        ShDamage thrown = Entity<ShDamage>("GrenadeThrown", GameMan.physicalLayer, Vector3.zero);
-        thrown.gameObject.AddComponent<SphereCollider>().radius = 0.15f;
-        thrown.gameObject.AddComponent<Rigidbody>().mass = 0.5f;
-        Set(thrown.GetComponent<SvDamage>(), "damage", 80f, "range", 8f, "velocity", 12f, "destroyAfter", 3f);
-        ShProjectile grenade = Set(Tool(Item<ShProjectile>("Grenade", 200, 0.5f, true, equipActions)), "thrownEntity", thrown.gameObject, "useDelay", 1f);
+        // Thrown items: the grenade explodes, the flashbang flashes the players around it.
+        ShProjectile Thrown<T>(string name, int value, bool illegal, params object[] settings) where T : ShThrown
+        {
+            T thrown = Entity<T>(name + "Thrown", GameMan.physicalLayer, Vector3.zero);
+            thrown.gameObject.AddComponent<SphereCollider>().radius = 0.15f;
+            Rigidbody body = thrown.gameObject.AddComponent<Rigidbody>();
+            body.mass = 0.5f;
+            body.drag = 1.5f;
+            Set(thrown.GetComponent<SvThrown>(), [.. settings, "velocity", 12f, "destroyAfter", 3f]);
+            return Set(Tool(Item<ShProjectile>(name, value, 0.5f, illegal, equipActions)), "thrownEntity", thrown.gameObject, "useDelay", 1f);
+        }
+        ShProjectile grenade = Thrown<ShDamage>("Grenade", 200, true, "damage", 80f, "range", 8f);
+        ShProjectile flashbang = Thrown<ShEffect>("Flashbang", 100, false, "effectIndex", EffectIndex.Flashed, "radius", 10f);
 
         ShWearable[] wearables = new ShWearable[wearableNames.Length];
         ShWearable[] nullWearables = new ShWearable[wearableNames.Length];
@@ -85,7 +93,7 @@ static partial class Scene
         // Bots' random belongings, and the merchant's stock (what it sells and buys).
         List<ShInventory.ItemOption> loot = new List<ShInventory.ItemOption> { Option(money, 0.8f, 10, 100), Option(food, 0.5f, 1, 3), Option(weed, 0.2f, 1, 3) };
         List<ShInventory.ItemOption> stock = new List<ShInventory.ItemOption>();
-        foreach (ShItem item in new ShItem[] { gun, ammo, food, bomb, toolkit, lockpick, seed, crateKit, grenade })
+        foreach (ShItem item in new ShItem[] { gun, ammo, food, bomb, toolkit, lockpick, seed, crateKit, grenade, flashbang })
             stock.Add(Option(item, 1, item == ammo ? 50 : 3, item == ammo ? 100 : 6));
         foreach (ShWearable wearable in wearables)
             stock.Add(Option(wearable, 1, 2, 4));

@@ -50,29 +50,44 @@ public class CombatTests
         Play.Do("key W up");
     }
 
-    /// <summary>Carl buys a gun and ammo at the merchant, binds the gun to key 1 and takes it.</summary>
-    static void BuyGun(Play play)
+    /// <summary>Carl buys one of each item (all the ammo) at the merchant.</summary>
+    static void Buy(Play play, params string[] items)
     {
         WalkTo(play, new Vector3(20, 0, 20), 2.5f);
         Play.Do("key Mouse2 tap");
         Play.Do("click Shop");
         Assert.True(Play.Until(() => Play.Shows("Gun")), "the shop" + play);
-        Play.Do("click Gun");
-        Play.Do("click Buy 1");
-        Play.Do("click Ammo");
-        Play.Do("click Buy All");
+        foreach (string item in items)
+        {
+            Play.Do("click " + item);
+            Play.Do(item == "Ammo" ? "click Buy All" : "click Buy 1");
+        }
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-        Assert.True(Play.Until(() => carl.inventory.MyItemCount(Scene.Prefab("Gun").GetComponent<ShItem>().index) == 1), "bought" + play);
-        // Looking up at the sky, Use offers carl's own actions: the inventory, where the gun is bound to key 1.
+        Assert.True(Play.Until(() => carl.inventory.MyItemCount(Scene.Prefab(items[0]).GetComponent<ShItem>().index) == 1), "bought" + play);
         Play.Do("key Escape tap");
+    }
+
+    /// <summary>Looking up at the sky, Use offers carl's own actions: the inventory, where the item is bound to the key and taken.</summary>
+    static void Take(Play play, string item, int key)
+    {
         Play.Do("axis \"Mouse Y\" 30");
         Play.Do("axis \"Mouse Y\" 0");
         Play.Do("key Mouse2 tap");
+        Assert.True(Play.Until(() => Play.Shows("Inventory")), "own actions" + play);
         Play.Do("click Inventory");
-        Play.Do("click Gun");
-        Play.Do("click Key 1");
+        Assert.True(Play.Until(() => Play.Shows(item)), "inventory" + play);
+        Play.Do("click " + item);
+        Assert.True(Play.Until(() => Play.Shows("Key " + key)), "row actions" + play);
+        Play.Do("click Key " + key);
         Play.Do("key Escape tap");
-        Play.Do("key Alpha1 tap");
+        Play.Do("key Alpha" + key + " tap");
+        Assert.True(Play.Until(() => Scene.gameMan.clNetMan.myPlayer.curEquipable.name.StartsWith(item) && !Scene.gameMan.clNetMan.myPlayer.switching), item + " in hand" + play);
+    }
+
+    static void BuyGun(Play play)
+    {
+        Buy(play, "Gun", "Ammo");
+        Take(play, "Gun", 1);
     }
 
     /// <summary>Carl turns his view (the mouse: 3 degrees a unit) to the point.</summary>
@@ -84,6 +99,9 @@ public class CombatTests
         float pitch = Mathf.Atan2(to.y, new Vector2(to.x, to.z).magnitude) * Mathf.Rad2Deg - Mathf.Asin(origin.forward.y) * Mathf.Rad2Deg;
         Play.Do("axis \"Mouse Y\" " + (pitch / 3f).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Play.Do("axis \"Mouse Y\" 0");
+        // The server throws and places along the view it last heard of.
+        float time = Time.time;
+        Play.Until(() => Time.time > time + 0.3f);
     }
 
     [Fact]
@@ -164,6 +182,44 @@ public class CombatTests
             Assert.True(other.Shows("carl murdered dave") && other.Shows("00:00:0"), "dave's respawn timer" + play);
             Assert.True(Play.Until(() => !dave.IsDead() && dave.health == 100, 20), "dave respawns" + play);
             Assert.Equal(-8, dave.GetPosition().z, 0.5f);
+        }
+    }
+
+    [Fact]
+    public void AGrenadeHurtsAFlashbangFlashesACrateIsPlacedWhereAimedAndASeedGrows()
+    {
+        using (Play play = new Play())
+        {
+            Child other = Both(play);
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Player("dave");
+            Buy(play, "Grenade", "Flashbang", "Crate Kit", "Seed");
+            WalkTo(play, dave.GetPosition(), 10);
+            Take(play, "Grenade", 1);
+            Aim(dave.GetPosition());
+            Play.Do("key Mouse0 tap");
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("GrenadeThrown"))), "the grenade flies" + play);
+            Assert.True(Play.Until(() => dave.health < 100 && !Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("GrenadeThrown"))), "the explosion hurts dave" + play);
+
+            Take(play, "Flashbang", 2);
+            Vector3 spot = carl.GetPosition() + carl.GetPositionT().forward * 4;
+            Aim(spot);
+            Play.Do("key Mouse0 tap");
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("FlashbangThrown"))), "the flashbang flies" + play);
+            Assert.True(Play.Until(() => carl.effects[EffectIndex.Flashed].active), "carl is flashed" + play);
+            Assert.True(Play.Until(() => !carl.effects[EffectIndex.Flashed].active), "the flash wears off" + play);
+
+            Take(play, "Crate Kit", 3);
+            Aim(spot);
+            Play.Do("key Mouse0 tap");
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Crate") && Vector3.Distance(e.GetPosition(), spot) < 0.5f)), "a crate where aimed" + play);
+
+            Take(play, "Seed", 4);
+            Aim(spot + carl.GetPositionT().right * 3);
+            Play.Do("key Mouse0 tap");
+            Assert.True(Play.Until(() => carl.inventory.MyItemCount(Scene.Prefab("Seed").GetComponent<ShItem>().index) == 0), "planted" + play);
+            float planted = Time.time;
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Weed")), 30), "the weed grows" + play);
+            Assert.True(Time.time > planted + 19, "after its grow time");
         }
     }
 }
