@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// README says, each on its own ports and data folder, and this process as the client, driven through the
 /// console commands and stepped frame by frame.
 /// </summary>
-sealed class Play : IDisposable
+sealed partial class Play : IDisposable
 {
     static readonly System.Random random = new System.Random();
     readonly List<Child> children = new List<Child>();

@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Carl (this process's client) and dave (another client) playing on one server.</summary>
+sealed partial class Play
+{
+    public static ShPlayer Player(string name)
+    {
+        return Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().FirstOrDefault(p => p.username == name);
+    }
+
+    /// <summary>Carl and dave on one server, dave's server info closed.</summary>
+    public Child Both()
+    {
+        Master();
+        Server();
+        Client();
+        Assert.True(Until(() => Shows("v1.0")), "title" + this);
+        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username carl", "type Password secret", "click Confirm" })
+            Do(command);
+        Assert.True(Until(() => Shows("Welcome to Server")), "carl in game" + this);
+        Do("click Close");
+        Child other = OtherClient("other");
+        Assert.True(other.Shows("Singleplayer"), "other client's title" + this);
+        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username dave", "type Password secret", "click Confirm" })
+            other.Send(command);
+        Assert.True(other.Shows("Welcome to Server"), "dave in game" + this);
+        other.Send("click Close");
+        Assert.True(Until(() => Player("dave") && Player("dave").gameObject.activeSelf), "dave on carl's client" + this);
+        return other;
+    }
+
+    /// <summary>Carl turns (the mouse: 3 degrees a unit) to face the point and walks up to it.</summary>
+    public static void Face(Vector3 target)
+    {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        Vector3 to = target - carl.GetPosition();
+        float turn = Mathf.DeltaAngle(carl.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
+        Do("axis \"Mouse X\" " + (turn / 3f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Do("axis \"Mouse X\" 0");
+    }
+
+    public void WalkTo(Vector3 target, float distance)
+    {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        Face(target);
+        Do("key W down");
+        Assert.True(Until(() => Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance), "walked" + this);
+        Do("key W up");
+    }
+
+    /// <summary>Carl buys one of each item (all the ammo) at the merchant.</summary>
+    public void Buy(params string[] items)
+    {
+        WalkTo(new Vector3(20, 0, 20), 2.5f);
+        Do("key Mouse2 tap");
+        Do("click Shop");
+        Assert.True(Until(() => Shows("Gun")), "the shop" + this);
+        foreach (string item in items)
+        {
+            Do("click " + item);
+            Do(item == "Ammo" ? "click Buy All" : "click Buy 1");
+        }
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        Assert.True(Until(() => carl.inventory.MyItemCount(Scene.Prefab(items[0]).GetComponent<ShItem>().index) == 1), "bought" + this);
+        Do("key Escape tap");
+    }
+
+    /// <summary>Looking up at the sky, Use offers carl's own actions: the inventory, where the item is bound to the key and taken.</summary>
+    public void Take(string item, int key)
+    {
+        Do("axis \"Mouse Y\" 30");
+        Do("axis \"Mouse Y\" 0");
+        Do("key Mouse2 tap");
+        Assert.True(Until(() => Shows("Inventory")), "own actions" + this);
+        Do("click Inventory");
+        Assert.True(Until(() => Shows(item)), "inventory" + this);
+        Do("click " + item);
+        Assert.True(Until(() => Shows("Key " + key)), "row actions" + this);
+        Do("click Key " + key);
+        Do("key Escape tap");
+        Do("key Alpha" + key + " tap");
+        Assert.True(Until(() => Scene.gameMan.clNetMan.myPlayer.curEquipable.name.StartsWith(item) && !Scene.gameMan.clNetMan.myPlayer.switching), item + " in hand" + this);
+    }
+
+    /// <summary>Carl turns his view (the mouse: 3 degrees a unit) to the point.</summary>
+    public static void Aim(Vector3 point)
+    {
+        Transform origin = Scene.gameMan.clNetMan.myPlayer.originT;
+        Face(point);
+        Vector3 to = point - origin.position;
+        float pitch = Mathf.Atan2(to.y, new Vector2(to.x, to.z).magnitude) * Mathf.Rad2Deg - Mathf.Asin(origin.forward.y) * Mathf.Rad2Deg;
+        Do("axis \"Mouse Y\" " + (pitch / 3f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Do("axis \"Mouse Y\" 0");
+        // The server throws and places along the view it last heard of.
+        float time = Time.time;
+        Until(() => Time.time > time + 0.3f);
+    }
+}
