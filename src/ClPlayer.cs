@@ -78,6 +78,7 @@ public class ClPlayer : ClMovable
 		base.Initialize();
 		headText = textTransform.GetComponentInChildren<Text>(true);
 		textTransform.gameObject.SetActive(false);
+		RefreshPlayersMenu();
 		if (isMain)
 		{
 			player.gameMan.mainCamera.SetToPlayer(player);
@@ -85,6 +86,22 @@ public class ClPlayer : ClMovable
 			// Started on the UI, which stays active for the whole session.
 			UI.StartCoroutine(UI.CheckEventKeys());
 			RealPhysicsActive(true);
+		}
+	}
+
+	public override void Destroy()
+	{
+		base.Destroy();
+		RefreshPlayersMenu();
+	}
+
+	/// <summary>An open players menu gains or loses this player's row.</summary>
+	void RefreshPlayersMenu()
+	{
+		PlayersMenu menu = UI.currentMenu as PlayersMenu;
+		if (menu)
+		{
+			menu.Refill(player);
 		}
 	}
 
