@@ -1,0 +1,67 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+    static void ProposeBattleRoyale(Play play)
+    {
+        Play.Do("key Tab tap");
+        Play.Do("click Missions Panel");
+        Play.Do("click Battle Royale");
+        Assert.True(Play.Until(() => Scene.gameMan.UI.missionVote), "the vote panel" + play);
+    }
+
+    static bool Zone()
+    {
+        return Scene.gameMan.clNetMan.entities.Any(e => e is ShDeathZone && e.isActiveAndEnabled);
+    }
+
+    [Fact]
+    public void AVoteCountsTheYesVotesAndAnotherVoteCanFollowIt()
+    {
+        using (Play play = new Play())
+        {
+            Child other = play.Both();
+            ProposeBattleRoyale(play);
+            Assert.True(other.Shows("Battle Royale"), "dave's vote panel" + play);
+            Play.Do("key F1 tap");
+            Assert.True(other.Shows("1 player(s)"), "carl's vote counted on dave's screen" + play);
+            other.Send("key F2 tap");
+            // One player is too few: the mission starts for carl alone and ends at once.
+            Assert.True(Play.Until(() => !Scene.gameMan.UI.missionVote && Scene.gameMan.currentMission == null, 20), "vote over" + play);
+            Assert.False(Zone());
+            ProposeBattleRoyale(play);
+        }
+    }
+
+    [Fact]
+    public void BattleRoyaleShrinksItsZoneCountsThePlayersLeftAndEndsWithOne()
+    {
+        using (Play play = new Play())
+        {
+            Child other = play.Both();
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
+            play.Buy("Gun", "Ammo");
+            play.Take("Gun", 1);
+            ProposeBattleRoyale(play);
+            Play.Do("key F1 tap");
+            Assert.True(other.Shows("Battle Royale"), "dave's vote panel" + play);
+            other.Send("key F1 tap");
+            Assert.True(Play.Until(() => Zone() && Scene.gameMan.UI.counter && Scene.gameMan.UI.counter.GetComponentInChildren<UnityEngine.UI.Text>().text == "2", 20), "the zone and the counter of two" + play);
+            ShDeathZone zone = Scene.gameMan.clNetMan.entities.OfType<ShDeathZone>().First();
+            float radius = zone.radius;
+            Assert.True(Play.Until(() => zone.radius < radius - 1), "the zone shrinks" + play);
+
+            play.WalkTo(dave.GetPosition(), 6);
+            while (!dave.IsDead())
+            {
+                Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
+                float health = dave.health;
+                Play.Do("key Mouse0 tap");
+                Assert.True(Play.Until(() => dave.IsDead() || dave.health < health), "hit" + play);
+            }
+            Assert.True(Play.Until(() => !Zone() && !Scene.gameMan.UI.counter && Scene.gameMan.currentMission == null), "the mission ends" + play);
+        }
+    }
+}
