@@ -200,7 +200,9 @@ public class SvNetMan : NetMan
             return;
         }
 
-        ShPlayer player = InstantiateEntity(gameMan.entityMan.GetEntity(playerData.skinEntityIndex).gameObject, gameMan.spaces[0], playerData.position, playerData.rotation) as ShPlayer;
+        // The saved rotation is the view's; the body stands upright, turned to its heading.
+        ShPlayer player = InstantiateEntity(gameMan.entityMan.GetEntity(playerData.skinEntityIndex).gameObject, gameMan.spaces[0], playerData.position,
+            Quaternion.Euler(0, playerData.rotation.eulerAngles.y, 0)) as ShPlayer;
         player.svPlayer.connection = rConnection;
         player.svPlayer.playerData = playerData;
         player.svPlayer.ApplyPrePlayerData();

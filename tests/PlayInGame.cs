@@ -31,6 +31,19 @@ sealed partial class Play
         return other;
     }
 
+    /// <summary>Stops the dedicated server and starts it again on the same data; returns once it is listed again.</summary>
+    public void RestartServer()
+    {
+        Child master = children.First(c => c.process.StartInfo.FileName.EndsWith("MasterServer"));
+        Child server = children.First(c => c.process.StartInfo.Arguments == "-batchmode");
+        Assert.True(master.Printed("Server listed"), "listed" + this);
+        server.process.Kill(true);
+        server.process.WaitForExit();
+        children.Remove(server);
+        Server(false);
+        Assert.True(master.Printed("Server listed"), "listed again" + this);
+    }
+
     /// <summary>Carl turns (the mouse: 3 degrees a unit) to face the point and walks up to it.</summary>
     public static void Face(Vector3 target)
     {

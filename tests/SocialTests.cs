@@ -83,7 +83,8 @@ public class SocialTests
             Assert.True(other.Printed("Nothing to click: Admin Panel"), "dave has no admin panel" + play);
 
             Play.Do("key Tab tap");
-            Play.Do("click dave");
+            // The row's label: a bot may be called Dave.
+            Play.Do("click " + Play.Player("dave").ID + " | dave");
             Play.Do("click Kick");
             Assert.True(other.Shows("Singleplayer"), "dave is back at the title" + play);
             Assert.True(Play.Until(() => File.Exists(Path.Combine(play.data, "server", "PlayerData", "dave.dat"))), "saved on leaving" + play);
@@ -94,7 +95,7 @@ public class SocialTests
             other.Send("type Password secret");
             other.Send("click Confirm");
             Assert.True(Play.Until(() => Play.Player("dave")), "a kicked player may come back" + play);
-            Play.Do("click dave");
+            Play.Do("click " + Play.Player("dave").ID + " | dave");
             Play.Do("click Ban");
             Assert.True(other.Shows("Singleplayer"), "dave is banned" + play);
             other.Send("click Multiplayer");
