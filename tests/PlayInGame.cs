@@ -10,8 +10,8 @@ sealed partial class Play
         return Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().FirstOrDefault(p => p.username == name);
     }
 
-    /// <summary>Carl and dave on one server, dave's server info closed.</summary>
-    public Child Both()
+    /// <summary>Carl alone on a new server, its server info closed.</summary>
+    public ShPlayer Carl()
     {
         Master();
         Server();
@@ -21,6 +21,13 @@ sealed partial class Play
             Do(command);
         Assert.True(Until(() => Shows("Welcome to Server")), "carl in game" + this);
         Do("click Close");
+        return Scene.gameMan.clNetMan.myPlayer;
+    }
+
+    /// <summary>Carl and dave on one server, dave's server info closed.</summary>
+    public Child Both()
+    {
+        Carl();
         Child other = OtherClient("other");
         Assert.True(other.Shows("Singleplayer"), "other client's title" + this);
         foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username dave", "type Password secret", "click Confirm" })
@@ -80,8 +87,8 @@ sealed partial class Play
         Do("key Escape tap");
     }
 
-    /// <summary>Looking up at the sky, Use offers carl's own actions: the inventory, where the item is bound to the key and taken.</summary>
-    public void Take(string item, int key)
+    /// <summary>Looking up at the sky, Use offers carl's own actions: the inventory, where the item's row is clicked.</summary>
+    public void Inventory(string item)
     {
         Do("axis \"Mouse Y\" 30");
         Do("axis \"Mouse Y\" 0");
@@ -90,6 +97,12 @@ sealed partial class Play
         Do("click Inventory");
         Assert.True(Until(() => Shows(item)), "inventory" + this);
         Do("click " + item);
+    }
+
+    /// <summary>Looking up at the sky, Use offers carl's own actions: the inventory, where the item is bound to the key and taken.</summary>
+    public void Take(string item, int key)
+    {
+        Inventory(item);
         Assert.True(Until(() => Shows("Key " + key)), "row actions" + this);
         Do("click Key " + key);
         Do("key Escape tap");
