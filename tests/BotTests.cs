@@ -8,12 +8,12 @@ public class BotTests
     static ShMovable[] Bots(ShPlayer carl)
     {
         return Scene.gameMan.clNetMan.entities.OfType<ShMovable>()
-            .Where(e => e != carl && e.isActiveAndEnabled && (e is ShVehicle ? e.name.StartsWith("Car") : ((ShPlayer)e).username != "" && e.name.StartsWith("Player")))
+            .Where(e => e != carl && e.isActiveAndEnabled && (e is ShVehicle ? ((ShVehicle)e).GetDriver() : ((ShPlayer)e).username != "" && !((ShPlayer)e).curVehicle && e.name.StartsWith("Player")))
             .ToArray();
     }
 
     [Fact]
-    public void BotsAndTrafficAppearAroundThePlayerAndTheBotsWalkTheWaypoints()
+    public void BotsAndTrafficAppearAroundThePlayerAndMoveAlongTheWaypoints()
     {
         using (Play play = new Play())
         {
@@ -21,6 +21,7 @@ public class BotTests
             Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any() && Bots(carl).OfType<ShVehicle>().Any()), "bots and cars around carl" + play);
             Dictionary<ShMovable, Vector3> start = Bots(carl).ToDictionary(b => b, b => b.GetPosition());
             Assert.True(Play.Until(() => start.Any(b => b.Key is ShPlayer && Vector3.Distance(b.Key.GetPosition(), b.Value) > 2)), "the bots walk" + play);
+            Assert.True(Play.Until(() => start.Any(b => b.Key is ShVehicle && Vector3.Distance(b.Key.GetPosition(), b.Value) > 2)), "the cars drive" + play);
         }
     }
 
