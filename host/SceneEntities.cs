@@ -23,7 +23,7 @@ static partial class Scene
         "Key 3|BindKeyTest|BindKey3Action", "Key 4|BindKeyTest|BindKey4Action", "Unbind|UnBindKey" };
     static readonly string[] playerActions = { "Inventory|Inventory", "Trade|Trade", "Hands Up|HandsUp", "Crimes|ShowCrimes",
         "Search|Search", "Shop|Shop", "Get Job|GetJob", "Quit Job|QuitJob", "Restrain|Restrain", "Unrestrain|Unrestrain",
-        "Free|Free", "Place In Car|PlaceInCar", "Remove From Car|RemoveFromCar", "Jail|Jail", "Drug Test|DrugTest" };
+        "Free|Free", "Rob|SearchTest|RobAction", "Place In Car|PlaceInCar", "Remove From Car|RemoveFromCar", "Jail|Jail", "Drug Test|DrugTest" };
     static readonly string[] vehicleActions = { "Drive|Drive", "Ride|Passenger", "Get Out|GetOut", "Lock|Lock", "Unlock|Unlock",
         "Buy|Buy", "Price|BuyTest|GetEntityValueAction", "Steal|Steal", "Repair|Repair" };
     static readonly string[] wearableNames = { "Hat", "Glasses", "Shirt", "Backpack", "Vest", "Pants", "Shoes", "Gloves" };

@@ -35,6 +35,10 @@ sealed partial class Play
         Assert.True(other.Shows("Welcome to Server"), "dave in game" + this);
         other.Send("click Close");
         Assert.True(Until(() => Player("dave") && Player("dave").gameObject.activeSelf), "dave on carl's client" + this);
+        // Both may have spawned at the same spawn point.
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        if (Vector3.Distance(carl.GetPosition(), Player("dave").GetPosition()) < 4)
+            WalkTo(carl.GetPosition() + new Vector3(0, 0, 8), 1);
         return other;
     }
 
@@ -68,6 +72,7 @@ sealed partial class Play
         Do("key W down");
         Assert.True(Until(() => Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance), "walked" + this);
         Do("key W up");
+        Assert.True(Until(() => carl.positionRB.velocity.magnitude < 0.1f), "stopped" + this);
     }
 
     /// <summary>Carl buys one of each item (all the ammo) at the merchant.</summary>
