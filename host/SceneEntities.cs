@@ -29,7 +29,7 @@ static partial class Scene
     static readonly string[] wearableNames = { "Hat", "Glasses", "Shirt", "Backpack", "Vest", "Pants", "Shoes", "Gloves" };
 
     /// <summary>An entity prefab by its name: Player, Player2, Merchant, Employer, Police, Car, PoliceCar,
-    /// Door, Building, Exit, Jail, Ball, ATM, Briefcase, Crate, DeathZone, GrenadeThrown, FlashbangThrown, or an item's
+    /// Door, Building, Exit, Jail, Ball, ATM, Processor, Briefcase, Crate, DeathZone, GrenadeThrown, FlashbangThrown, or an item's
     /// name (Hands, Gun, Ammo, Money, Food, Weed, Seed, ...).</summary>
     public static GameObject Prefab(string name)
     {
@@ -175,6 +175,9 @@ static partial class Scene
         ball.gameObject.AddComponent<Rigidbody>();
 
         Entity<ShEntity>("ATM", GameMan.defaultLayer, new Vector3(1.5f, 4, 1.5f), "ATM|TrueTest|AccessATMAction");
+        // A processor: a seed in, weed out.
+        Set(Entity<ShEntity>("Processor", GameMan.defaultLayer, new Vector3(2, 2, 2), "Process|Process").gameObject.AddComponent<ShProcessor>(),
+            "input", new ShInventoryItem[] { new ShInventoryItem(seed, 1) }, "output", new ShInventoryItem[] { new ShInventoryItem(weed, 1) });
         ShEntity briefcase = Entity<ShEntity>("Briefcase", GameMan.defaultLayer, new Vector3(1, 0.6f, 0.3f), "View|View");
         Set(briefcase.gameObject.AddComponent<ShInventory>(), "destroyEmpty", true);
         ShEntity deathZone = Entity<ShDeathZone>("DeathZone", GameMan.defaultLayer, Vector3.zero);

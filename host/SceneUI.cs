@@ -191,7 +191,7 @@ static partial class Scene
         Set(trade, "myTradePanel", Panel(trade.transform, "MyTradePanel"));
         Buttons(trade, "FinalizeTrade");
         trade.confirmButton = B(trade, "ConfirmTrade");
-        trade.confirmButtonText = trade.confirmButton.GetComponentInChildren<Text>();
+        trade.confirmButtonText = trade.confirmButton.GetComponentInChildren<Text>(true);
 
         ATMMenu atm = Prefab<ATMMenu>("ATMMenu");
         Set(atm, "inputField", Comp<InputField>("Amount", atm.transform));

@@ -571,9 +571,12 @@ public class ClPlayer : ClMovable
 
 	public void ClUpdateShopValue(short itemIndex, int value)
 	{
-		ShInventoryItem invItem = player.otherEntity.inventory.myItems[itemIndex];
-		invItem.currentValue = value;
-		UI.RefreshInventory(invItem.item);
+		// The shop's copy here may have lost the item already (its delta came first).
+		if (player.otherEntity.inventory.myItems.TryGetValue(itemIndex, out ShInventoryItem invItem))
+		{
+			invItem.currentValue = value;
+			UI.RefreshInventory(invItem.item);
+		}
 	}
 
 	public void ClSendToJail(float jailTime)

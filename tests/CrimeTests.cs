@@ -6,20 +6,11 @@ public class CrimeTests
 {
     static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0);
 
-    /// <summary>Carl aims at the point and clicks the action in its menu.</summary>
-    static void Use(Play play, Vector3 point, string action)
-    {
-        Play.Aim(point);
-        Play.Do("key Mouse2 tap");
-        Assert.True(Play.Until(() => Play.Shows(action)), action + play);
-        Play.Do("click " + action);
-    }
-
     /// <summary>Carl takes the police job; dave, faced by carl, hits him (assault) and carl handcuffs him.</summary>
     static void Arrest(Play play, Child other, ShPlayer carl, ShPlayer dave)
     {
         play.WalkTo(employer, 4f);
-        Use(play, employer, "Get Job");
+        play.Use(employer, "Get Job");
         Assert.True(Play.Until(() => carl.hasJob && carl.inventory.MyItemCount(Scene.gameMan.handcuffs.index) == 3), "police items" + play);
         play.WalkTo(dave.GetPosition() + dave.GetPositionT().forward * 6, 1);
         play.WalkTo(dave.GetPosition(), 3.3f);
@@ -62,12 +53,12 @@ public class CrimeTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.WalkTo(employer, 4f);
-            Use(play, employer, "Get Job");
+            play.Use(employer, "Get Job");
             Assert.True(Play.Until(() => carl.hasJob && carl.inventory.MyItemCount(Scene.gameMan.handcuffs.index) == 3), "job" + play);
             Assert.Equal(198, carl.playerInventory.MyMoneyCount());
-            Use(play, employer, "Quit Job");
+            play.Use(employer, "Quit Job");
             Assert.True(Play.Until(() => !carl.hasJob), "quit" + play);
-            Use(play, employer, "Get Job");
+            play.Use(employer, "Get Job");
             Assert.True(Play.Until(() => carl.hasJob), "job again" + play);
             play.WalkTo(dave.GetPosition(), 3.3f);
             Play.Aim(dave.GetPosition() + head);
@@ -84,22 +75,22 @@ public class CrimeTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             Arrest(play, other, carl, dave);
-            Use(play, dave.GetPosition() + head, "Restrain");
+            play.Use(dave.GetPosition() + head, "Restrain");
             Assert.True(Play.Until(() => dave.IsRestrained()), "restrained" + play);
-            Use(play, dave.GetPosition() + head, "Unrestrain");
+            play.Use(dave.GetPosition() + head, "Unrestrain");
             Assert.True(Play.Until(() => dave.IsArrested()), "unrestrained" + play);
-            Use(play, dave.GetPosition() + head, "Drug Test");
+            play.Use(dave.GetPosition() + head, "Drug Test");
             Assert.True(Play.Until(() => Play.Shows("Test Negative")), "drug test" + play);
-            Use(play, dave.GetPosition() + head, "Search");
+            play.Use(dave.GetPosition() + head, "Search");
             Assert.True(Play.Until(() => carl.otherEntity == dave && Play.Shows("Close")), "searching" + play);
             Assert.True(other.Shows("Close"), "dave's searched inventory" + play);
             Play.Do("click Close");
-            Use(play, dave.GetPosition() + head, "Crimes");
+            play.Use(dave.GetPosition() + head, "Crimes");
             Assert.True(Play.Until(() => Play.Shows("$140")), "dave's crimes" + play);
             Play.Do("click Offer Ticket");
             Assert.True(Play.Until(() => carl.playerInventory.MyMoneyCount() == 198 + 140), "fine paid" + play);
             Assert.True(other.Shows("Your crimes are cleared"), "cleared" + play);
-            Use(play, dave.GetPosition() + head, "Free");
+            play.Use(dave.GetPosition() + head, "Free");
             Assert.True(Play.Until(() => !dave.IsHandcuffed() && carl.inventory.MyItemCount(Scene.gameMan.handcuffs.index) == 3), "freed" + play);
         }
     }
@@ -113,12 +104,12 @@ public class CrimeTests
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.Buy("Food");
             play.WalkTo(dave.GetPosition(), 3f);
-            Use(play, dave.GetPosition() + head, "Hands Up");
+            play.Use(dave.GetPosition() + head, "Hands Up");
             Assert.True(Play.Until(() => carl.offenses.Any(o => o.GetCrimeIndex() == CrimeIndex.Robbery)), "robbery" + play);
             Assert.True(other.Shows("Hands up!"), "dave told" + play);
             other.Send("key Alpha6 tap");
             Assert.True(Play.Until(() => dave.IsSurrendered()), "surrendered" + play);
-            Use(play, dave.GetPosition() + head, "Rob");
+            play.Use(dave.GetPosition() + head, "Rob");
             Assert.True(Play.Until(() => carl.otherEntity == dave && Play.Shows("Close")), "dave's items" + play);
             int money = carl.playerInventory.MyMoneyCount();
             // Dave's money row: carl's own shows less after shopping.

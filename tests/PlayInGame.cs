@@ -55,6 +55,16 @@ sealed partial class Play
         Assert.True(master.Printed("Server listed"), "listed again" + this);
     }
 
+    /// <summary>Carl aims at the point and picks the action of what he aims at.</summary>
+    public void Use(Vector3 point, string action)
+    {
+        Aim(point);
+        Aim(point);
+        Do("key Mouse2 tap");
+        Assert.True(Until(() => Shows(action)), action + this);
+        Do("click " + action);
+    }
+
     /// <summary>Carl turns (the mouse: 3 degrees a unit) to face the point and walks up to it.</summary>
     public static void Face(Vector3 target)
     {
@@ -82,13 +92,15 @@ sealed partial class Play
         Do("key Mouse2 tap");
         Do("click Shop");
         Assert.True(Until(() => Shows("Gun")), "the shop" + this);
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
         foreach (string item in items)
         {
-            Do("click " + item);
-            Do(item == "Ammo" ? "click Buy All" : "click Buy 1");
+            // Each purchase is waited for: the list is filled again as the stock changes.
+            string buy = item == "Ammo" ? "Buy All" : "Buy 1";
+            Assert.True(Until(() => { Do("click " + item); return Shows(buy); }), item + this);
+            Do("click " + buy);
+            Assert.True(Until(() => carl.inventory.MyItemCount(Scene.Prefab(item).GetComponent<ShItem>().index) > 0), "bought " + item + this);
         }
-        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-        Assert.True(Until(() => carl.inventory.MyItemCount(Scene.Prefab(items[0]).GetComponent<ShItem>().index) == 1), "bought" + this);
         Do("key Escape tap");
     }
 
