@@ -185,7 +185,7 @@ static partial class Scene
         Place<ShEntity>("Employer", outdoorsT, new Vector3(-20, 0, 20), 180);
         Place<ShEntity>("ATM", outdoorsT, new Vector3(20, 0, -20), 0);
         Place<ShEntity>("Processor", outdoorsT, new Vector3(-20, 0, -20), 0);
-        Place<ShEntity>("Food", outdoorsT, new Vector3(0, 0, -20), 0);
+        Place<ShEntity>("Food", outdoorsT, new Vector3(-20, 0, -12), 0);
         Place<ShEntity>("Door", outdoorsT, new Vector3(0, 0, 30), 0);
         Place<ShEntity>("Car", outdoorsT, new Vector3(-30, 0, -30), 0);
         Place<ShEntity>("PoliceCar", outdoorsT, new Vector3(-40, 0, -30), 0);

@@ -120,7 +120,7 @@ public class InventoryTests
             Assert.True(Play.Until(() => briefcase.MyItemCount(ammo) == 0 && carl.playerInventory.MyItemCount(ammo) == bought), "taken all" + play);
             Play.Do("click Close");
 
-            Vector3 spot = new Vector3(0, 0, -20);
+            Vector3 spot = new Vector3(-20, 0, -12);
             play.WalkTo(spot + new Vector3(0, 0, 4), 1);
             play.Use(spot + new Vector3(0, 0.25f, 0), "Collect");
             Assert.True(Play.Until(() => carl.playerInventory.MyItemCount(Index("Food")) == 1), "collected" + play);

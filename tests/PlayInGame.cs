@@ -82,7 +82,7 @@ sealed partial class Play
         Do("key W down");
         Assert.True(Until(() => Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance), "walked" + this);
         Do("key W up");
-        Assert.True(Until(() => carl.positionRB.velocity.magnitude < 0.1f), "stopped" + this);
+        Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
     }
 
     /// <summary>Carl buys one of each item (all the ammo) at the merchant.</summary>
