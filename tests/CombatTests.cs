@@ -78,13 +78,7 @@ public class CombatTests
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             BuyGun(play);
             play.WalkTo(dave.GetPosition(), 6);
-            while (!dave.IsDead())
-            {
-                Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
-                float time = Time.time, health = dave.health;
-                Play.Do("key Mouse0 tap");
-                Assert.True(Play.Until(() => Time.time > time + 0.5f && (dave.IsDead() || dave.health < health)), "hit" + play);
-            }
+            play.Kill(dave);
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Briefcase"))), "a briefcase" + play);
             Assert.True(other.Shows("carl murdered dave") && other.Shows("00:00:0"), "dave's respawn timer" + play);
             Assert.True(Play.Until(() => !dave.IsDead() && dave.health == 100, 20), "dave respawns" + play);

@@ -10,24 +10,33 @@ sealed partial class Play
         return Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().FirstOrDefault(p => p.username == name);
     }
 
-    /// <summary>Carl alone on a new server, its server info closed.</summary>
-    public ShPlayer Carl()
+    /// <summary>This client registers (or logs in) as carl and closes the server info.</summary>
+    public ShPlayer Login(bool register = true)
     {
-        Master();
-        Server();
-        Client();
-        Assert.True(Until(() => Shows("v1.0")), "title" + this);
-        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username carl", "type Password secret", "click Confirm" })
+        Assert.True(Until(() => Scene.gameMan.UI.currentMenu is MainMenu && Shows("v1.0")), "title" + this);
+        Do("click Multiplayer");
+        Do("click Localhost");
+        if (register)
+            Do("click Register");
+        foreach (string command in new[] { "type Username carl", "type Password secret", "click Confirm" })
             Do(command);
         Assert.True(Until(() => Shows("Welcome to Server")), "carl in game" + this);
         Do("click Close");
         return Scene.gameMan.clNetMan.myPlayer;
     }
 
-    /// <summary>Carl and dave on one server, dave's server info closed.</summary>
-    public Child Both()
+    /// <summary>Carl alone on a new server, its server info closed.</summary>
+    public ShPlayer Carl()
     {
-        Carl();
+        Master();
+        Server();
+        Client();
+        return Login();
+    }
+
+    /// <summary>Another client registers as dave; returns once carl sees him and dave's server info is closed.</summary>
+    public Child Dave()
+    {
         Child other = OtherClient("other");
         Assert.True(other.Shows("Singleplayer"), "other client's title" + this);
         foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username dave", "type Password secret", "click Confirm" })
@@ -35,11 +44,29 @@ sealed partial class Play
         Assert.True(other.Shows("Welcome to Server"), "dave in game" + this);
         other.Send("click Close");
         Assert.True(Until(() => Player("dave") && Player("dave").gameObject.activeSelf), "dave on carl's client" + this);
-        // Both may have spawned at the same spawn point.
-        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        return other;
+    }
+
+    /// <summary>Carl and dave on one server, dave's server info closed, not on the same spawn point.</summary>
+    public Child Both()
+    {
+        ShPlayer carl = Carl();
+        Child other = Dave();
         if (Vector3.Distance(carl.GetPosition(), Player("dave").GetPosition()) < 4)
             WalkTo(carl.GetPosition() + new Vector3(0, 0, 8), 1);
         return other;
+    }
+
+    /// <summary>Carl, a gun in hand, shoots the player in the head until he dies.</summary>
+    public void Kill(ShPlayer target)
+    {
+        while (!target.IsDead())
+        {
+            Aim(target.GetPosition() + new Vector3(0, 3.3f, 0));
+            float time = Time.time, health = target.health;
+            Do("key Mouse0 tap");
+            Assert.True(Until(() => Time.time > time + 0.5f && (target.IsDead() || target.health < health)), "hit" + this);
+        }
     }
 
     /// <summary>Stops the dedicated server and starts it again on the same data; returns once it is listed again.</summary>

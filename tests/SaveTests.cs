@@ -31,15 +31,6 @@ public class SaveTests
         Saved(play, name);
     }
 
-    static void Login(Play play)
-    {
-        Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is MainMenu), "title" + play);
-        foreach (string command in new[] { "click Multiplayer", "click Localhost", "type Username carl", "type Password secret", "click Confirm" })
-            Play.Do(command);
-        Assert.True(Play.Until(() => Play.Shows("Welcome to Server")), "carl in game again" + play);
-        Play.Do("click Close");
-    }
-
     [Fact]
     public void APlayersStateIsKeptAcrossADisconnectAndAServerRestart()
     {
@@ -69,7 +60,7 @@ public class SaveTests
             Assert.Equal("secret", first.password);
 
             play.RestartServer();
-            Login(play);
+            play.Login(false);
             carl = Scene.gameMan.clNetMan.myPlayer;
             Assert.True(Play.Until(() => carl.curEquipable is ShGun && carl.offenses.Count > 0), "gun in hand, offense" + play);
             Assert.Equal(money, carl.inventory.MyItemCount(Scene.gameMan.money.index));
@@ -93,7 +84,7 @@ public class SaveTests
             Assert.False(Scene.gameMan.clNetMan.myPlayer.admin);
             Leave(play, "carl");
             File.WriteAllText(Path.Combine(play.data, "server", "Admins.txt"), "carl\n");
-            Login(play);
+            play.Login(false);
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.myPlayer.admin), "carl is an admin" + play);
             Play.Do("key Tab tap");
             // The row's label: a bot may be called Dave.

@@ -6,51 +6,9 @@ using Xunit;
 
 public class WorldTests
 {
-    static ShPlayer Player(string name)
-    {
-        return Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().FirstOrDefault(p => p.username == name);
-    }
-
     static T Entity<T>() where T : ShEntity
     {
         return Scene.gameMan.clNetMan.entities.OfType<T>().First();
-    }
-
-    /// <summary>This client registers (or logs in) as carl and closes the server info.</summary>
-    static ShPlayer Carl(Play play, bool register = true)
-    {
-        Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is MainMenu), "title" + play);
-        Play.Do("click Multiplayer");
-        Play.Do("click Localhost");
-        if (register)
-            Play.Do("click Register");
-        Play.Do("type Username carl");
-        Play.Do("type Password secret");
-        Play.Do("click Confirm");
-        Assert.True(Play.Until(() => Play.Shows("Welcome to Server")), "carl in game" + play);
-        Play.Do("click Close");
-        return Scene.gameMan.clNetMan.myPlayer;
-    }
-
-    static ShPlayer Join(Play play)
-    {
-        play.Master();
-        play.Server();
-        play.Client();
-        return Carl(play);
-    }
-
-    /// <summary>Another client registers as dave; returns once carl sees him and dave's server info is closed.</summary>
-    static Child Dave(Play play)
-    {
-        Child other = play.OtherClient("other");
-        Assert.True(other.Shows("Singleplayer"), "other client's title" + play);
-        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username dave", "type Password secret", "click Confirm" })
-            other.Send(command);
-        Assert.True(other.Shows("Welcome to Server"), "dave in game" + play);
-        other.Send("click Close");
-        Assert.True(Play.Until(() => Player("dave") && Player("dave").gameObject.activeSelf), "dave appears, active, on carl's client" + play);
-        return other;
     }
 
     [Fact]
@@ -58,13 +16,13 @@ public class WorldTests
     {
         using (Play play = new Play())
         {
-            ShPlayer carl = Join(play);
+            ShPlayer carl = play.Carl();
             ShEntity door = Entity<ShDoor>();
             Assert.True(Play.Until(() => door.gameObject.activeSelf), "the door near the spawn is activated" + play);
             Assert.False(Entity<ShJail>().gameObject.activeSelf);
 
-            Child other = Dave(play);
-            ShPlayer dave = Player("dave");
+            Child other = play.Dave();
+            ShPlayer dave = Play.Player("dave");
 
             // Walking back, carl's sector leaves the door's range (sectors of 64, range 1) and comes back.
             Play.Do("key LeftShift down");
@@ -79,7 +37,7 @@ public class WorldTests
             Play.Do("key LeftShift up");
 
             other.Send("quit");
-            Assert.True(Play.Until(() => !dave && !Player("dave")), "dave destroyed when he leaves" + play);
+            Assert.True(Play.Until(() => !dave && !Play.Player("dave")), "dave destroyed when he leaves" + play);
         }
     }
 
@@ -88,9 +46,9 @@ public class WorldTests
     {
         using (Play play = new Play())
         {
-            ShPlayer carl = Join(play);
-            Child other = Dave(play);
-            ShPlayer dave = Player("dave");
+            ShPlayer carl = play.Carl();
+            Child other = play.Dave();
+            ShPlayer dave = Play.Player("dave");
 
             float start = dave.GetPosition().z;
             other.Send("key W down");
@@ -123,9 +81,9 @@ public class WorldTests
     {
         using (Play play = new Play())
         {
-            Join(play);
-            Child other = Dave(play);
-            ShPlayer dave = Player("dave");
+            play.Carl();
+            Child other = play.Dave();
+            ShPlayer dave = Play.Player("dave");
 
             other.Send("key Space tap");
             Assert.True(Play.Until(() => dave.GetPosition().y > 0.5f), "dave's jump" + play);
@@ -141,9 +99,9 @@ public class WorldTests
     {
         using (Play play = new Play())
         {
-            ShPlayer carl = Join(play);
-            Child other = Dave(play);
-            ShPlayer dave = Player("dave");
+            ShPlayer carl = play.Carl();
+            Child other = play.Dave();
+            ShPlayer dave = Play.Player("dave");
             MainCamera camera = Scene.gameMan.mainCamera;
 
             // One frame at 2, times the default sensitivity 3: 6 degrees, body and view.
@@ -196,7 +154,7 @@ public class WorldTests
             play.Server();
             File.WriteAllText(Path.Combine(play.data, "server", "Admins.txt"), "carl");
             play.Client();
-            Carl(play);
+            play.Login();
             Assert.True(Play.Until(() => World.time > 730), "the clock runs" + play);
 
             // An admin stops time; after a new start of this client it comes back stopped at that time.
@@ -211,7 +169,7 @@ public class WorldTests
             Play.Do("click Disconnect");
             Assert.True(World.time < 725 && Time.timeScale == 1, "a new start" + play);
             Assert.True(Play.Until(() => File.Exists(Path.Combine(play.data, "server", "PlayerData", "carl.dat"))), "saved on leaving" + play);
-            Carl(play, false);
+            play.Login(false);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(stopped, World.time, 2f);
         }
