@@ -54,7 +54,13 @@ public class MissionTests
             Assert.True(Play.Until(() => zone.radius < radius - 1), "the zone shrinks" + play);
 
             play.WalkTo(dave.GetPosition(), 6);
-            play.Kill(dave);
+            while (!dave.IsDead())
+            {
+                Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
+                float health = dave.health;
+                Play.Do("key Mouse0 tap");
+                Assert.True(Play.Until(() => dave.IsDead() || dave.health < health), "hit" + play);
+            }
             Assert.True(Play.Until(() => !Zone() && !Scene.gameMan.UI.counter && Scene.gameMan.currentMission == null), "the mission ends" + play);
         }
     }
