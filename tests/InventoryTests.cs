@@ -213,6 +213,48 @@ public class InventoryTests
     }
 
     [Fact]
+    public void AnNpcBuyerPaysForAnItemOfItsBuyerTypeOrRefuses()
+    {
+        using (Play play = new Play())
+        {
+            play.Carl();
+            string[] wants = { "What weapons you got?", "I need some food or drugs!", "I'll buy any clothes you got" };
+            Vector3[] buyers = { new Vector3(20, 2, 20), new Vector3(-20, 2, 20) };
+            Vector3 buyer = buyers[0];
+            for (int i = 0; !(Scene.gameMan.UI.currentMenu is TradeMenu); i++)
+            {
+                if (i == buyers.Length)
+                {
+                    // Both refuse: a new server start draws their buyer types again (carl was never saved: he registers again).
+                    play.RestartServer();
+                    play.Login();
+                    i = 0;
+                }
+                play.WalkTo(buyer = buyers[i], 2.5f);
+                play.Use(buyer, "Trade");
+                Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is TradeMenu, 5) || Play.Shows("Outta my face!"), "the buyer answers" + play);
+            }
+            int type = Array.FindIndex(wants, Play.Shows);
+            Play.Do("click Close");
+            // Carl may hold random food and wear random clothes (and the shop's click would find his own row): he sells those, or buys.
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+            string[] items = new[] { new[] { "Gun" }, new[] { "Food", "Weed" }, new[] { "Hat", "Glasses", "Shirt", "Backpack", "Vest", "Pants", "Shoes", "Gloves" } }[type];
+            string item = items.FirstOrDefault(c => carl.inventory.MyItemCount(Index(c)) > 0);
+            if (item == null)
+                play.Buy(item = items[0]);
+            play.WalkTo(buyer, 2.5f);
+            play.Use(buyer, "Trade");
+            Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is TradeMenu), "trading again" + play);
+            int money = carl.playerInventory.MyMoneyCount(), count = carl.inventory.MyItemCount(Index(item));
+            Click(null, item, "Give 1");
+            Assert.True(Play.Until(() => carl.inventory.TradeItemCount(Index(item)) == 1), "offered" + play);
+            Play.Do("click Finalize Trade");
+            Assert.True(Play.Until(() => !Scene.gameMan.UI.currentMenu && carl.inventory.MyItemCount(Index(item)) == count - 1
+                && carl.playerInventory.MyMoneyCount() > money), "sold " + item + play);
+        }
+    }
+
+    [Fact]
     public void TheAtmDepositsAndWithdrawsButNotMoreThanThereIsNorForAWantedPlayer()
     {
         using (Play play = new Play())
