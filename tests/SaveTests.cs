@@ -76,6 +76,24 @@ public class SaveTests
     }
 
     [Fact]
+    public void AJobIsKeptAcrossAServerRestart()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            Vector3 employer = new Vector3(-20, 2, 20);
+            play.WalkTo(employer, 4);
+            play.Use(employer, "Get Job");
+            Assert.True(Play.Until(() => carl.hasJob), "police job" + play);
+            Leave(play, "carl");
+            Assert.True(Saved(play, "carl").hasJob, "saved" + play);
+            play.RestartServer();
+            play.Login(false);
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.myPlayer.hasJob), "still police" + play);
+        }
+    }
+
+    [Fact]
     public void ANewAdminIsAnAdminAtItsNextLoginAndABanOutlastsARestart()
     {
         using (Play play = new Play())
