@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,32 @@ public class MissionTests
                 Assert.True(Play.Until(() => dave.IsDead() || dave.health < health), "hit" + play);
             }
             Assert.True(Play.Until(() => !Zone() && !Scene.gameMan.UI.counter && Scene.gameMan.currentMission == null), "the mission ends" + play);
+        }
+    }
+
+    [Fact]
+    public void TheZoneIsForTheVotersOnlyAndHurtsThemOutsideIt()
+    {
+        using (Play play = new Play())
+        {
+            Directory.CreateDirectory(Path.Combine(play.data, "server"));
+            File.WriteAllText(Path.Combine(play.data, "server", "Admins.txt"), "carl\n");
+            Child other = play.Both(), erin = play.Dave("erin");
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
+            // The admin's timescale of 2 halves the wait (about 220 s of game time) for the zone to shrink past the spawn points.
+            Assert.True(Play.Until(() => carl.admin), "carl is an admin" + play);
+            foreach (string command in new[] { "key Tab tap", "click Admin Panel", "click Timescale", "type Timescale 2", "click Send Timescale" })
+                Play.Do(command);
+            Assert.True(Play.Until(() => Time.timeScale == 2), "timescale" + play);
+            ProposeBattleRoyale(play);
+            foreach (Child voter in new[] { other, erin })
+            {
+                Assert.True(voter.Shows("Battle Royale"), "the vote panel" + play);
+                voter.Send("key F1 tap");
+            }
+            Assert.True(Play.Until(() => Zone() || dave.health < 100, 150), "dave hurt outside the zone" + play);
+            Assert.False(Zone());
+            Assert.Equal(100, carl.health);
         }
     }
 }

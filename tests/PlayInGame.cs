@@ -34,16 +34,16 @@ sealed partial class Play
         return Login();
     }
 
-    /// <summary>Another client registers as dave; returns once carl sees him and dave's server info is closed.</summary>
-    public Child Dave()
+    /// <summary>Another client registers as dave (or the name); returns once carl sees him and his server info is closed.</summary>
+    public Child Dave(string name = "dave")
     {
-        Child other = OtherClient("other");
+        Child other = OtherClient(name);
         Assert.True(other.Shows("Singleplayer"), "other client's title" + this);
-        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username dave", "type Password secret", "click Confirm" })
+        foreach (string command in new[] { "click Multiplayer", "click Localhost", "click Register", "type Username " + name, "type Password secret", "click Confirm" })
             other.Send(command);
-        Assert.True(other.Shows("Welcome to Server"), "dave in game" + this);
+        Assert.True(other.Shows("Welcome to Server"), name + " in game" + this);
         other.Send("click Close");
-        Assert.True(Until(() => Player("dave") && Player("dave").gameObject.activeSelf), "dave on carl's client" + this);
+        Assert.True(Until(() => Player(name) && Player(name).gameObject.activeSelf), name + " on carl's client" + this);
         return other;
     }
 
