@@ -40,4 +40,32 @@ public class BotTests
             Assert.True(Play.Until(() => stomach.text == "100"), "fed" + play);
         }
     }
+
+    [Fact]
+    public void AnAttackedEmployerFightsBackAndReturnsToItsPlace()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            Vector3 origin = new Vector3(-20, 0, 20);
+            ShPlayer employer = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().First(p => p.name.StartsWith("Employer"));
+            play.WalkTo(origin, 2.5f);
+            Assert.True(Play.Until(() =>
+            {
+                Play.Aim(employer.GetPosition() + new Vector3(0, 3.3f, 0));
+                Play.Do("key Mouse0 tap");
+                return Play.Until(() => carl.health < 100, 2);
+            }), "the employer hits back" + play);
+            // Carl goes into the building, out of the employer's reach: it walks back to its place.
+            play.WalkTo(new Vector3(40, 0, 30), 4);
+            Assert.True(Vector3.Distance(employer.GetPosition(), origin) > 2, "the employer followed" + play);
+            play.Use(new Vector3(40, 3, 30), "Enter");
+            Assert.True(Play.Until(() => carl.currentPlace && carl.GetPosition().x > 900), "inside" + play);
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShExit>().Any(e => e.isActiveAndEnabled)), "the exit" + play);
+            play.Use(new Vector3(1000, 2, -12), "Exit");
+            Assert.True(Play.Until(() => !carl.currentPlace), "outside" + play);
+            play.WalkTo(origin, 10);
+            Assert.True(Play.Until(() => Vector3.Distance(employer.GetPosition(), origin) < 2), "back in its place" + employer.GetPosition() + employer.GetStance() + play);
+        }
+    }
 }
