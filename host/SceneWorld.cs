@@ -189,6 +189,7 @@ static partial class Scene
         Place<ShEntity>("Door", outdoorsT, new Vector3(0, 0, 30), 0);
         Place<ShEntity>("Car", outdoorsT, new Vector3(-30, 0, -30), 0);
         Place<ShEntity>("PoliceCar", outdoorsT, new Vector3(-40, 0, -30), 0);
+        Set(Place<ShVehicle>("Car", outdoorsT, new Vector3(-40, 0, 0), 0), "state", VehicleState.ForSale, "value", 600);
         ShPlace building = Place<ShPlace>("Building", outdoorsT, new Vector3(40, 0, 40), 0);
         ShExit exit = Place<ShExit>("Exit", interiorT, new Vector3(0, 0, -12), 0);
         Set(building, "interior", interiorT);

@@ -517,7 +517,7 @@ public class ClNetMan : NetMan
     {
         ShVehicle vehicle = FindByID<ShVehicle>(reader.ReadInt16());
         if (vehicle)
-            vehicle.RestoreStats();
+            vehicle.Repair();
     }
 
     private void SetSiren(NetworkReader reader)

@@ -49,6 +49,13 @@ public class ShVehicle : ShMovable
         ParkingBrake(true);
     }
 
+    /// <summary>Restores a wreck; its movement loop ended at its death, so it starts again.</summary>
+    public void Repair()
+    {
+        RestoreStats();
+        StartCoroutine(MoveCoroutine());
+    }
+
     public void RemoveOwnership()
     {
         svVehicle.SvSetOwner(null);

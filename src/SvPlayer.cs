@@ -1067,7 +1067,7 @@ public class SvPlayer : SvMovable
     {
         if (netMan.FindByID(vehicleID) is ShVehicle vehicle && vehicle.IsDead() && player.playerInventory.MyItemCount(player.gameMan.toolkit.index) > 0)
         {
-            vehicle.RestoreStats();
+            vehicle.Repair();
             vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.Repair, vehicle.ID);
             player.playerInventory.TransferItem(2, player.gameMan.toolkit.index, 1, true);
         }

@@ -26,18 +26,24 @@ public class BotTests
     }
 
     [Fact]
-    public void NeedsFallOverTimeAndFoodRestoresThem()
+    public void NeedsFallOverTimeFoodRestoresThemAndADrugIntoxicates()
     {
         using (Play play = new Play())
         {
-            play.Carl();
-            play.Buy("Food");
+            ShPlayer carl = play.Carl();
+            play.Buy("Food", "Seed");
             // The HUD's stomach (the server sends whole numbers as they change).
             UnityEngine.UI.Text stomach = Scene.gameMan.UI.HUD.transform.Find("stat" + (int)ShPlayer.StatType.Stomach).GetComponent<UnityEngine.UI.Text>();
             Assert.True(Play.Until(() => stomach.text == "99", 30), "hungry, on the HUD" + play);
             play.Inventory("Food");
             Play.Do("click Consume");
             Assert.True(Play.Until(() => stomach.text == "100"), "fed" + play);
+            Play.Do("click Close");
+            play.WalkTo(new Vector3(-20, 0, -20), 5);
+            play.Use(new Vector3(-20, 1, -20), "Process");
+            play.Inventory("Weed");
+            Play.Do("click Consume");
+            Assert.True(Play.Until(() => carl.effects[EffectIndex.Intoxicated].active), "intoxicated" + play);
         }
     }
 

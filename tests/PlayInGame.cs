@@ -105,9 +105,18 @@ sealed partial class Play
     public void WalkTo(Vector3 target, float distance)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-        Face(target);
         Do("key W down");
-        Assert.True(Until(() => Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance), "walked" + this);
+        // Carl faces the target again every second: a bot walking by may push him aside.
+        float next = 0;
+        Assert.True(Until(() =>
+        {
+            if (Time.realtimeSinceStartup > next)
+            {
+                next = Time.realtimeSinceStartup + 1;
+                Face(target);
+            }
+            return Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance;
+        }), "walked" + this);
         Do("key W up");
         Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
     }
