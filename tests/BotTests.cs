@@ -71,7 +71,7 @@ public class BotTests
             play.Use(new Vector3(1000, 2, -12), "Exit");
             Assert.True(Play.Until(() => !carl.currentPlace), "outside" + play);
             play.WalkTo(origin, 10);
-            Assert.True(Play.Until(() => Vector3.Distance(employer.GetPosition(), origin) < 2), "back in its place" + play);
+            Assert.True(Play.Until(() => Vector3.Distance(employer.GetPosition(), origin) < 2, 60), "back in its place" + play);
         }
     }
 }

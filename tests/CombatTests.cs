@@ -50,8 +50,8 @@ public class CombatTests
             Assert.Equal(11, gun.currentClip);
             Assert.Equal(bought - 1, carl.inventory.MyItemCount(ammo));
 
-            float time = Time.time;
-            Play.Until(() => Time.time > time + 0.5f);
+            // The hit may knock dave down for a while.
+            Assert.True(Play.Until(() => dave.GetStance() == StanceIndex.Stand), "dave stands" + play);
             Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
             Play.Do("key Mouse0 tap");
             Assert.True(Play.Until(() => dave.health < 100 - body), "a head hit" + play);

@@ -1,10 +1,11 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CrimeTests
 {
-    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0);
+    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0), car = new Vector3(-40, 1.5f, -27), jail = new Vector3(-170, 0, 170);
 
     /// <summary>Carl takes the police job; dave, faced by carl, hits him (assault) and carl handcuffs him.</summary>
     static void Arrest(Play play, Child other, ShPlayer carl, ShPlayer dave)
@@ -13,9 +14,14 @@ public class CrimeTests
         play.Use(employer, "Get Job");
         Assert.True(Play.Until(() => carl.hasJob && carl.inventory.MyItemCount(Scene.gameMan.handcuffs.index) == 3), "police items" + play);
         play.WalkTo(dave.GetPosition() + dave.GetPositionT().forward * 6, 1);
-        play.WalkTo(dave.GetPosition(), 3.3f);
-        other.Send("key Mouse0 tap");
-        Assert.True(other.Shows("Committed Crime: Assault"), "dave's assault" + play);
+        play.FaceEachOther(other, 3.3f);
+        Assert.True(Play.Until(() =>
+        {
+            other.Send("key Mouse0 tap");
+            return other.Shows("Committed Crime: Assault", 2);
+        }), "dave's assault" + play);
+        // Dave's punch may have knocked carl down: he cannot look up until he stands.
+        Assert.True(Play.Until(() => carl.GetStance() == StanceIndex.Stand), "carl stands" + play);
         play.Take("Handcuffs", 1);
         Play.Aim(dave.GetPosition() + head);
         Play.Do("key Mouse0 tap");
@@ -30,8 +36,13 @@ public class CrimeTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.WalkTo(dave.GetPosition(), 3.3f);
-            Play.Aim(dave.GetPosition() + head);
-            Play.Do("key Mouse0 tap");
+            // The server may not yet have heard of carl's new view: he punches again.
+            Assert.True(Play.Until(() =>
+            {
+                Play.Aim(dave.GetPosition() + head);
+                Play.Do("key Mouse0 tap");
+                return Play.Until(() => carl.wantedLevel > 0, 1);
+            }), "a punch" + play);
             Assert.True(Play.Until(() => carl.offenses.Any(o => o.GetCrimeIndex() == CrimeIndex.Assault) && Play.Shows("Committed Crime: Assault")), "assault" + play);
             Assert.True(Play.Until(() => carl.wantedLevel == 1 && Play.Shows("*")), "a wanted star" + play);
             Play.Do("axis \"Mouse Y\" 30");
@@ -116,6 +127,133 @@ public class CrimeTests
             Play.Do("click 1000");
             Play.Do("click Take All");
             Assert.True(Play.Until(() => carl.playerInventory.MyMoneyCount() == money + 1000), "robbed" + play);
+        }
+    }
+
+    [Fact]
+    public void SearchFindsContrabandAndADrugTestFindsWeed()
+    {
+        using (Play play = new Play())
+        {
+            Child other = play.Both();
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
+            play.WalkTo(employer, 4f);
+            play.Use(employer, "Get Job");
+            play.Buy("Seed", "Lockpick");
+            Assert.True(Play.Until(() => carl.hasJob), "job" + play);
+            play.WalkTo(new Vector3(-20, 0, -20), 5);
+            play.Use(new Vector3(-20, 1, -20), "Process");
+            // Carl gives dave weed and a lockpick.
+            play.WalkTo(dave.GetPosition() + dave.GetPositionT().forward * 6, 1);
+            play.FaceEachOther(other, 3.5f);
+            play.Trade(other);
+            foreach (string item in new[] { "Weed", "Lockpick" })
+            {
+                Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is TradeMenu && Play.Shows(item)), item + play);
+                Play.Do("click " + item);
+                Play.Do("click Give 1");
+            }
+            Play.Do("click Finalize Trade");
+            Assert.True(other.Shows("Other Finalized"), "finalized" + play);
+            other.Send("click ConfirmTrade");
+            Assert.True(Play.Until(() => Play.Shows("Other Confirmed")), "confirmed" + play);
+            Play.Do("click ConfirmTrade");
+            Assert.True(Play.Until(() => !Scene.gameMan.UI.currentMenu), "traded" + play);
+            // Dave looks up for his own actions and smokes the weed.
+            other.Send("axis \"Mouse Y\" 30");
+            float time = Time.time;
+            Play.Until(() => Time.time > time + 0.5f);
+            foreach (string[] step in new[] { new[] { "key Mouse2 tap", "Inventory" }, new[] { "click Inventory", "Weed |" }, new[] { "click Weed", "Consume" } })
+            {
+                other.Send(step[0]);
+                Assert.True(other.Shows("Button " + step[1]), step[1] + play);
+            }
+            other.Send("click Consume");
+            other.Send("key Escape tap");
+            play.Take("Handcuffs", 1);
+            Play.Aim(dave.GetPosition() + head);
+            Play.Do("key Mouse0 tap");
+            Assert.True(Play.Until(() => dave.IsArrested()), "cuffed" + play);
+            play.Use(dave.GetPosition() + head, "Search");
+            Assert.True(Play.Until(() => Play.Shows("Illegal Contraband Found") && Play.Shows("Close")), "contraband" + play);
+            Assert.True(other.Shows("Committed Crime: Illegal Contraband"), "dave's crime" + play);
+            Play.Do("click Close");
+            play.Use(dave.GetPosition() + head, "Drug Test");
+            Assert.True(Play.Until(() => Play.Shows("Test Positive: Intoxicated")), "drug test" + play);
+        }
+    }
+
+    [Fact]
+    public void ThePoliceCarTakesHimToJailHeBreaksOutAndAGoalInTheYardScores()
+    {
+        using (Play play = new Play())
+        {
+            Child other = play.Both();
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
+            Arrest(play, other, carl, dave);
+            // Carl must have sat in the police car to place dave in it.
+            play.WalkTo(car + new Vector3(0, 0, 6), 1);
+            play.Use(car, "Drive");
+            Assert.True(Play.Until(() => carl.curVehicle), "in the police car" + play);
+            play.Use(car, "Get Out");
+            Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
+            // Out on the car's left (west): around it, not through it.
+            play.WalkTo(car + new Vector3(-6, 0, 6), 1);
+            play.WalkTo(dave.GetPosition(), 3.3f);
+            play.Use(dave.GetPosition() + head, "Place In Car");
+            Assert.True(Play.Until(() => dave.curVehicle), "placed in the car" + play);
+            play.WalkTo(car + new Vector3(0, 0, 6), 1);
+            play.Use(car, "Drive");
+            Assert.True(Play.Until(() => carl.curVehicle), "driving" + play);
+            // Carl drives toward the jail, steering with A and D (logged), below 7 m/s: a bot hit faster is an assault that costs the job.
+            ShVehicle police = carl.curVehicle;
+            string steer = "";
+            Assert.True(Play.Until(() =>
+            {
+                Play.Do("key W " + (police.positionRB.velocity.magnitude > 7 ? "up" : "down"));
+                Vector3 way = jail + new Vector3(20, 0, -20) - police.GetPosition();
+                float turn = Mathf.DeltaAngle(police.GetRotation().eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
+                string key = turn > 5 ? "D" : turn < -5 ? "A" : "";
+                if (key != steer)
+                {
+                    lock (play.output)
+                        play.output.AppendLine("car " + police.GetPosition() + " " + turn);
+                    Play.Do("key " + (steer == "" ? key + " down" : steer + " up"));
+                    steer = steer == "" ? key : "";
+                }
+                return way.magnitude < 15;
+            }, 90), "drove" + play);
+            if (steer != "")
+                Play.Do("key " + steer + " up");
+            Play.Do("key W up");
+            Play.Do("key S down");
+            Play.Until(() => police.positionRB.velocity.magnitude < 1, 10);
+            Play.Do("key S up");
+            play.Use(police.GetPosition() + Vector3.up, "Get Out");
+            Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
+            // Carl aims at seated dave's head, above the car's roof.
+            Vector3 seat = dave.GetPosition(), last = seat;
+            play.Use(dave.originT.position, "Remove From Car");
+            // Carl's copy of dave steps out beside the car: carl waits until it stands still.
+            float since = Time.time;
+            Assert.True(Play.Until(() =>
+            {
+                if (dave.GetPosition() != last)
+                    (last, since) = (dave.GetPosition(), Time.time);
+                return last != seat && Time.time > since + 1;
+            }), "removed" + play);
+            int money = carl.playerInventory.MyMoneyCount();
+            play.Use(dave.GetPosition() + head, "Jail");
+            Assert.True(other.Shows("00:02:1") && Play.Until(() => carl.playerInventory.MyMoneyCount() == money + 70), "jailed, half the fine paid" + play);
+            other.Send("key S down");
+            Assert.True(other.Shows("Committed Crime: Prison Break"), "prison break" + play);
+            other.Send("key S up");
+            Assert.False(other.Shows("00:02:", 2), "timer stopped" + play);
+            // Carl walks the ball into the black goal: white scores.
+            Text score = Scene.gameMan.jail.transform.Find("Scores").Find("WhiteScore").GetComponent<Text>();
+            foreach (Vector3 at in new[] { new Vector3(-9, 0, -12), new Vector3(-9, 0, 0), new Vector3(9, 0, 0) })
+                play.WalkTo(jail + at, 1);
+            Assert.True(Play.Until(() => score.text == "1"), "scored" + play);
         }
     }
 }

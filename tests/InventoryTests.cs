@@ -149,15 +149,14 @@ public class InventoryTests
             int stock = shop.MyItemCount(food), price = shop.myItems[food].currentValue;
             Assert.True(Play.Shows("$" + price), "the price" + play);
             Click(null, "Food", "Buy 1");
-            Assert.True(Play.Until(() => shop.MyItemCount(food) == stock - 1 && shop.myItems[food].currentValue == Mathf.CeilToInt(15 / Mathf.Pow(stock, 0.1f))), "bought, the price follows the stock" + play);
-            Assert.Equal(1000 - price, carl.playerInventory.MyMoneyCount());
-            Assert.Equal(1000 + price, shop.MyMoneyCount());
+            Assert.True(Play.Until(() => shop.MyItemCount(food) == stock - 1 && shop.myItems[food].currentValue == Mathf.CeilToInt(15 / Mathf.Pow(stock, 0.1f))
+                && carl.playerInventory.MyMoneyCount() == 1000 - price && shop.MyMoneyCount() == 1000 + price), "bought, the price follows the stock" + play);
             int value = Mathf.CeilToInt(10 / Mathf.Pow(stock, 0.1f));
             Click(null, "Food | 0.3 kg | 1", "Value");
             Assert.True(Play.Until(() => Play.Shows("$" + value)), "value" + play);
             Click(null, "Food | 0.3 kg | 1", "Sell 1");
-            Assert.True(Play.Until(() => carl.playerInventory.MyItemCount(food) == 0 && shop.myItems[food].currentValue == price), "sold" + play);
-            Assert.Equal(1000 - price + value, carl.playerInventory.MyMoneyCount());
+            Assert.True(Play.Until(() => carl.playerInventory.MyItemCount(food) == 0 && shop.myItems[food].currentValue == price
+                && carl.playerInventory.MyMoneyCount() == 1000 - price + value), "sold" + play);
         }
     }
 
@@ -169,22 +168,10 @@ public class InventoryTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.WalkTo(dave.GetPosition() + dave.GetPositionT().forward * 14, 1);
-            play.WalkTo(dave.GetPosition(), 3.5f);
-            Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
-            // Dave turns slowly (the mouse) until carl sees him face him.
-            Vector3 to = carl.GetPosition() - dave.GetPosition();
-            Func<float> off = () => Mathf.DeltaAngle(dave.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
-            other.Send("axis \"Mouse X\" " + (off() > 0 ? "0.05" : "-0.05"));
-            Assert.True(Play.Until(() => Mathf.Abs(off()) < 1), "dave turns" + play);
-            other.Send("axis \"Mouse X\" 0");
+            play.FaceEachOther(other, 3.5f);
             for (int trade = 0; trade < 2; trade++)
             {
-                Play.Do("key Mouse2 tap");
-                Play.Do("click Trade");
-                Assert.True(other.Shows("carl wants to trade"), "asked" + play);
-                other.Send("key Mouse2 tap");
-                Assert.True(other.Shows("Button Trade"), "dave's actions" + play);
-                other.Send("click Trade");
+                play.Trade(other);
                 Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is TradeMenu), "trade menu" + play);
                 Click(null, "Money", "Give X");
                 Play.Do("type Amount 100");

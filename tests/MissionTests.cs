@@ -55,13 +55,7 @@ public class MissionTests
             Assert.True(Play.Until(() => zone.radius < radius - 1), "the zone shrinks" + play);
 
             play.WalkTo(dave.GetPosition(), 6);
-            while (!dave.IsDead())
-            {
-                Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
-                float health = dave.health;
-                Play.Do("key Mouse0 tap");
-                Assert.True(Play.Until(() => dave.IsDead() || dave.health < health), "hit" + play);
-            }
+            play.Kill(dave);
             Assert.True(Play.Until(() => !Zone() && !Scene.gameMan.UI.counter && Scene.gameMan.currentMission == null), "the mission ends" + play);
         }
     }

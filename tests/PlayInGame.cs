@@ -47,6 +47,30 @@ sealed partial class Play
         return other;
     }
 
+    /// <summary>Carl walks up to dave, who turns slowly (the mouse) until carl sees him face carl.</summary>
+    public void FaceEachOther(Child other, float distance)
+    {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Player("dave");
+        WalkTo(dave.GetPosition(), distance);
+        Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
+        Vector3 to = carl.GetPosition() - dave.GetPosition();
+        System.Func<float> off = () => Mathf.DeltaAngle(dave.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
+        other.Send("axis \"Mouse X\" " + (off() > 0 ? "0.05" : "-0.05"));
+        Assert.True(Until(() => Mathf.Abs(off()) < 1), "dave turns" + this);
+        other.Send("axis \"Mouse X\" 0");
+    }
+
+    /// <summary>Carl, facing dave, asks him to trade, and dave asks back.</summary>
+    public void Trade(Child other)
+    {
+        Do("key Mouse2 tap");
+        Do("click Trade");
+        Assert.True(other.Shows("carl wants to trade"), "asked" + this);
+        other.Send("key Mouse2 tap");
+        Assert.True(other.Shows("Button Trade"), "dave's actions" + this);
+        other.Send("click Trade");
+    }
+
     /// <summary>Carl and dave on one server, dave's server info closed, not on the same spawn point.</summary>
     public Child Both()
     {
@@ -62,6 +86,8 @@ sealed partial class Play
     {
         while (!target.IsDead())
         {
+            // A hit may knock him down: his head is at 3.3 m again once he stands.
+            Assert.True(Until(() => target.GetStance() == StanceIndex.Stand), "standing" + this);
             Aim(target.GetPosition() + new Vector3(0, 3.3f, 0));
             float time = Time.time, health = target.health;
             Do("key Mouse0 tap");
