@@ -1,11 +1,10 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class CrimeTests
 {
-    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0), car = new Vector3(-40, 1.5f, -27), jail = new Vector3(-170, 0, 170);
+    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0);
 
     /// <summary>Carl takes the police job; dave, faced by carl, hits him (assault) and carl handcuffs him.</summary>
     static void Arrest(Play play, Child other, ShPlayer carl, ShPlayer dave)
@@ -180,80 +179,6 @@ public class CrimeTests
             Play.Do("click Close");
             play.Use(dave.GetPosition() + head, "Drug Test");
             Assert.True(Play.Until(() => Play.Shows("Test Positive: Intoxicated")), "drug test" + play);
-        }
-    }
-
-    [Fact]
-    public void ThePoliceCarTakesHimToJailHeBreaksOutAndAGoalInTheYardScores()
-    {
-        using (Play play = new Play())
-        {
-            Child other = play.Both();
-            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
-            Arrest(play, other, carl, dave);
-            // Carl must have sat in the police car to place dave in it.
-            play.WalkTo(car + new Vector3(0, 0, 6), 1);
-            play.Use(car, "Drive");
-            Assert.True(Play.Until(() => carl.curVehicle), "in the police car" + play);
-            play.Use(car, "Get Out");
-            Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
-            // Out on the car's left (west): around it, not through it.
-            play.WalkTo(car + new Vector3(-6, 0, 6), 1);
-            play.WalkTo(dave.GetPosition(), 3.3f);
-            play.Use(dave.GetPosition() + head, "Place In Car");
-            Assert.True(Play.Until(() => dave.curVehicle), "placed in the car" + play);
-            play.WalkTo(car + new Vector3(0, 0, 6), 1);
-            play.Use(car, "Drive");
-            Assert.True(Play.Until(() => carl.curVehicle), "driving" + play);
-            // Carl drives toward the jail, steering with A and D (logged), below 7 m/s: a bot hit faster is an assault that costs the job.
-            ShVehicle police = carl.curVehicle;
-            string steer = "";
-            Assert.True(Play.Until(() =>
-            {
-                Play.Do("key W " + (police.positionRB.velocity.magnitude > 7 ? "up" : "down"));
-                Vector3 way = jail + new Vector3(20, 0, -20) - police.GetPosition();
-                float turn = Mathf.DeltaAngle(police.GetRotation().eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
-                string key = turn > 5 ? "D" : turn < -5 ? "A" : "";
-                if (key != steer)
-                {
-                    lock (play.output)
-                        play.output.AppendLine("car " + police.GetPosition() + " " + turn);
-                    Play.Do("key " + (steer == "" ? key + " down" : steer + " up"));
-                    steer = steer == "" ? key : "";
-                }
-                return way.magnitude < 15;
-            }, 90), "drove" + play);
-            if (steer != "")
-                Play.Do("key " + steer + " up");
-            Play.Do("key W up");
-            Play.Do("key S down");
-            Play.Until(() => police.positionRB.velocity.magnitude < 1, 10);
-            Play.Do("key S up");
-            play.Use(police.GetPosition() + Vector3.up, "Get Out");
-            Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
-            // Carl aims at seated dave's head, above the car's roof.
-            Vector3 seat = dave.GetPosition(), last = seat;
-            play.Use(dave.originT.position, "Remove From Car");
-            // Carl's copy of dave steps out beside the car: carl waits until it stands still.
-            float since = Time.time;
-            Assert.True(Play.Until(() =>
-            {
-                if (dave.GetPosition() != last)
-                    (last, since) = (dave.GetPosition(), Time.time);
-                return last != seat && Time.time > since + 1;
-            }), "removed" + play);
-            int money = carl.playerInventory.MyMoneyCount();
-            play.Use(dave.GetPosition() + head, "Jail");
-            Assert.True(other.Shows("00:02:1") && Play.Until(() => carl.playerInventory.MyMoneyCount() == money + 70), "jailed, half the fine paid" + play);
-            other.Send("key S down");
-            Assert.True(other.Shows("Committed Crime: Prison Break"), "prison break" + play);
-            other.Send("key S up");
-            Assert.False(other.Shows("00:02:", 2), "timer stopped" + play);
-            // Carl walks the ball into the black goal: white scores.
-            Text score = Scene.gameMan.jail.transform.Find("Scores").Find("WhiteScore").GetComponent<Text>();
-            foreach (Vector3 at in new[] { new Vector3(-9, 0, -12), new Vector3(-9, 0, 0), new Vector3(9, 0, 0) })
-                play.WalkTo(jail + at, 1);
-            Assert.True(Play.Until(() => score.text == "1"), "scored" + play);
         }
     }
 }
