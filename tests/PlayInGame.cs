@@ -84,15 +84,18 @@ sealed partial class Play
     /// <summary>Carl, a gun in hand, shoots the player in the head until he dies.</summary>
     public void Kill(ShPlayer target)
     {
-        while (!target.IsDead())
+        // A hit may knock him down: his head is at 3.3 m again once he stands. A shot along a view the
+        // server has not heard of yet misses: carl aims and shoots again.
+        Assert.True(Until(() =>
         {
-            // A hit may knock him down: his head is at 3.3 m again once he stands.
-            Assert.True(Until(() => target.GetStance() == StanceIndex.Stand), "standing" + this);
+            if (target.GetStance() != StanceIndex.Stand)
+                return false;
             Aim(target.GetPosition() + new Vector3(0, 3.3f, 0));
             float time = Time.time, health = target.health;
             Do("key Mouse0 tap");
-            Assert.True(Until(() => Time.time > time + 0.5f && (target.IsDead() || target.health < health)), "hit" + this);
-        }
+            Until(() => Time.time > time + 0.5f && (target.IsDead() || target.health < health), 2);
+            return target.IsDead();
+        }, 60), "killed" + this);
     }
 
     /// <summary>Stops the dedicated server and starts it again on the same data; returns once it is listed again.</summary>
