@@ -25,7 +25,7 @@ public class CrimeTests
         play.Use(employer, "Get Job");
         Assert.True(Play.Until(() => carl.hasJob && carl.inventory.MyItemCount(Scene.gameMan.handcuffs.index) == 3), "police items" + play);
         play.WalkTo(dave.GetPosition() + dave.GetPositionT().forward * 6, 1);
-        play.FaceEachOther(other, 3.3f);
+        play.FaceEachOther(other, 2.5f);
         Assert.True(Play.Until(() =>
         {
             other.Send("key Mouse0 tap");
@@ -45,7 +45,7 @@ public class CrimeTests
         {
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
-            play.WalkTo(dave.GetPosition(), 3.3f);
+            play.WalkTo(dave.GetPosition(), 2.5f);
             Hit(play, dave, () => carl.wantedLevel > 0, "a punch");
             Assert.True(Play.Until(() => carl.offenses.Any(o => o.GetCrimeIndex() == CrimeIndex.Assault) && Play.Shows("Committed Crime: Assault")), "assault" + play);
             Assert.True(Play.Until(() => carl.wantedLevel == 1 && Play.Shows("*")), "a wanted star" + play);
@@ -75,7 +75,7 @@ public class CrimeTests
             Assert.True(Play.Until(() => !carl.hasJob), "quit" + play);
             play.Use(employer, "Get Job");
             Assert.True(Play.Until(() => carl.hasJob), "job again" + play);
-            play.WalkTo(dave.GetPosition(), 3.3f);
+            play.WalkTo(dave.GetPosition(), 2.5f);
             Hit(play, dave, () => !carl.hasJob && carl.offenses.Count == 1, "lost the job");
         }
     }

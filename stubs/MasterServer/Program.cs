@@ -45,9 +45,22 @@ static class Program
             Environment.Exit(1);
         }
 
-        HttpListener http = new HttpListener();
-        http.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
-        http.Start();
+        HttpListener http;
+        while (true)
+        {
+            http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
+            try
+            {
+                http.Start();
+                break;
+            }
+            catch (ArgumentNullException)
+            {
+                // The runtime's listener can fail so when a connection is already waiting on the port: a new one tries again.
+                Thread.Sleep(100);
+            }
+        }
         new Thread(() => Serve(http, news, version)) { IsBackground = true }.Start();
         Console.WriteLine("Master server on port " + masterPort + ", web server on http://127.0.0.1:" + httpPort + "/ (servers, news, version)");
 
