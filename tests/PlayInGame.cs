@@ -63,6 +63,7 @@ sealed partial class Play
     /// <summary>Carl, facing dave, asks him to trade, and dave asks back.</summary>
     public void Trade(Child other)
     {
+        Aim(Player("dave").GetPosition() + new Vector3(0, 3.3f, 0));
         Do("key Mouse2 tap");
         Do("click Trade");
         Assert.True(other.Shows("carl wants to trade"), "asked" + this);
