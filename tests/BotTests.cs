@@ -56,12 +56,7 @@ public class BotTests
             Vector3 origin = new Vector3(-20, 0, 20);
             ShPlayer employer = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().First(p => p.name.StartsWith("Employer"));
             play.WalkTo(origin, 2.5f);
-            Assert.True(Play.Until(() =>
-            {
-                Play.Aim(employer.GetPosition() + new Vector3(0, 3.3f, 0));
-                Play.Do("key Mouse0 tap");
-                return Play.Until(() => carl.health < 100, 2);
-            }), "the employer hits back" + play);
+            play.Hit(employer, () => carl.health < 100, "the employer hits back");
             // Carl goes into the building, out of the employer's reach: it walks back to its place.
             play.WalkTo(new Vector3(40, 0, 30), 4);
             Assert.True(Vector3.Distance(employer.GetPosition(), origin) > 2, "the employer followed" + play);

@@ -6,18 +6,6 @@ public class CrimeTests
 {
     static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0);
 
-    /// <summary>Carl aims at dave's head and uses what he holds until it is done: a use along a view the server
-    /// has not heard of yet misses, and is tried again.</summary>
-    static void Hit(Play play, ShPlayer dave, System.Func<bool> done, string what)
-    {
-        Assert.True(Play.Until(() =>
-        {
-            Play.Aim(dave.GetPosition() + head);
-            Play.Do("key Mouse0 tap");
-            return Play.Until(done, 2);
-        }), what + play);
-    }
-
     /// <summary>Carl takes the police job; dave, faced by carl, hits him (assault) and carl handcuffs him.</summary>
     static void Arrest(Play play, Child other, ShPlayer carl, ShPlayer dave)
     {
@@ -34,7 +22,7 @@ public class CrimeTests
         // Dave's punch may have knocked carl down: he cannot look up until he stands.
         Assert.True(Play.Until(() => carl.GetStance() == StanceIndex.Stand), "carl stands" + play);
         play.Take("Handcuffs", 1);
-        Hit(play, dave, dave.IsArrested, "cuffed");
+        play.Hit(dave, dave.IsArrested, "cuffed");
         Assert.True(other.Shows("You've been arrested"), "dave's arrest" + play);
     }
 
@@ -46,7 +34,7 @@ public class CrimeTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.WalkTo(dave.GetPosition(), 2.5f);
-            Hit(play, dave, () => carl.wantedLevel > 0, "a punch");
+            play.Hit(dave, () => carl.wantedLevel > 0, "a punch");
             Assert.True(Play.Until(() => carl.offenses.Any(o => o.GetCrimeIndex() == CrimeIndex.Assault) && Play.Shows("Committed Crime: Assault")), "assault" + play);
             Assert.True(Play.Until(() => carl.wantedLevel == 1 && Play.Shows("*")), "a wanted star" + play);
             Play.Do("axis \"Mouse Y\" 30");
@@ -76,7 +64,7 @@ public class CrimeTests
             play.Use(employer, "Get Job");
             Assert.True(Play.Until(() => carl.hasJob), "job again" + play);
             play.WalkTo(dave.GetPosition(), 2.5f);
-            Hit(play, dave, () => !carl.hasJob && carl.offenses.Count == 1, "lost the job");
+            play.Hit(dave, () => !carl.hasJob && carl.offenses.Count == 1, "lost the job");
         }
     }
 
@@ -173,7 +161,7 @@ public class CrimeTests
             other.Send("click Consume");
             other.Send("key Escape tap");
             play.Take("Handcuffs", 1);
-            Hit(play, dave, dave.IsArrested, "cuffed");
+            play.Hit(dave, dave.IsArrested, "cuffed");
             play.Use(dave.GetPosition() + head, "Search");
             Assert.True(Play.Until(() => Play.Shows("Illegal Contraband Found") && Play.Shows("Close")), "contraband" + play);
             Assert.True(other.Shows("Committed Crime: Illegal Contraband"), "dave's crime" + play);

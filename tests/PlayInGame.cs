@@ -99,6 +99,18 @@ sealed partial class Play
         }, 60), "killed" + this);
     }
 
+    /// <summary>Carl aims at the player's head and uses what he holds until it is done: a use along a view the
+    /// server has not heard of yet misses, and is tried again.</summary>
+    public void Hit(ShPlayer target, System.Func<bool> done, string what)
+    {
+        Assert.True(Until(() =>
+        {
+            Aim(target.GetPosition() + new Vector3(0, 3.3f, 0));
+            Do("key Mouse0 tap");
+            return Until(done, 2);
+        }), what + this);
+    }
+
     /// <summary>Stops the dedicated server and starts it again on the same data; returns once it is listed again.</summary>
     public void RestartServer()
     {
