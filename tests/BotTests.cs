@@ -58,13 +58,19 @@ public class BotTests
             play.WalkTo(origin, 2.5f);
             play.Hit(employer, () => carl.health < 100, "the employer hits back");
             // Carl goes into the building, out of the employer's reach: it walks back to its place.
-            play.WalkTo(new Vector3(40, 0, 30), 4);
+            // It may knock him down on the way, or beat him to death, which ends the fight as well.
+            play.WalkTo(new Vector3(40, 0, 30), 4, carl.IsDead, 40);
             Assert.True(Vector3.Distance(employer.GetPosition(), origin) > 2, "the employer followed" + play);
-            play.Use(new Vector3(40, 3, 30), "Enter");
-            Assert.True(Play.Until(() => carl.currentPlace && carl.GetPosition().x > 900), "inside" + play);
-            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShExit>().Any(e => e.isActiveAndEnabled)), "the exit" + play);
-            play.Use(new Vector3(1000, 2, -12), "Exit");
-            Assert.True(Play.Until(() => !carl.currentPlace), "outside" + play);
+            if (carl.IsDead())
+                Assert.True(Play.Until(() => !carl.IsDead(), 30), "respawned" + play);
+            else
+            {
+                play.Use(new Vector3(40, 3, 30), "Enter");
+                Assert.True(Play.Until(() => carl.currentPlace && carl.GetPosition().x > 900), "inside" + play);
+                Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShExit>().Any(e => e.isActiveAndEnabled)), "the exit" + play);
+                play.Use(new Vector3(1000, 2, -12), "Exit");
+                Assert.True(Play.Until(() => !carl.currentPlace), "outside" + play);
+            }
             play.WalkTo(origin, 10);
             Assert.True(Play.Until(() => Vector3.Distance(employer.GetPosition(), origin) < 2, 60), "back in its place" + play);
         }

@@ -144,7 +144,8 @@ sealed partial class Play
         Do("axis \"Mouse X\" 0");
     }
 
-    public void WalkTo(Vector3 target, float distance)
+    /// <summary>Carl walks up to the target, or until stop says so.</summary>
+    public void WalkTo(Vector3 target, float distance, System.Func<bool> stop = null, float seconds = 15)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
         Do("key W down");
@@ -157,8 +158,8 @@ sealed partial class Play
                 next = Time.realtimeSinceStartup + 1;
                 Face(target);
             }
-            return Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance;
-        }), "walked" + this);
+            return Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance || stop != null && stop();
+        }, seconds), "walked" + this);
         Do("key W up");
         Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
     }
