@@ -120,8 +120,10 @@ sealed partial class Play : IDisposable
         Console.SetOut(screen);
         ConsoleDevice.Execute("show");
         Console.SetOut(console);
+        // Where carl's client sees each player and bot, and how they stand.
+        string players = Scene.gameMan && Scene.gameMan.clNetMan ? string.Concat(Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => p.isActiveAndEnabled).Select(p => p.name + " " + p.username + " " + p.GetPosition() + " " + p.GetStance() + "\n")) : "";
         lock (output)
-            return "\n--- screen:\n" + screen + "--- children:\n" + output;
+            return "\n--- screen:\n" + screen + "--- players:\n" + players + "--- children:\n" + output;
     }
 
     public void Dispose()

@@ -51,7 +51,8 @@ sealed partial class Play
     public void FaceEachOther(Child other, float distance)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Player("dave");
-        WalkTo(dave.GetPosition(), distance);
+        // Carl slides on about a metre once he lets go of W: stopping short of that, he does not bump dave away.
+        WalkTo(dave.GetPosition(), distance + 1);
         Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
         Vector3 to = carl.GetPosition() - dave.GetPosition();
         System.Func<float> off = () => Mathf.DeltaAngle(dave.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
