@@ -137,7 +137,7 @@ static partial class Scene
         GameObject smoke = Obj("Smoke", prefabs), fire = Obj("Fire", prefabs);
         Vehicle<ShVehicle>("Car", smoke, fire);
         ShEmergencyVehicle police = Vehicle<ShEmergencyVehicle>("PoliceCar", smoke, fire, "Siren On|SirenOn", "Siren Off|SirenOff");
-        Transform siren = Child(police.transform, "Siren", new Vector3(0, 2.2f, 0));
+        Transform siren = Child(police.transform, "Siren", new Vector3(0, 2.9f, 0));
         Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren,
             "policeLights", new Light[] { Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>() });
 
@@ -253,16 +253,18 @@ static partial class Scene
 
     static T Vehicle<T>(string name, GameObject smoke, GameObject fire, params string[] actions) where T : ShVehicle
     {
-        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(4, 2, 9), [.. vehicleActions, .. actions]);
+        // 2.7 m high, above the ray that SvVehicle casts 2.5 m up to see the cars ahead; the seats are
+        // high enough for a seated player's head to be above the roof.
+        T vehicle = Entity<T>(name, GameMan.physicalLayer, new Vector3(4, 2.7f, 9), [.. vehicleActions, .. actions]);
         GameObject go = vehicle.gameObject;
         go.AddComponent<Rigidbody>().mass = 1500;
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-2, 0, -4.5f), new Vector3(2, 2, 4.5f) } };
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[] { new Vector3(-2, 0, -4.5f), new Vector3(2, 2.7f, 4.5f) } };
         Transform[] seats = new Transform[4], models = new Transform[4];
         WheelCollider[] wheels = new WheelCollider[4];
         for (int i = 0; i < 4; i++)
         {
             float x = i % 2 == 0 ? -1.7f : 1.7f, z = i < 2 ? 3 : -3;
-            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x / 2, 0.5f, i < 2 ? 0.5f : -1.5f));
+            seats[i] = Child(go.transform, "Seat" + i, new Vector3(x / 2, 1, i < 2 ? 0.5f : -1.5f));
             wheels[i] = Child(go.transform, "Wheel" + i, new Vector3(x, 0.7f, z), typeof(WheelCollider)).GetComponent<WheelCollider>();
             wheels[i].radius = 0.7f;
             models[i] = Child(go.transform, "WheelModel" + i, new Vector3(x, 0.7f, z));

@@ -44,32 +44,8 @@ public class CrimeTests
         play.WalkTo(car + new Vector3(0, 0, 6), 1);
         play.Use(car, "Drive");
         Assert.True(Play.Until(() => carl.curVehicle), "driving" + play);
-        // Carl steers toward the jail with A and D. With a bot within 25 m he brakes (S) to 2 m/s: a
-        // bot walking into a faster car is hurt by carl, an assault that costs him the job.
         ShVehicle police = carl.curVehicle;
-        string steer = "";
-        Assert.True(Play.Until(() =>
-        {
-            bool near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Any(p => p != carl && p != dave && p.isActiveAndEnabled && Vector3.Distance(p.GetPosition(), police.GetPosition()) < 25);
-            float speed = police.positionRB.velocity.magnitude, most = near ? 2 : 7;
-            Play.Do("key W " + (speed > most ? "up" : "down"));
-            Play.Do("key S " + (speed > most + 1 ? "down" : "up"));
-            Vector3 way = jail + new Vector3(20, 0, -20) - police.GetPosition();
-            float turn = Mathf.DeltaAngle(police.GetRotation().eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
-            string key = turn > 5 ? "D" : turn < -5 ? "A" : "";
-            if (key != steer)
-            {
-                Play.Do("key " + (steer == "" ? key + " down" : steer + " up"));
-                steer = steer == "" ? key : "";
-            }
-            return way.magnitude < 15;
-        }, 150), "drove" + play);
-        if (steer != "")
-            Play.Do("key " + steer + " up");
-        Play.Do("key W up");
-        Play.Do("key S down");
-        Play.Until(() => police.positionRB.velocity.magnitude < 1, 10);
-        Play.Do("key S up");
+        play.Drive(jail + new Vector3(20, 0, -20), 15, 300);
         play.Use(police.GetPosition() + Vector3.up, "Get Out");
         Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
         // Carl, standing still, aims at seated dave's head above the car's roof, again should he miss it.

@@ -128,6 +128,9 @@ sealed partial class Play : IDisposable
 
     public void Dispose()
     {
+        // The keys a failed test left down would stay down in the next test, in this same process.
+        foreach (string key in new[] { "W", "A", "S", "D" })
+            Do("key " + key + " up");
         foreach (Child child in children)
         {
             if (!child.process.HasExited)

@@ -51,8 +51,10 @@ sealed partial class Play
     public void FaceEachOther(Child other, float distance)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Player("dave");
-        // Carl slides on about a metre once he lets go of W: stopping short of that, he does not bump dave away.
-        WalkTo(dave.GetPosition(), distance + 1);
+        // Carl slides on up to 2.5 m after letting go of W: he stops short of that and then steps up from
+        // standing (a slower, shorter slide), so that he does not bump dave away.
+        WalkTo(dave.GetPosition(), distance + 2.5f);
+        WalkTo(dave.GetPosition(), distance);
         Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
         Vector3 to = carl.GetPosition() - dave.GetPosition();
         System.Func<float> off = () => Mathf.DeltaAngle(dave.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
@@ -154,15 +156,46 @@ sealed partial class Play
         float next = 0;
         Assert.True(Until(() =>
         {
-            if (Time.realtimeSinceStartup > next)
+            if (Time.time > next)
             {
-                next = Time.realtimeSinceStartup + 1;
+                next = Time.time + 1;
                 Face(target);
             }
             return Vector3.Distance(carl.GetPosition(), new Vector3(target.x, carl.GetPosition().y, target.z)) < distance || stop != null && stop();
         }, seconds), "walked" + this);
         Do("key W up");
         Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
+    }
+
+    /// <summary>Carl steers the car he drives toward the target with A and D, and stops within distance of it.
+    /// With a bot on foot within 25 m he brakes (S) to 2 m/s: a bot walking into a faster car is hurt by carl, an assault.</summary>
+    public void Drive(Vector3 target, float distance, float seconds)
+    {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        ShVehicle car = carl.curVehicle;
+        string steer = "";
+        Assert.True(Until(() =>
+        {
+            bool near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Any(p => !p.curVehicle && p != carl && p.isActiveAndEnabled && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25);
+            float speed = car.positionRB.velocity.magnitude, most = near ? 2 : 7;
+            Do("key W " + (speed > most ? "up" : "down"));
+            Do("key S " + (speed > most + 1 ? "down" : "up"));
+            Vector3 way = target - car.GetPosition();
+            float turn = Mathf.DeltaAngle(car.GetRotation().eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
+            string key = turn > 5 ? "D" : turn < -5 ? "A" : "";
+            if (key != steer)
+            {
+                Do("key " + (steer == "" ? key + " down" : steer + " up"));
+                steer = steer == "" ? key : "";
+            }
+            return way.magnitude < distance;
+        }, seconds), "drove" + this);
+        if (steer != "")
+            Do("key " + steer + " up");
+        Do("key W up");
+        Do("key S down");
+        Until(() => car.positionRB.velocity.magnitude < 1, 10);
+        Do("key S up");
     }
 
     /// <summary>Carl buys one of each item (all the ammo) at the merchant.</summary>

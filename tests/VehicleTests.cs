@@ -71,6 +71,8 @@ public class VehicleTests
             Vector3 place = new Vector3(-40, 0, 0);
             ShVehicle car = Car(place);
             Assert.Equal(VehicleState.ForSale, car.state);
+            // Carl steps out of dave's way west, along the spawn points.
+            play.WalkTo(carl.GetPosition() + new Vector3(0, 0, 8), 1);
             Move(other, "A", () => dave.GetPosition().x < -39.5f, play);
             DaveUses(other, "Buy", play);
             Assert.True(Play.Until(() => car.owner == dave && car.state == VehicleState.Locked), "dave's car" + play);
@@ -133,6 +135,26 @@ public class VehicleTests
             Assert.True(Play.Until(() => police.siren), "siren on" + play);
             DaveUses(other, "Siren Off", play);
             Assert.True(Play.Until(() => !police.siren), "siren off" + play);
+        }
+    }
+
+    [Fact]
+    public void ACarDrivingByThePoliceCarsSirenPullsOver()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            ShEmergencyVehicle police = (ShEmergencyVehicle)Car(new Vector3(-40, 0, -30));
+            play.WalkTo(new Vector3(-40, 0, -21), 1);
+            play.Use(police.GetPosition() + body, "Drive");
+            Assert.True(Play.Until(() => carl.curVehicle), "carl drives" + play);
+            // He stops some 12 m from the traffic's south side (one way, east along z = -96), facing it.
+            play.Drive(new Vector3(0, 0, -82), 3, 90);
+            // From the driver's seat he looks straight down at the car.
+            play.Use(carl.originT.position + Vector3.down * 2, "Siren On");
+            // A car driving by in front of the siren pulls over: it steers right, south off its lane.
+            Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShVehicle>().Any(v => v != police && v.GetDriver()
+                && Mathf.Abs(v.GetPosition().x - police.GetPosition().x) < 25 && v.GetPosition().z < -100), 120), "a car pulls over" + play);
         }
     }
 }
