@@ -69,7 +69,8 @@ public class InventoryTests
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Briefcase") && Vector3.Distance(dave.GetPosition(), e.GetPosition()) > 3)), "dave steps away" + play);
             other.Send("key W up");
             ShEntity briefcase = Scene.gameMan.clNetMan.entities.First(e => e.name.StartsWith("Briefcase"));
-            play.WalkTo(briefcase.GetPosition() + new Vector3(0, 0, -4.5f), 0.5f);
+            // Carl walks straight at it and stops 4.5 m off, not at a spot on its far side: dave may stand in the way.
+            play.WalkTo(briefcase.GetPosition(), 4.5f);
             play.Use(briefcase.GetPosition() + new Vector3(0, 0.3f, 0), "View");
             Assert.True(Play.Until(() => carl.otherEntity == briefcase && briefcase.inventory.MyMoneyCount() == 1000), "dave's money in the briefcase" + play);
             Play.Do("click Close");
