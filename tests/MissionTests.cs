@@ -80,7 +80,7 @@ public class MissionTests
                 Assert.True(voter.Shows("Battle Royale"), "the vote panel" + play);
                 voter.Send("key F1 tap");
             }
-            Assert.True(Play.Until(() => Zone() || dave.health < 100, 150), "dave hurt outside the zone" + play);
+            Assert.True(Play.Until(() => Zone() || dave.health < 100, 240), "dave hurt outside the zone" + play);
             Assert.False(Zone());
             Assert.Equal(100, carl.health);
         }

@@ -45,9 +45,10 @@ public class SaveTests
             Play.Do("key Mouse2 tap");
             Play.Do("click ATM");
             Assert.True(Play.Until(() => Play.Shows("$0")), "the ATM" + play);
-            Play.Do("type Amount 100");
+            // What is left after the gun and all the merchant's ammo (50 to 100 of it) can be under $100.
+            Play.Do("type Amount 50");
             Play.Do("click Deposit");
-            Assert.True(Play.Until(() => Play.Shows("$100")), "deposited" + play);
+            Assert.True(Play.Until(() => Play.Shows("$50")), "deposited" + play);
             Play.Do("click Close");
             play.WalkTo(dave.GetPosition(), 6);
             Play.Aim(dave.GetPosition() + new Vector3(0, 1.5f, 0));
