@@ -176,9 +176,12 @@ sealed partial class Play
         string steer = "";
         Assert.True(Until(() =>
         {
-            bool near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Any(p => !p.curVehicle && p != carl && p.isActiveAndEnabled && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25);
-            float speed = car.positionRB.velocity.magnitude, most = near ? 2 : 7;
-            Do("key W " + (speed > most ? "up" : "down"));
+            // Near bots on foot the car slows down, and it stops for one in its way: a bot hit is hurt (a crime) and fights back.
+            ShPlayer[] near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => !p.curVehicle && p != carl && p.isActiveAndEnabled
+                && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25).ToArray();
+            bool inWay = near.Any(p => Vector3.Distance(p.GetPosition(), car.GetPosition()) < 15 && Vector3.Angle(car.GetRotationT().forward, p.GetPosition() - car.GetPosition()) < 45);
+            float speed = car.positionRB.velocity.magnitude, most = inWay ? 0 : near.Length > 0 ? 2 : 7;
+            Do("key W " + (speed < most ? "down" : "up"));
             Do("key S " + (speed > most + 1 ? "down" : "up"));
             Vector3 way = target - car.GetPosition();
             float turn = Mathf.DeltaAngle(car.GetRotation().eulerAngles.y, Mathf.Atan2(way.x, way.z) * Mathf.Rad2Deg);
@@ -188,8 +191,8 @@ sealed partial class Play
                 Do("key " + (steer == "" ? key + " down" : steer + " up"));
                 steer = steer == "" ? key : "";
             }
-            return way.magnitude < distance;
-        }, seconds), "drove" + this);
+            return way.magnitude < distance || !carl.curVehicle;
+        }, seconds) && carl.curVehicle, "drove" + this);
         if (steer != "")
             Do("key " + steer + " up");
         Do("key W up");
