@@ -75,4 +75,16 @@ public class BotTests
             Assert.True(Play.Until(() => Vector3.Distance(employer.GetPosition(), origin) < 2, 60), "back in its place" + play);
         }
     }
+
+    [Fact]
+    public void ACriminalBotHoldsUpABot()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            // Near the bots' path a criminal bot holds one of them up: its hands go up.
+            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+            Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 400), "hands up" + play);
+        }
+    }
 }
