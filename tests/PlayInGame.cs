@@ -180,7 +180,8 @@ sealed partial class Play
             ShPlayer[] near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => !p.curVehicle && p != carl && p.isActiveAndEnabled
                 && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25).ToArray();
             bool inWay = near.Any(p => Vector3.Distance(p.GetPosition(), car.GetPosition()) < 15 && Vector3.Angle(car.GetRotationT().forward, p.GetPosition() - car.GetPosition()) < 45);
-            float speed = car.positionRB.velocity.magnitude, most = inWay ? 0 : near.Length > 0 ? 2 : 7;
+            // The speed along the car's heading: braking (S) on from a stop would reverse it.
+            float speed = Vector3.Dot(car.positionRB.velocity, car.GetRotationT().forward), most = inWay ? 0 : near.Length > 0 ? 2 : 7;
             Do("key W " + (speed < most ? "down" : "up"));
             Do("key S " + (speed > most + 1 ? "down" : "up"));
             Vector3 way = target - car.GetPosition();
@@ -197,7 +198,7 @@ sealed partial class Play
             Do("key " + steer + " up");
         Do("key W up");
         Do("key S down");
-        Until(() => car.positionRB.velocity.magnitude < 1, 10);
+        Until(() => Vector3.Dot(car.positionRB.velocity, car.GetRotationT().forward) < 1, 10);
         Do("key S up");
     }
 
