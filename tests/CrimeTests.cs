@@ -22,6 +22,8 @@ public class CrimeTests
         // Dave's punch may have knocked carl down: he cannot look up until he stands.
         Assert.True(Play.Until(() => carl.GetStance() == StanceIndex.Stand), "carl stands" + play);
         play.Take("Handcuffs", 1);
+        // Twice dave was found some 10 m from carl in these tests: carl steps up to him again.
+        play.WalkTo(dave.GetPosition(), 2.5f);
         play.Hit(dave, dave.IsArrested, "cuffed");
         Assert.True(other.Shows("You've been arrested"), "dave's arrest" + play);
     }
