@@ -168,20 +168,21 @@ sealed partial class Play
     }
 
     /// <summary>Carl steers the car he drives toward the target with A and D, and stops within distance of it.
-    /// With a bot on foot within 25 m he brakes (S) to 2 m/s: a bot walking into a faster car is hurt by carl, an assault.</summary>
+    /// With a bot on foot within 25 m he brakes (S) to 2 m/s, and he stops for one in his way: a bot hit is hurt by carl
+    /// (a crime) and fights back. The drive ends early should carl be out of the car.</summary>
     public void Drive(Vector3 target, float distance, float seconds)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
         ShVehicle car = carl.curVehicle;
         string steer = "";
+        // The speed along the car's heading: braking (S) on from a stop would reverse it.
+        System.Func<float> forward = () => Vector3.Dot(car.positionRB.velocity, car.GetRotationT().forward);
         Assert.True(Until(() =>
         {
-            // Near bots on foot the car slows down, and it stops for one in its way: a bot hit is hurt (a crime) and fights back.
             ShPlayer[] near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => !p.curVehicle && p != carl && p.isActiveAndEnabled
                 && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25).ToArray();
             bool inWay = near.Any(p => Vector3.Distance(p.GetPosition(), car.GetPosition()) < 15 && Vector3.Angle(car.GetRotationT().forward, p.GetPosition() - car.GetPosition()) < 45);
-            // The speed along the car's heading: braking (S) on from a stop would reverse it.
-            float speed = Vector3.Dot(car.positionRB.velocity, car.GetRotationT().forward), most = inWay ? 0 : near.Length > 0 ? 2 : 7;
+            float speed = forward(), most = inWay ? 0 : near.Length > 0 ? 2 : 7;
             Do("key W " + (speed < most ? "down" : "up"));
             Do("key S " + (speed > most + 1 ? "down" : "up"));
             Vector3 way = target - car.GetPosition();
@@ -198,7 +199,7 @@ sealed partial class Play
             Do("key " + steer + " up");
         Do("key W up");
         Do("key S down");
-        Until(() => Vector3.Dot(car.positionRB.velocity, car.GetRotationT().forward) < 1, 10);
+        Until(() => forward() < 1, 10);
         Do("key S up");
     }
 
