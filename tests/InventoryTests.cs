@@ -261,7 +261,7 @@ public class InventoryTests
             Assert.True(Play.Until(() => carl.playerInventory.MyMoneyCount() == 800 && Play.Shows("$200") && Play.Shows("$800")), "withdraw" + play);
             Play.Do("click Close");
 
-            play.WalkTo(dave.GetPosition(), 2);
+            play.StepUpTo(dave, 2);
             Assert.True(Play.Until(() =>
             {
                 Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));

@@ -51,10 +51,7 @@ sealed partial class Play
     public void FaceEachOther(Child other, float distance)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Player("dave");
-        // Carl slides on up to 2.5 m after letting go of W: he stops short of that and then steps up from
-        // standing (a slower, shorter slide), so that he does not bump dave away.
-        WalkTo(dave.GetPosition(), distance + 2.5f);
-        WalkTo(dave.GetPosition(), distance);
+        StepUpTo(dave, distance);
         Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
         Vector3 to = carl.GetPosition() - dave.GetPosition();
         System.Func<float> off = () => Mathf.DeltaAngle(dave.GetRotation().eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
@@ -73,6 +70,26 @@ sealed partial class Play
         other.Send("key Mouse2 tap");
         Assert.True(other.Shows("Button Trade"), "dave's actions" + this);
         other.Send("click Trade");
+    }
+
+    /// <summary>Carl walks up to the player, the last 6 m in short steps from standing: the other clients' copy of carl
+    /// runs on past where he stops until their next update of him, and at a walk it would bump the player away.</summary>
+    public void StepUpTo(ShPlayer target, float distance)
+    {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+        WalkTo(target.GetPosition(), distance + 6);
+        Assert.True(Until(() =>
+        {
+            if (Vector3.Distance(carl.GetPosition(), target.GetPosition()) < distance)
+                return true;
+            Face(target.GetPosition());
+            Do("key W down");
+            float time = Time.time;
+            Until(() => Time.time > time + 0.1f);
+            Do("key W up");
+            Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
+            return false;
+        }, 30), "stepped up" + this);
     }
 
     /// <summary>Carl and dave on one server, dave's server info closed, not on the same spawn point.</summary>
@@ -102,12 +119,15 @@ sealed partial class Play
         }, 60), "killed" + this);
     }
 
-    /// <summary>Carl aims at the player's head and uses what he holds until it is done: a use along a view the
-    /// server has not heard of yet misses, and is tried again.</summary>
+    /// <summary>Carl steps up to the player, aims at his head and uses what he holds until it is done: a use along a view
+    /// the server has not heard of yet misses, and is tried again, as is one at a player a bump has pushed away.</summary>
     public void Hit(ShPlayer target, System.Func<bool> done, string what)
     {
+        ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
         Assert.True(Until(() =>
         {
+            if (Vector3.Distance(carl.GetPosition(), target.GetPosition()) > 2.5f)
+                StepUpTo(target, 2.5f);
             Aim(target.GetPosition() + new Vector3(0, 3.3f, 0));
             Do("key Mouse0 tap");
             return Until(done, 2);
