@@ -261,13 +261,7 @@ public class InventoryTests
             Assert.True(Play.Until(() => carl.playerInventory.MyMoneyCount() == 800 && Play.Shows("$200") && Play.Shows("$800")), "withdraw" + play);
             Play.Do("click Close");
 
-            play.StepUpTo(dave, 2);
-            Assert.True(Play.Until(() =>
-            {
-                Play.Aim(dave.GetPosition() + new Vector3(0, 3.3f, 0));
-                Play.Do("key Mouse0 tap");
-                return Play.Until(() => carl.wantedLevel > 0, 1);
-            }), "a punch makes carl wanted" + play);
+            play.Hit(dave, () => carl.wantedLevel > 0, "a punch makes carl wanted");
             play.WalkTo(atm, 4);
             play.Use(atm, "ATM");
             Assert.True(Play.Until(() => Play.Shows("Account Locked")), "locked" + play);
