@@ -65,11 +65,12 @@ public class InventoryTests
             other.Send("click Drop Inventory");
             Click(other, "Money", "Give All");
             other.Send("click Close");
-            other.Send("key W down");
+            // Dave steps away from carl, so that the briefcase, not dave, stands between them.
+            string away = Vector3.Dot(dave.GetRotation() * Vector3.forward, carl.GetPosition() - dave.GetPosition()) > 0 ? "S" : "W";
+            other.Send("key " + away + " down");
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Briefcase") && Vector3.Distance(dave.GetPosition(), e.GetPosition()) > 3)), "dave steps away" + play);
-            other.Send("key W up");
+            other.Send("key " + away + " up");
             ShEntity briefcase = Scene.gameMan.clNetMan.entities.First(e => e.name.StartsWith("Briefcase"));
-            // Carl walks straight at it and stops 4.5 m off, not at a spot on its far side: dave may stand in the way.
             play.WalkTo(briefcase.GetPosition(), 4.5f);
             play.Use(briefcase.GetPosition() + new Vector3(0, 0.3f, 0), "View");
             Assert.True(Play.Until(() => carl.otherEntity == briefcase && briefcase.inventory.MyMoneyCount() == 1000), "dave's money in the briefcase" + play);
