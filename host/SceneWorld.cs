@@ -87,7 +87,7 @@ static partial class Scene
             new PrefabArray { prefabArray = new[] { Prefab("Car") } },
             new PrefabArray { prefabArray = new[] { Prefab("PoliceCar") } }
         };
-        Vector3 jailPosition = new Vector3(-170, 0, 170);
+        Vector3 jailPosition = new Vector3(-60, 0, 55);
 
         Set(gameMan,
             "spacesT", spacesT,

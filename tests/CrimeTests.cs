@@ -1,10 +1,11 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CrimeTests
 {
-    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0);
+    static readonly Vector3 employer = new Vector3(-20, 2, 20), head = new Vector3(0, 3.3f, 0), car = new Vector3(-40, 1.5f, -27), round = new Vector3(-30, 0, -6), jail = new Vector3(-60, 0, 55);
 
     /// <summary>Carl takes the police job; dave, faced by carl, hits him (assault) and carl handcuffs him.</summary>
     static void Arrest(Play play, Child other, ShPlayer carl, ShPlayer dave)
@@ -26,6 +27,54 @@ public class CrimeTests
         play.Take("Handcuffs", 1);
         play.Hit(dave, dave.IsArrested, "cuffed");
         Assert.True(other.Shows("You've been arrested"), "dave's arrest" + play);
+    }
+
+    /// <summary>Carl places cuffed dave in the police car, drives him to the jail, takes him out there and jails him.</summary>
+    static void Jail(Play play, ShPlayer carl, ShPlayer dave)
+    {
+        // Carl must have sat in the police car to place dave in it. He goes by way of a point north of the processor,
+        // which may stand in the straight way.
+        play.WalkTo(round, 2);
+        play.WalkTo(car + new Vector3(0, 0, 6), 1);
+        play.Use(car, "Drive");
+        Assert.True(Play.Until(() => carl.curVehicle), "in the police car" + play);
+        play.Use(car, "Get Out");
+        Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
+        // Out on the car's left (west): around it, not through it.
+        play.WalkTo(car + new Vector3(-6, 0, 6), 1);
+        play.StepUpTo(dave, 3.3f);
+        play.Use(dave.GetPosition() + head, "Place In Car");
+        Assert.True(Play.Until(() => dave.curVehicle), "placed in the car" + play);
+        play.WalkTo(round, 2);
+        play.WalkTo(car + new Vector3(0, 0, 6), 1);
+        play.Use(car, "Drive");
+        Assert.True(Play.Until(() => carl.curVehicle), "driving" + play);
+        ShVehicle police = carl.curVehicle;
+        play.Drive(jail + new Vector3(0, 0, -25), 8, 120);
+        play.Use(police.GetPosition() + Vector3.up, "Get Out");
+        Assert.True(Play.Until(() => !carl.curVehicle), "out" + play);
+        // Carl, standing still, aims at seated dave's head above the car's roof, again should he miss it.
+        Play.Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
+        Vector3 seat = dave.GetPosition(), last = seat;
+        Assert.True(Play.Until(() =>
+        {
+            Play.Aim(dave.originT.position);
+            Play.Do("key Mouse2 tap");
+            if (Play.Until(() => Play.Shows("Remove From Car"), 2))
+                return true;
+            Play.Do("key Escape tap");
+            return false;
+        }), "Remove From Car" + play);
+        Play.Do("click Remove From Car");
+        // Carl's copy of dave steps out beside the car: carl waits until it stands still.
+        float since = Time.time;
+        Assert.True(Play.Until(() =>
+        {
+            if (dave.GetPosition() != last)
+                (last, since) = (dave.GetPosition(), Time.time);
+            return last != seat && Time.time > since + 1;
+        }), "removed" + play);
+        play.Use(dave.GetPosition() + head, "Jail");
     }
 
     [Fact]
@@ -169,6 +218,50 @@ public class CrimeTests
             Play.Do("click Close");
             play.Use(dave.GetPosition() + head, "Drug Test");
             Assert.True(Play.Until(() => Play.Shows("Test Positive: Intoxicated")), "drug test" + play);
+            // Jailed for the contraband and the intoxication (90 s), dave is freed when his time is up.
+            Jail(play, carl, dave);
+            Assert.True(other.Shows("00:01:"), "jailed" + play);
+            Assert.True(Play.Until(() => Vector3.Distance(dave.GetPosition(), jail) > 30, 120), "freed" + play);
+        }
+    }
+
+    [Fact]
+    public void AJailedPlayerGetsTheRewardForGoalsKeepsHisTimeAcrossAServerRestartAndBreaksOut()
+    {
+        using (Play play = new Play())
+        {
+            Child other = play.Both();
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
+            Arrest(play, other, carl, dave);
+            int money = carl.playerInventory.MyMoneyCount();
+            Jail(play, carl, dave);
+            Assert.True(other.Shows("00:02:1") && Play.Until(() => carl.playerInventory.MyMoneyCount() == money + 70), "jailed, half the fine paid" + play);
+            // Carl walks the ball into the black goal, going round north of it and of dave, until white has scored three
+            // times: dave, jailed and white, gets the reward. A bot walking by may play with the ball too.
+            Text score = Scene.gameMan.jail.transform.Find("Scores").Find("WhiteScore").GetComponent<Text>();
+            bool scored = false;
+            Assert.True(Play.Until(() =>
+            {
+                foreach (Vector3 at in new[] { new Vector3(-9, 0, 10), new Vector3(-9, 0, 0), new Vector3(9, 0, 0) })
+                    play.WalkTo(jail + at, 1);
+                scored |= Play.Until(() => score.text != "0", 3);
+                return other.Shows("150 Money", 1);
+            }, 240) && scored, "the reward" + play);
+            // Dave leaves, the server restarts, and dave logs in again: he is still in jail, his time running on.
+            other.Send("key Escape tap");
+            Assert.True(other.Shows("Button Disconnect"), "dave's pause menu" + play);
+            other.Send("click Disconnect");
+            Assert.True(other.Shows("Singleplayer"), "dave left" + play);
+            play.RestartServer();
+            foreach (string command in new[] { "click Multiplayer", "click Localhost", "type Username dave", "type Password secret", "click Confirm" })
+                other.Send(command);
+            Assert.True(other.Shows("Welcome to Server"), "dave back" + play);
+            other.Send("click Close");
+            Assert.True(other.Shows("00:0"), "still jailed" + play);
+            other.Send("key S down");
+            Assert.True(other.Shows("Committed Crime: Prison Break"), "prison break" + play);
+            other.Send("key S up");
+            Assert.False(other.Shows("00:0", 2), "timer stopped" + play);
         }
     }
 }

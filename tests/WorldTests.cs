@@ -19,7 +19,7 @@ public class WorldTests
             ShPlayer carl = play.Carl();
             ShEntity door = Entity<ShDoor>();
             Assert.True(Play.Until(() => door.gameObject.activeSelf), "the door near the spawn is activated" + play);
-            Assert.False(Entity<ShJail>().gameObject.activeSelf);
+            Assert.False(Entity<ShExit>().gameObject.activeSelf);
 
             Child other = play.Dave();
             ShPlayer dave = Play.Player("dave");
