@@ -218,8 +218,9 @@ sealed partial class Play
         if (steer != "")
             Do("key " + steer + " up");
         Do("key W up");
+        // Coasting hardly brakes when slow: the car would roll on.
         Do("key S down");
-        Until(() => forward() < 1, 10);
+        Until(() => forward() < 0.1f, 10);
         Do("key S up");
     }
 
