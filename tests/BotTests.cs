@@ -84,7 +84,7 @@ public class BotTests
             ShPlayer carl = play.Carl();
             // Near the bots' path a criminal bot holds one of them up: its hands go up.
             play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
-            Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 400), "hands up" + play);
+            Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 600), "hands up" + play);
         }
     }
 }

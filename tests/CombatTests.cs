@@ -41,7 +41,7 @@ public class CombatTests
             short ammo = gun.ammoItem.index;
             int bought = carl.inventory.MyItemCount(ammo);
 
-            play.WalkTo(dave.GetPosition(), 6);
+            play.StepUpTo(dave, 6);
             Play.Aim(dave.GetPosition() + new Vector3(0, 1.5f, 0));
             Play.Do("key Mouse0 tap");
             Assert.True(Play.Until(() => dave.health < 100), "a body hit" + play);
@@ -77,7 +77,7 @@ public class CombatTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             BuyGun(play);
-            play.WalkTo(dave.GetPosition(), 6);
+            play.StepUpTo(dave, 6);
             play.Kill(dave);
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.Any(e => e.name.StartsWith("Briefcase"))), "a briefcase" + play);
             Assert.True(other.Shows("carl murdered dave") && other.Shows("00:00:0"), "dave's respawn timer" + play);
@@ -94,7 +94,7 @@ public class CombatTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.Buy("Grenade", "Flashbang", "Crate Kit", "Seed");
-            play.WalkTo(dave.GetPosition(), 10);
+            play.StepUpTo(dave, 10);
             play.Take("Grenade", 1);
             Play.Aim(dave.GetPosition());
             Play.Do("key Mouse0 tap");

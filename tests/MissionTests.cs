@@ -54,7 +54,7 @@ public class MissionTests
             float radius = zone.radius;
             Assert.True(Play.Until(() => zone.radius < radius - 1), "the zone shrinks" + play);
 
-            play.WalkTo(dave.GetPosition(), 6);
+            play.StepUpTo(dave, 6);
             play.Kill(dave);
             Assert.True(Play.Until(() => !Zone() && !Scene.gameMan.UI.counter && Scene.gameMan.currentMission == null), "the mission ends" + play);
         }

@@ -50,7 +50,7 @@ public class SaveTests
             Play.Do("click Deposit");
             Assert.True(Play.Until(() => Play.Shows("$50")), "deposited" + play);
             Play.Do("click Close");
-            play.WalkTo(dave.GetPosition(), 6);
+            play.StepUpTo(dave, 6);
             Play.Aim(dave.GetPosition() + new Vector3(0, 1.5f, 0));
             Play.Do("key Mouse0 tap");
             Assert.True(Play.Until(() => carl.offenses.Count > 0), "an offense" + play);
