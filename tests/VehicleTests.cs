@@ -148,8 +148,9 @@ public class VehicleTests
             play.WalkTo(new Vector3(-40, 0, -21), 1);
             play.Use(police.GetPosition() + body, "Drive");
             Assert.True(Play.Until(() => carl.curVehicle), "carl drives" + play);
-            // He stops some 12 m from the traffic's south side (one way, east along z = -96), facing it.
-            play.Drive(new Vector3(0, 0, -82), 3, 90);
+            // He stops some 8 m from the traffic's south side (one way, east along z = -96), facing it, and clear of the
+            // bots' path (z = -80) and the intersection: a bot walking into the car would be hurt by carl.
+            play.Drive(new Vector3(-20, 0, -88), 2, 90);
             // From the driver's seat he looks straight down at the car.
             play.Use(carl.originT.position + Vector3.down * 2, "Siren On");
             // A car driving by in front of the siren pulls over: it steers right, south off its lane.
