@@ -87,4 +87,44 @@ public class BotTests
             Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 600), "hands up" + play);
         }
     }
+
+    [Fact]
+    public void APoliceBotArrestsAWantedPlayer()
+    {
+        using (Play play = new Play())
+        {
+            play.Both();
+            ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
+            // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
+            // one that sees him comes with handcuffs.
+            play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault");
+            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+            Assert.True(Play.Until(() => carl.IsHandcuffed(), 600), "arrested" + play);
+            Assert.True(Play.Shows("You've been arrested"), "told" + play);
+        }
+    }
+
+    [Fact]
+    public void ABotOutOfEveryPlayersRangeIsDespawnedAndSpawnsAgainFromThePool()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            // Of the bots' spawn points only the south-west corner is in carl's range here: a bot seen again on his
+            // client first shows up there, as a spawn from the pool, once it has walked out of his range.
+            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+            Vector3 corner = new Vector3(-80, 0, -80);
+            Dictionary<short, Vector3> seen = new Dictionary<short, Vector3>();
+            HashSet<short> left = new HashSet<short>();
+            Assert.True(Play.Until(() =>
+            {
+                ShPlayer[] bots = Bots(carl).OfType<ShPlayer>().ToArray();
+                // Gone from the edge of his range (x or z = 64), not fallen near him.
+                left.UnionWith(seen.Where(b => !bots.Any(o => o.ID == b.Key) && Mathf.Max(b.Value.x, b.Value.z) > 40).Select(b => b.Key));
+                ShPlayer[] back = bots.Where(b => left.Remove(b.ID)).ToArray();
+                seen = bots.ToDictionary(b => b.ID, b => b.GetPosition());
+                return back.Any(b => Vector3.Distance(b.GetPosition(), corner) < 3);
+            }, 600), "a bot back from the pool" + play);
+        }
+    }
 }
