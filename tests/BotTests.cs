@@ -127,4 +127,36 @@ public class BotTests
             }, 600), "a bot back from the pool" + play);
         }
     }
+
+    [Fact]
+    public void ABotStuckOnACarAcrossItsPathBacksOff()
+    {
+        using (Play play = new Play())
+        {
+            ShPlayer carl = play.Carl();
+            ShVehicle car = Scene.gameMan.clNetMan.entities.OfType<ShVehicle>().First(v => Vector3.Distance(v.GetPosition(), new Vector3(-30, 0, -30)) < 2);
+            play.WalkTo(new Vector3(-24, 0, -30), 1);
+            play.Use(car.GetPosition() + Vector3.up, "Drive");
+            Assert.True(Play.Until(() => carl.curVehicle == car), "carl drives" + play);
+            // Carl leaves it heading west across the bots' path (north and south along x = -80): a car does not slide sideways.
+            play.Drive(new Vector3(-84, 0, -30), 4, 90);
+            play.Use(car.GetPosition() + Vector3.up, "Get Out");
+            Assert.True(Play.Until(() => !carl.curVehicle), "carl out" + play);
+            play.WalkTo(new Vector3(-60, 0, -30), 2);
+            // A bot walking into its side stands stuck, and backs off for a second (over half a meter in half a second, against
+            // its facing).
+            Dictionary<ShPlayer, Vector3> before = new Dictionary<ShPlayer, Vector3>();
+            float next = 0;
+            Assert.True(Play.Until(() =>
+            {
+                if (Time.time < next)
+                    return false;
+                next = Time.time + 0.5f;
+                ShPlayer[] near = Bots(carl).OfType<ShPlayer>().Where(b => Vector3.Distance(b.GetPosition(), car.GetPosition()) < 8).ToArray();
+                bool backs = near.Any(b => before.ContainsKey(b) && Vector3.Dot(b.GetPosition() - before[b], b.GetRotationT().forward) < -0.6f);
+                before = near.ToDictionary(b => b, b => b.GetPosition());
+                return backs;
+            }, 600), "a bot backs off" + play);
+        }
+    }
 }
