@@ -134,7 +134,7 @@ public class BotTests
         using (Play play = new Play())
         {
             ShPlayer carl = play.Carl();
-            ShVehicle car = Scene.gameMan.clNetMan.entities.OfType<ShVehicle>().First(v => Vector3.Distance(v.GetPosition(), new Vector3(-30, 0, -30)) < 2);
+            ShVehicle car = VehicleTests.Car(new Vector3(-30, 0, -30));
             play.WalkTo(new Vector3(-24, 0, -30), 1);
             play.Use(car.GetPosition() + Vector3.up, "Drive");
             Assert.True(Play.Until(() => carl.curVehicle == car), "carl drives" + play);

@@ -7,7 +7,7 @@ public class VehicleTests
 {
     static readonly Vector3 body = new Vector3(0, 1, 0);
 
-    static ShVehicle Car(Vector3 place)
+    internal static ShVehicle Car(Vector3 place)
     {
         return Scene.gameMan.clNetMan.entities.OfType<ShVehicle>().FirstOrDefault(v => Vector3.Distance(v.GetPosition(), place) < 2);
     }
