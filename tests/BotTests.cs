@@ -112,19 +112,28 @@ public class BotTests
             ShPlayer carl = play.Carl();
             // Of the bots' spawn points only the south-west corner is in carl's range here: a bot seen again on his
             // client first shows up there, as a spawn from the pool, once it has walked out of his range.
-            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
             Vector3 corner = new Vector3(-80, 0, -80);
             Dictionary<short, Vector3> seen = new Dictionary<short, Vector3>();
             HashSet<short> left = new HashSet<short>();
-            Assert.True(Play.Until(() =>
+            bool back = false;
+            for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); !back && clock.Elapsed.TotalSeconds < 600;)
             {
-                ShPlayer[] bots = Bots(carl).OfType<ShPlayer>().ToArray();
-                // Gone from the edge of his range (x or z = 64), not fallen near him.
-                left.UnionWith(seen.Where(b => !bots.Any(o => o.ID == b.Key) && Mathf.Max(b.Value.x, b.Value.z) > 40).Select(b => b.Key));
-                ShPlayer[] back = bots.Where(b => left.Remove(b.ID)).ToArray();
-                seen = bots.ToDictionary(b => b.ID, b => b.GetPosition());
-                return back.Any(b => Vector3.Distance(b.GetPosition(), corner) < 3);
-            }, 600), "a bot back from the pool" + play);
+                // Should carl be killed there, he respawns in the middle and walks back.
+                Play.Until(() => !carl.IsDead(), 30);
+                play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+                seen.Clear();
+                left.Clear();
+                back = Play.Until(() =>
+                {
+                    ShPlayer[] bots = Bots(carl).OfType<ShPlayer>().ToArray();
+                    // Gone from the edge of his range (x or z = 64), not fallen near him.
+                    left.UnionWith(seen.Where(b => !bots.Any(o => o.ID == b.Key) && Mathf.Max(b.Value.x, b.Value.z) > 40).Select(b => b.Key));
+                    ShPlayer[] returned = bots.Where(b => left.Remove(b.ID)).ToArray();
+                    seen = bots.ToDictionary(b => b.ID, b => b.GetPosition());
+                    return carl.IsDead() || returned.Any(b => Vector3.Distance(b.GetPosition(), corner) < 3);
+                }, 600 - (float)clock.Elapsed.TotalSeconds) && !carl.IsDead();
+            }
+            Assert.True(back, "a bot back from the pool" + play);
         }
     }
 
