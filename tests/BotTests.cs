@@ -95,11 +95,18 @@ public class BotTests
         {
             play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-            // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
-            // one that sees him comes with handcuffs.
-            play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault");
-            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
-            Assert.True(Play.Until(() => carl.IsHandcuffed(), 600), "arrested" + play);
+            bool arrested = false;
+            for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); !arrested && clock.Elapsed.TotalSeconds < 600;)
+            {
+                // Should carl be killed among the bots, he respawns with no offenses: he assaults dave again and walks back.
+                Play.Until(() => !carl.IsDead(), 30);
+                // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
+                // one that sees him comes with handcuffs.
+                play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault");
+                play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+                arrested = Play.Until(() => carl.IsHandcuffed() || carl.IsDead(), 600 - (float)clock.Elapsed.TotalSeconds) && !carl.IsDead();
+            }
+            Assert.True(arrested, "arrested" + play);
             Assert.True(Play.Shows("You've been arrested"), "told" + play);
         }
     }
