@@ -12,6 +12,23 @@ public class BotTests
             .ToArray();
     }
 
+    /// <summary>
+    /// Carl walks to the bots' path and waits there, up to 600 s, until done. Should he be killed there, he respawns,
+    /// redoes what his death undid (ready) and walks back.
+    /// </summary>
+    static bool AmongTheBots(Play play, ShPlayer carl, System.Action ready, System.Func<bool> done)
+    {
+        for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 600;)
+        {
+            Play.Until(() => !carl.IsDead(), 30);
+            ready();
+            play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
+            if (Play.Until(() => done() || carl.IsDead(), 600 - (float)clock.Elapsed.TotalSeconds) && !carl.IsDead())
+                return true;
+        }
+        return false;
+    }
+
     [Fact]
     public void BotsAndTrafficAppearAroundThePlayerAndMoveAlongTheWaypoints()
     {
@@ -95,18 +112,9 @@ public class BotTests
         {
             play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-            bool arrested = false;
-            for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); !arrested && clock.Elapsed.TotalSeconds < 600;)
-            {
-                // Should carl be killed among the bots, he respawns with no offenses: he assaults dave again and walks back.
-                Play.Until(() => !carl.IsDead(), 30);
-                // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
-                // one that sees him comes with handcuffs.
-                play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault");
-                play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
-                arrested = Play.Until(() => carl.IsHandcuffed() || carl.IsDead(), 600 - (float)clock.Elapsed.TotalSeconds) && !carl.IsDead();
-            }
-            Assert.True(arrested, "arrested" + play);
+            // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
+            // one that sees him comes with handcuffs. A respawn clears his offenses: he assaults dave again.
+            Assert.True(AmongTheBots(play, carl, () => play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault"), carl.IsHandcuffed), "arrested" + play);
             Assert.True(Play.Shows("You've been arrested"), "told" + play);
         }
     }
@@ -122,25 +130,16 @@ public class BotTests
             Vector3 corner = new Vector3(-80, 0, -80);
             Dictionary<short, Vector3> seen = new Dictionary<short, Vector3>();
             HashSet<short> left = new HashSet<short>();
-            bool back = false;
-            for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); !back && clock.Elapsed.TotalSeconds < 600;)
+            // Should carl be killed there, he respawns in the middle: the watch starts again once he is back.
+            Assert.True(AmongTheBots(play, carl, () => { seen.Clear(); left.Clear(); }, () =>
             {
-                // Should carl be killed there, he respawns in the middle and walks back.
-                Play.Until(() => !carl.IsDead(), 30);
-                play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
-                seen.Clear();
-                left.Clear();
-                back = Play.Until(() =>
-                {
-                    ShPlayer[] bots = Bots(carl).OfType<ShPlayer>().ToArray();
-                    // Gone from the edge of his range (x or z = 64), not fallen near him.
-                    left.UnionWith(seen.Where(b => !bots.Any(o => o.ID == b.Key) && Mathf.Max(b.Value.x, b.Value.z) > 40).Select(b => b.Key));
-                    ShPlayer[] returned = bots.Where(b => left.Remove(b.ID)).ToArray();
-                    seen = bots.ToDictionary(b => b.ID, b => b.GetPosition());
-                    return carl.IsDead() || returned.Any(b => Vector3.Distance(b.GetPosition(), corner) < 3);
-                }, 600 - (float)clock.Elapsed.TotalSeconds) && !carl.IsDead();
-            }
-            Assert.True(back, "a bot back from the pool" + play);
+                ShPlayer[] bots = Bots(carl).OfType<ShPlayer>().ToArray();
+                // Gone from the edge of his range (x or z = 64), not fallen near him.
+                left.UnionWith(seen.Where(b => !bots.Any(o => o.ID == b.Key) && Mathf.Max(b.Value.x, b.Value.z) > 40).Select(b => b.Key));
+                ShPlayer[] back = bots.Where(b => left.Remove(b.ID)).ToArray();
+                seen = bots.ToDictionary(b => b.ID, b => b.GetPosition());
+                return back.Any(b => Vector3.Distance(b.GetPosition(), corner) < 3);
+            }), "a bot back from the pool" + play);
         }
     }
 
