@@ -70,6 +70,7 @@ public class MissionTests
             Child other = play.Both(), erin = play.Dave("erin");
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             // The admin's timescale of 2 halves the wait (about 220 s of game time) for the zone to shrink past the spawn points.
+            // A server slowed by many bots and cars (seen in CI) runs its game clock slower, so up to 600 s are allowed.
             Assert.True(Play.Until(() => carl.admin), "carl is an admin" + play);
             foreach (string command in new[] { "key Tab tap", "click Admin Panel", "click Timescale", "type Timescale 2", "click Send Timescale" })
                 Play.Do(command);
@@ -80,7 +81,7 @@ public class MissionTests
                 Assert.True(voter.Shows("Battle Royale"), "the vote panel" + play);
                 voter.Send("key F1 tap");
             }
-            Assert.True(Play.Until(() => Zone() || dave.health < 100, 240), "dave hurt outside the zone" + play);
+            Assert.True(Play.Until(() => Zone() || dave.health < 100, 600), "dave hurt outside the zone" + play);
             Assert.False(Zone());
             Assert.Equal(100, carl.health);
         }
