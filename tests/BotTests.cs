@@ -74,16 +74,36 @@ public class BotTests
             ShPlayer employer = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().First(p => p.name.StartsWith("Employer"));
             play.WalkTo(origin, 2.5f);
             play.Hit(employer, () => carl.health < 100, "the employer hits back");
-            // Carl goes into the building, out of the employer's reach: it walks back to its place.
-            // It may knock him down on the way, or beat him to death, which ends the fight as well.
-            play.WalkTo(new Vector3(40, 0, 30), 4, carl.IsDead, 40);
+            // Carl goes into the building, out of the employer's reach: it walks back to its place. On the way or at the door
+            // it may knock him down (he gets up, closes any menu the aim opened, and tries again), or beat him to death,
+            // which ends the fight as well.
+            Vector3 door = new Vector3(40, 0, 30);
+            Assert.True(Play.Until(() =>
+            {
+                if (carl.IsDead() || carl.GetStance() != StanceIndex.Stand)
+                    return carl.IsDead();
+                if (Scene.gameMan.UI.currentActionMenu)
+                    Play.Do("key Escape tap");
+                else if (Vector3.Distance(carl.GetPosition(), door) > 4)
+                    play.WalkTo(door, 4, carl.IsDead, 40);
+                else
+                {
+                    Play.Aim(door + new Vector3(0, 3, 0));
+                    Play.Aim(door + new Vector3(0, 3, 0));
+                    Play.Do("key Mouse2 tap");
+                    if (Play.Until(() => Play.Shows("Enter") || carl.IsDead(), 3) && !carl.IsDead())
+                    {
+                        Play.Do("click Enter");
+                        return Play.Until(() => carl.IsDead() || carl.currentPlace && carl.GetPosition().x > 900);
+                    }
+                }
+                return false;
+            }, 120), "inside" + play);
             Assert.True(Vector3.Distance(employer.GetPosition(), origin) > 2, "the employer followed" + play);
             if (carl.IsDead())
                 Assert.True(Play.Until(() => !carl.IsDead(), 30), "respawned" + play);
             else
             {
-                play.Use(new Vector3(40, 3, 30), "Enter");
-                Assert.True(Play.Until(() => carl.currentPlace && carl.GetPosition().x > 900), "inside" + play);
                 Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShExit>().Any(e => e.isActiveAndEnabled)), "the exit" + play);
                 play.Use(new Vector3(1000, 2, -12), "Exit");
                 Assert.True(Play.Until(() => !carl.currentPlace), "outside" + play);
