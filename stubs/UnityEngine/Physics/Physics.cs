@@ -276,7 +276,7 @@ namespace UnityEngine
                 body.linearVelocity = With(body.linearVelocity, axis, 0f);
         }
 
-        /// <summary>Crude car: grounded wheels push along the body's forward, brake, steer it like a bicycle,
+        /// <summary>Crude car: grounded wheels push along the body's forward, brake (and roll to a stop), steer it like a bicycle,
         /// hold it up on the suspension and cancel most sideways sliding.</summary>
         static void Drive(Rigidbody body, float dt)
         {
@@ -302,7 +302,8 @@ namespace UnityEngine
                     continue;
                 grounded++;
                 push += w.motorTorque / (w.radius * body.mass);
-                brake += w.brakeTorque / (w.radius * body.mass);
+                // A rolling wheel is damped a little (as Unity's wheelDampingRate does): a coasting car comes to rest.
+                brake += w.brakeTorque / (w.radius * body.mass) + 0.05f;
                 lift += w.radius + w.suspensionDistance * 0.5f - hit.distance;
                 if (w.steerAngle != 0f)
                 {
