@@ -149,8 +149,10 @@ public class VehicleTests
             play.Use(police.GetPosition() + body, "Drive");
             Assert.True(Play.Until(() => carl.curVehicle), "carl drives" + play);
             // He stops some 8 m from the traffic's south side (one way, east along z = -96), facing it, and clear of the
-            // bots' path (z = -80) and the intersection: a bot walking into the car would be hurt by carl.
-            play.Drive(new Vector3(-20, 0, -88), 2, 90);
+            // bots' path (z = -80) and the intersection: a bot walking into the car would be hurt by carl. The car (9 m long)
+            // stands between them: its nose clear of the cars' sides at z = -94.
+            play.Drive(new Vector3(-20, 0, -87), 1, 90);
+            Assert.True(police.GetPosition().z > -88.5f && police.GetPosition().z < -85, "parked between" + play);
             // From the driver's seat he looks straight down at the car.
             play.Use(carl.originT.position + Vector3.down * 2, "Siren On");
             // A car driving by in front of the siren pulls over: it steers right, south off its lane.
