@@ -137,9 +137,14 @@ static partial class Scene
         GameObject smoke = Obj("Smoke", prefabs), fire = Obj("Fire", prefabs);
         Vehicle<ShVehicle>("Car", smoke, fire);
         ShEmergencyVehicle police = Vehicle<ShEmergencyVehicle>("PoliceCar", smoke, fire, "Siren On|SirenOn", "Siren Off|SirenOff");
-        Transform siren = Child(police.transform, "Siren", new Vector3(0, 2.9f, 0));
-        Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren,
-            "policeLights", new Light[] { Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>() });
+        Transform siren = Child(police.transform, "Siren", new Vector3(0, 2.9f, 0), typeof(AudioSource));
+        // The siren's sound loops (a blank clip) and its light is off until the siren plays.
+        AudioSource sirenSound = siren.GetComponent<AudioSource>();
+        sirenSound.clip = AudioClip.Create("Siren", 1, 1, 8000, false);
+        sirenSound.loop = true;
+        Light sirenLight = Child(siren, "SirenLight", Vector3.forward, typeof(Light)).GetComponent<Light>();
+        sirenLight.enabled = false;
+        Set(police.GetComponent<ClEmergencyVehicle>(), "lightParent", siren, "policeLights", new Light[] { sirenLight }, "sirenSound", sirenSound);
 
         ShDoor door = Entity<ShDoor>("Door", GameMan.defaultLayer, Vector3.zero, "Plant Bomb|PlantBomb");
         Transform panel = Child(door.transform, "Panel", Vector3.zero);

@@ -191,6 +191,7 @@ static partial class Scene
         Set(trade, "myTradePanel", Panel(trade.transform, "MyTradePanel"));
         Buttons(trade, "FinalizeTrade");
         trade.confirmButton = B(trade, "ConfirmTrade");
+        trade.confirmButton.interactable = false;
         trade.confirmButtonText = trade.confirmButton.GetComponentInChildren<Text>(true);
 
         ATMMenu atm = Prefab<ATMMenu>("ATMMenu");

@@ -346,6 +346,7 @@ public class ClNetMan : NetMan
 
     private void HandsUp(NetworkReader reader)
     {
+        myPlayer.otherEntity = FindByID(reader.ReadInt16());
         gameMan.UI.ShowGameMessage("Hands up!");
     }
 

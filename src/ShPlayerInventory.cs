@@ -118,6 +118,7 @@ public class ShPlayerInventory : ShInventory
                 else
                 {
                     Debug.Log("MeToOther: Item count mismatch");
+                    return;
                 }
                 break;
 
@@ -131,6 +132,7 @@ public class ShPlayerInventory : ShInventory
                 else
                 {
                     Debug.Log("OtherToMe: Item count mismatch");
+                    return;
                 }
                 break;
 
@@ -144,6 +146,7 @@ public class ShPlayerInventory : ShInventory
                 else
                 {
                     Debug.Log("MeToTrade: Item count mismatch");
+                    return;
                 }
                 break;
 
@@ -157,6 +160,7 @@ public class ShPlayerInventory : ShInventory
                 else
                 {
                     Debug.Log("TradeToMe: Item count mismatch");
+                    return;
                 }
                 break;
 
@@ -195,6 +199,10 @@ public class ShPlayerInventory : ShInventory
 
                     player.otherEntity.inventory.RemoveFromMyItems(itemIndex, amount);
                     AddToMyItems(itemIndex, amount);
+                }
+                else
+                {
+                    return;
                 }
                 break;
 

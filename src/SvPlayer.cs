@@ -1470,7 +1470,9 @@ public class SvPlayer : SvMovable
         }
         else
         {
-            victim.svPlayer.SendToSelf(Channel.Reliable, ClPacket.HandsUp);
+            // The victim's client takes the robber as its other party: a robbery's moves are mirrored to it
+            // as moves between the two.
+            victim.svPlayer.SendToSelf(Channel.Reliable, ClPacket.HandsUp, player.ID);
         }
     }
 

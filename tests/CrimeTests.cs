@@ -167,6 +167,12 @@ public class CrimeTests
             Play.Do("click 1000");
             Play.Do("click Take All");
             Assert.True(Play.Until(() => carl.playerInventory.MyMoneyCount() == money + 1000), "robbed" + play);
+            // Dave's client takes the loss and plays on: it gets carl's chat after the robbery.
+            Assert.True(other.Shows("-1000 Money"), "dave's loss" + play);
+            Play.Do("click Close");
+            foreach (string command in new[] { "key T tap", "type Message thanks", "key Return tap" })
+                Play.Do(command);
+            Assert.True(other.Shows("carl: thanks"), "dave plays on" + play);
         }
     }
 

@@ -175,11 +175,18 @@ public class InventoryTests
             {
                 play.Trade(other);
                 Assert.True(Play.Until(() => Scene.gameMan.UI.currentMenu is TradeMenu), "trade menu" + play);
-                Click(null, "Money", "Give X");
-                Play.Do("type Amount 100");
-                Play.Do("click Okay");
+                // Confirm waits for the partner to finalize; carl's offer of more money than he holds is refused, and dave
+                // sees only the $100 carl gives then.
+                Assert.True(other.Shows("Button Confirm Trade (disabled)"), "confirm disabled" + play);
+                foreach (string amount in new[] { "5000", "100" })
+                {
+                    Click(null, "Money", "Give X");
+                    Play.Do("type Amount " + amount);
+                    Play.Do("click Okay");
+                }
                 Click(other, "Money", "Give 1");
                 Assert.True(Play.Until(() => dave.inventory.TradeMoneyCount() == 1 && carl.inventory.TradeMoneyCount() == 100), "offers" + play);
+                Assert.True(other.Shows("Money | 0 kg | 100\n"), "dave sees carl's offer" + play);
                 if (trade == 1)
                     break;
                 Play.Do("click Finalize Trade");

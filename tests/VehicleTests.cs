@@ -131,10 +131,13 @@ public class VehicleTests
             Assert.True(Play.Until(() => police.GetDriver() == dave), "dave drives" + play);
             // From the driver's seat he looks down at the car.
             other.Send("axis \"Mouse Y\" -30");
+            // On carl's client the siren's light shows only while the siren runs.
+            Light light = police.transform.Find("Siren").GetComponentInChildren<Light>(true);
+            Assert.False(light.enabled, "light off" + play);
             DaveUses(other, "Siren On", play);
-            Assert.True(Play.Until(() => police.siren), "siren on" + play);
+            Assert.True(Play.Until(() => police.siren && light.enabled), "siren on" + play);
             DaveUses(other, "Siren Off", play);
-            Assert.True(Play.Until(() => !police.siren), "siren off" + play);
+            Assert.True(Play.Until(() => !police.siren && !light.enabled), "siren off" + play);
         }
     }
 
