@@ -5,12 +5,16 @@ using Xunit;
 
 public class MissionTests
 {
+    /// <summary>Carl proposes it again until the vote starts: the server turns a proposal down while the last mission
+    /// runs, which may be a moment after carl's vote panel has closed.</summary>
     static void ProposeBattleRoyale(Play play)
     {
-        Play.Do("key Tab tap");
-        Play.Do("click Missions Panel");
-        Play.Do("click Battle Royale");
-        Assert.True(Play.Until(() => Scene.gameMan.UI.missionVote), "the vote panel" + play);
+        Assert.True(Play.Until(() =>
+        {
+            foreach (string command in new[] { "key Tab tap", "click Missions Panel", "click Battle Royale" })
+                Play.Do(command);
+            return Play.Until(() => Scene.gameMan.UI.missionVote, 3);
+        }), "the vote panel" + play);
     }
 
     static bool Zone()

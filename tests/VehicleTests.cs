@@ -154,9 +154,21 @@ public class VehicleTests
             // He stops some 8 m from the traffic's south side (one way, east along z = -96), facing it, and clear of the
             // bots' path (z = -80) and the intersection: a bot walking into the car would be hurt by carl. The car (9 m long)
             // stands between them: its nose clear of the cars' sides at z = -94.
-            play.Drive(new Vector3(-20, 0, -87), 1, 90);
+            play.Drive(new Vector3(-50, 0, -87), 1, 90);
             Assert.True(police.GetPosition().z > -88.5f && police.GetPosition().z < -85, "parked between" + play);
-            // From the driver's seat he looks straight down at the car.
+            // He waits for a car driving up the lane 10 to 30 m off, none standing in front of him (a car that stands
+            // there when the siren starts gives way without moving), then, from the driver's seat, looks straight down at
+            // the car for the siren.
+            float x = police.GetPosition().x;
+            Assert.True(Play.Until(() =>
+            {
+                (ShVehicle car, float from)[] lane = Scene.gameMan.clNetMan.entities.OfType<ShVehicle>()
+                    .Where(v => v != police && v.GetDriver() && Mathf.Abs(v.GetPosition().z + 95) < 2).Select(v => (v, v.GetPosition().x)).ToArray();
+                float time = Time.time;
+                Play.Until(() => Time.time > time + 0.5f);
+                return lane.All(c => Mathf.Abs(c.car.GetPosition().x - x) > 8)
+                    && lane.Any(c => c.car.GetPosition().x - c.from > 1.5f && x - c.car.GetPosition().x is > 10 and < 30);
+            }, 120), "a car coming" + play);
             play.Use(carl.originT.position + Vector3.down * 2, "Siren On");
             // A car driving by in front of the siren pulls over: it steers right, south off its lane.
             Assert.True(Play.Until(() => Scene.gameMan.clNetMan.entities.OfType<ShVehicle>().Any(v => v != police && v.GetDriver()
