@@ -620,7 +620,7 @@ public class SvPlayer : SvMovable
             while (enumerator.MoveNext())
             {
                 tmp = enumerator.Current;
-                if (tmp.x == minX || tmp.x == maxX || tmp.z == minZ || tmp.z == maxZ)
+                if (tmp.x == minX || tmp.x == maxX - 1 || tmp.z == minZ || tmp.z == maxZ - 1)
                 {
                     SpawnSector(tmp.x, tmp.z);
                 }
@@ -1490,6 +1490,12 @@ public class SvPlayer : SvMovable
     {
         SvView(otherID);
         CommitCrime(CrimeIndex.Robbery);
+        // Whatever came before (a hands-up, a surrender, handcuffs), the victim's client learns who robs it.
+        ShPlayer victim = netMan.FindByID<ShPlayer>(otherID);
+        if (victim && !victim.svPlayer.IsServerside())
+        {
+            victim.svPlayer.SendToSelf(Channel.Reliable, ClPacket.HandsUp, player.ID);
+        }
     }
 
     public void SvView(short otherID)

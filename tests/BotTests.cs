@@ -39,6 +39,18 @@ public class BotTests
             Dictionary<ShMovable, Vector3> start = Bots(carl).ToDictionary(b => b, b => b.GetPosition());
             Assert.True(Play.Until(() => start.Any(b => b.Key is ShPlayer && Vector3.Distance(b.Key.GetPosition(), b.Value) > 2)), "the bots walk" + play);
             Assert.True(Play.Until(() => start.Any(b => b.Key is ShVehicle && Vector3.Distance(b.Key.GetPosition(), b.Value) > 2)), "the cars drive" + play);
+            // Where the south-east corner nodes lie on the high-x edge of his range, and on no other edge, carl standing
+            // still sees bots or cars come in there anew.
+            play.WalkTo(new Vector3(40, 0, -70), 3, null, 40);
+            HashSet<ShMovable> shown = new HashSet<ShMovable>(Bots(carl));
+            Assert.True(Play.Until(() =>
+            {
+                ShMovable[] bots = Bots(carl);
+                bool spawned = bots.Any(b => !shown.Contains(b) && new[] { new Vector3(80, 0, -80), new Vector3(96, 0, -96) }
+                    .Any(node => Vector3.Distance(Vector3.Scale(b.GetPosition(), new Vector3(1, 0, 1)), node) < 4));
+                shown = new HashSet<ShMovable>(bots);
+                return spawned;
+            }, 60), "bots and cars spawn on the high-x edge" + play);
         }
     }
 

@@ -154,10 +154,13 @@ public class CrimeTests
             Child other = play.Both();
             ShPlayer carl = Scene.gameMan.clNetMan.myPlayer, dave = Play.Player("dave");
             play.Buy("Food");
-            play.StepUpTo(dave, 3f);
-            play.Use(dave.GetPosition() + head, "Hands Up");
-            Assert.True(Play.Until(() => carl.offenses.Any(o => o.GetCrimeIndex() == CrimeIndex.Robbery)), "robbery" + play);
-            Assert.True(other.Shows("Hands up!"), "dave told" + play);
+            // Dave holds carl up; then he surrenders by himself, so his client first learns of the robber from the rob.
+            play.FaceEachOther(other, 3f);
+            other.Send("key Mouse2 tap");
+            Assert.True(other.Shows("Button Hands Up"), "dave's actions" + play);
+            other.Send("click Hands Up");
+            Assert.True(other.Shows("Committed Crime: Robbery"), "robbery" + play);
+            Assert.True(Play.Until(() => Play.Shows("Hands up!")), "carl told" + play);
             other.Send("key Alpha6 tap");
             Assert.True(Play.Until(() => dave.IsSurrendered()), "surrendered" + play);
             play.Use(dave.GetPosition() + head, "Rob");
