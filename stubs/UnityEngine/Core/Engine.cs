@@ -78,9 +78,9 @@ namespace UnityEngine
             Time.Advance(Math.Min(seconds, Time.maximumDeltaTime));
             Input.BeginFrame();
             RunStarts();
-            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
+            while (Time.fixedClock + Time.fixedDeltaTime <= Time.frameTime)
             {
-                Time.fixedTime += Time.fixedDeltaTime;
+                Time.fixedClock += Time.fixedDeltaTime;
                 inFixedUpdate = true;
                 CallAll("FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);

@@ -3,7 +3,8 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float frameTime;
+        // Kept in double, as Unity keeps its clocks: late in a long run a float clock would not move by a small fixed step.
+        internal static double frameTime;
         static float frameDelta;
 
         public static float timeScale { get; set; } = 1f;
@@ -11,14 +12,15 @@ namespace UnityEngine
         /// <summary>At least 0.0001, as in Unity, so a timescale of 0 stops the fixed steps instead of looping on a zero step.</summary>
         public static float fixedDeltaTime { get { return fixedDelta; } set { fixedDelta = System.Math.Max(value, 0.0001f); } }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static float fixedTime { get; internal set; }
+        internal static double fixedClock;
+        public static float fixedTime { get { return (float)fixedClock; } }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
 
         public static float time
         {
-            get { return Engine.inFixedUpdate ? fixedTime : frameTime; }
+            get { return (float)(Engine.inFixedUpdate ? fixedClock : frameTime); }
         }
 
         public static float deltaTime
