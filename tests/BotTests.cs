@@ -131,9 +131,10 @@ public class BotTests
         using (Play play = new Play())
         {
             ShPlayer carl = play.Carl();
-            // Near the bots' path a criminal bot holds one of them up: its hands go up.
+            // Near the bots' path a criminal bot holds one of them up: its hands go up. One bot in ten spawns a criminal, which
+            // tries every 15 to 60 s, half the time, and a police victim does not give in: it may take minutes.
             play.WalkTo(new Vector3(-60, 0, -60), 3, null, 40);
-            Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 600), "hands up" + play);
+            Assert.True(Play.Until(() => Bots(carl).OfType<ShPlayer>().Any(b => b.IsSurrendered()), 900), "hands up" + play);
         }
     }
 
@@ -147,7 +148,7 @@ public class BotTests
             // Wanted for assault (level 1, on record for 700 s), carl draws more police among the bots near their path;
             // one that sees him comes with handcuffs. A respawn clears his offenses: he assaults dave again.
             Assert.True(AmongTheBots(play, carl, () => play.Hit(Play.Player("dave"), () => carl.wantedLevel == 1, "assault"), carl.IsHandcuffed), "arrested" + play);
-            Assert.True(Play.Shows("You've been arrested"), "told" + play);
+            Assert.True(Play.Until(() => Play.Shows("You've been arrested")), "told" + play);
         }
     }
 

@@ -189,7 +189,9 @@ sealed partial class Play
 
     /// <summary>Carl steers the car he drives toward the target with A and D, and stops within distance of it.
     /// With a bot on foot within 25 m he brakes (S) to 2 m/s, near the target to half its distance, and he stops for one in
-    /// his way: a bot hit is hurt by carl (a crime) and fights back. The drive ends early should carl be out of the car.</summary>
+    /// his way, up to 15 m ahead and within 3 m of the car's middle line (a bot hit is hurt by carl, a crime, and fights
+    /// back; a stream of bots crossing farther off would hold him up without end). The drive ends early should carl be out
+    /// of the car.</summary>
     public void Drive(Vector3 target, float distance, float seconds)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
@@ -201,7 +203,7 @@ sealed partial class Play
         {
             ShPlayer[] near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => !p.curVehicle && p != carl && p.isActiveAndEnabled
                 && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25).ToArray();
-            bool inWay = near.Any(p => Vector3.Distance(p.GetPosition(), car.GetPosition()) < 15 && Vector3.Angle(car.GetRotationT().forward, p.GetPosition() - car.GetPosition()) < 45);
+            bool inWay = near.Select(p => car.GetPositionT().InverseTransformPoint(p.GetPosition())).Any(p => Mathf.Abs(p.x) < 3 && p.z > 0 && p.z < 15);
             Vector3 way = target - car.GetPosition();
             // The last meters are slower, so that the car stops close to the target whatever its speed before.
             float speed = forward(), most = Mathf.Min(inWay ? 0 : near.Length > 0 ? 2 : 7, way.magnitude / 2);
