@@ -151,11 +151,12 @@ public class VehicleTests
             play.WalkTo(new Vector3(-40, 0, -21), 1);
             play.Use(police.GetPosition() + body, "Drive");
             Assert.True(Play.Until(() => carl.curVehicle), "carl drives" + play);
-            // He stops some 8 m from the traffic's south side (one way, east along z = -96), facing it, and clear of the
-            // bots' path (z = -80) and the intersection: a bot walking into the car would be hurt by carl. The car (9 m long)
-            // stands between them: its nose clear of the cars' sides at z = -94.
-            play.Drive(new Vector3(-50, 0, -87), 1, 90);
-            Assert.True(police.GetPosition().z > -88.5f && police.GetPosition().z < -85, "parked between" + play);
+            // He stops facing the traffic (one way, east along z = -96) north of the bots' path (z = -80), clear of the
+            // intersection: the siren's ray (50 m) meets cars only, and the car's nose stands 20 m from the cars' sides (closer,
+            // a car bumped the parked one across the lane, where it jammed the traffic). A bot walking into the car (9 m long)
+            // would be hurt by carl: its nose stays 5 m clear of the path.
+            play.Drive(new Vector3(-50, 0, -70), 1, 90);
+            Assert.True(police.GetPosition().z > -71.5f && police.GetPosition().z < -68, "parked" + play);
             // He waits for a car driving up the lane 10 to 30 m off, none standing in front of him (a car that stands
             // there when the siren starts gives way without moving), then, from the driver's seat, looks straight down at
             // the car for the siren.
