@@ -122,7 +122,7 @@ sealed partial class Play : IDisposable
         Console.SetOut(console);
         // Where carl's client sees each player and bot, and how they stand, and each car, and who drives it.
         string players = Scene.gameMan && Scene.gameMan.clNetMan ? string.Concat(Scene.gameMan.clNetMan.entities.OfType<ShMovable>().Where(m => m.isActiveAndEnabled).Select(m => m.name + " "
-            + (m is ShPlayer p ? p.username + " " + p.GetPosition() + " " + p.GetStance() : m.GetPosition() + " " + (((ShVehicle)m).GetDriver() ? ((ShVehicle)m).GetDriver().username : "-")) + "\n")) : "";
+            + (m is ShPlayer p ? p.username + " " + p.GetPosition() + " " + p.GetStance() : m.GetPosition() + " " + (m is ShVehicle v && v.GetDriver() ? v.GetDriver().username : "-")) + "\n")) : "";
         lock (output)
             return "\n--- screen:\n" + screen + "--- players:\n" + players + "--- children:\n" + output;
     }

@@ -203,7 +203,7 @@ sealed partial class Play
         {
             ShPlayer[] near = Scene.gameMan.clNetMan.entities.OfType<ShPlayer>().Where(p => !p.curVehicle && p != carl && p.isActiveAndEnabled
                 && Vector3.Distance(p.GetPosition(), car.GetPosition()) < 25).ToArray();
-            bool inWay = near.Select(p => car.GetPositionT().InverseTransformPoint(p.GetPosition())).Any(p => Mathf.Abs(p.x) < 3 && p.z > 0 && p.z < 15);
+            bool inWay = near.Select(p => car.GetPositionT().InverseTransformPoint(p.GetPosition())).Any(at => Mathf.Abs(at.x) < 3 && at.z > 0 && at.z < 15);
             Vector3 way = target - car.GetPosition();
             // The last meters are slower, so that the car stops close to the target whatever its speed before.
             float speed = forward(), most = Mathf.Min(inWay ? 0 : near.Length > 0 ? 2 : 7, way.magnitude / 2);
