@@ -72,24 +72,28 @@ sealed partial class Play
         other.Send("click Trade");
     }
 
-    /// <summary>Carl walks up to the player, the last 6 m in short steps from standing: the other clients' copy of carl
-    /// runs on past where he stops until their next update of him, and at a walk it would bump the player away.</summary>
+    /// <summary>Carl walks up to the player, the last 6 m in short steps from standing, and stands 6 s: the other clients' copy
+    /// of carl runs on past where he stops at the speed their last update of him gave it, with no drag, until their check every
+    /// 5 s puts it back (ClPhysical.Resetter); meanwhile it may bump the player away, and carl steps up again.</summary>
     public void StepUpTo(ShPlayer target, float distance)
     {
         ShPlayer carl = Scene.gameMan.clNetMan.myPlayer;
-        WalkTo(target.GetPosition(), distance + 6);
+        float rest = 0;
         Assert.True(Until(() =>
         {
             if (Vector3.Distance(carl.GetPosition(), target.GetPosition()) < distance)
-                return true;
+                return Time.time > rest;
+            if (Vector3.Distance(carl.GetPosition(), target.GetPosition()) > distance + 6)
+                WalkTo(target.GetPosition(), distance + 6);
             Face(target.GetPosition());
             Do("key W down");
             float time = Time.time;
             Until(() => Time.time > time + 0.1f);
             Do("key W up");
             Until(() => carl.positionRB.velocity.magnitude < 0.1f, 3);
+            rest = Time.time + 6;
             return false;
-        }, 30), "stepped up" + this);
+        }, 60), "stepped up" + this);
     }
 
     /// <summary>Carl and dave on one server, dave's server info closed, not on the same spawn point.</summary>

@@ -51,9 +51,13 @@ public class SaveTests
             Assert.True(Play.Until(() => Play.Shows("$50")), "deposited" + play);
             Play.Do("click Close");
             play.StepUpTo(dave, 6);
-            Play.Aim(dave.GetPosition() + new Vector3(0, 1.5f, 0));
-            Play.Do("key Mouse0 tap");
-            Assert.True(Play.Until(() => carl.offenses.Count > 0), "an offense" + play);
+            // A shot along a view the server has not heard of yet misses: carl shoots again.
+            Assert.True(Play.Until(() =>
+            {
+                Play.Aim(dave.GetPosition() + new Vector3(0, 1.5f, 0));
+                Play.Do("key Mouse0 tap");
+                return Play.Until(() => carl.offenses.Count > 0, 2);
+            }), "an offense" + play);
             Vector3 position = carl.GetPosition();
             int money = carl.inventory.MyItemCount(Scene.gameMan.money.index);
             Leave(play, "carl");
