@@ -15,14 +15,18 @@ public class ATMMenu : Menu {
     }
     
     public void Deposit() {
-        // int.Parse throws on empty or non-numeric text, and the amount is sent without a range
-        // check here.
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Deposit, int.Parse(inputField.text));
+        // Empty or non-numeric text sends nothing, and the amount is sent without a range check
+        // here.
+        if (int.TryParse(inputField.text, out int amount)) {
+            gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Deposit, amount);
+        }
         inputField.text = "0";
     }
     
     public void Withdraw() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Withdraw, int.Parse(inputField.text));
+        if (int.TryParse(inputField.text, out int amount)) {
+            gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Withdraw, amount);
+        }
         inputField.text = "0";
     }
 }

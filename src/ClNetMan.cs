@@ -252,15 +252,15 @@ public class ClNetMan : NetMan
 
     private void Murder(NetworkReader reader)
     {
-        ShPlayer victim = FindByID<ShPlayer>(reader.ReadInt16());
-        if (victim)
+        ShPlayer killer = FindByID<ShPlayer>(reader.ReadInt16());
+        if (killer)
         {
-            // The killer id is read only if the victim exists; the message is shown only when both
+            // The victim id is read only if the killer exists; the message is shown only when both
             // are found.
-            ShPlayer killer = FindByID<ShPlayer>(reader.ReadInt16());
-            if (killer)
+            ShPlayer victim = FindByID<ShPlayer>(reader.ReadInt16());
+            if (victim)
             {
-                gameMan.UI.ShowGameMessage(victim.username + " murdered " + killer.username);
+                gameMan.UI.ShowGameMessage(killer.username + " murdered " + victim.username);
             }
         }
     }

@@ -74,8 +74,8 @@ public class MainMenu : Menu {
                 //Trim of that last newline character
                 string latest = Encoding.UTF8.GetString(ms.ToArray()).Trim();
                 
-                //Compare the latest version w/ our local version
-                if (latest != gameMan.version) {
+                //Compare the latest version w/ our local version; an empty answer (a failed download) names none
+                if (latest.Length > 0 && latest != gameMan.version) {
                     //We could possibly not be the latest version
                     versionText.text = "UPGRADE: " + latest;
                     versionText.color = Color.red;

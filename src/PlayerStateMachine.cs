@@ -94,6 +94,7 @@ public abstract class CloseDistanceState : MovingState {
 	}
 
 	public override void EnterState() {
+		base.EnterState();
 		player.svPlayer.SetAIMoveMode(AIMoveMode.Direct);
 	}
 

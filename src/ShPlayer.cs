@@ -621,6 +621,8 @@ public class ShPlayer : ShMovable
 	
 	IEnumerator RunEffect()
 	{
+		// This run keeps to the effect it was started for, though another may start meanwhile.
+		byte currentEffect = this.currentEffect;
 		// Triggering an active effect again only extends its expiry. The running coroutine picks
 		// up the new time.
 		effects[currentEffect].expire = Time.time + effects[currentEffect].maxTime;

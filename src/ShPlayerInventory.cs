@@ -52,7 +52,7 @@ public class ShPlayerInventory : ShInventory
 
     public int GetOtherItemValue(short itemIndex, bool markup)
     {
-        return entity.entityMan.GetEntity<ShItem>(itemIndex).GetValue(MyItemCount(itemIndex), markup);
+        return entity.entityMan.GetEntity<ShItem>(itemIndex).GetValue(player.otherEntity.inventory.MyItemCount(itemIndex), markup);
     }
 
     public int GetTotalItemValue(short itemIndex, bool markup)

@@ -63,9 +63,13 @@ public class ShProjectile : ShUsable
         player.clPlayer.ClSetEquipable(index);
       }
     }
-    else
+    else if (gameMan.isServer)
     {
       player.svPlayer.SvSetEquipable(gameMan.hands.index);
+    }
+    else
+    {
+      player.clPlayer.ClSetEquipable(gameMan.hands.index);
     }
   }
 }

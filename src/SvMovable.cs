@@ -45,6 +45,10 @@ public abstract class SvMovable : SvPhysical
 
     public virtual void Damage(DamageIndex type, float amount, ShPlayer attacker, Collider collider)
     {
+        // A wreck or body takes no more damage, so ShDie runs once.
+        if (movable.IsDead())
+            return;
+
         movable.health -= amount;
 
         // ShDie runs before the health broadcast, so clients receive the final zero or negative

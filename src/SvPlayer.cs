@@ -1180,7 +1180,7 @@ public class SvPlayer : SvMovable
                 tmp = enumerator.Current;
                 foreach (ShEntity j in tmp.centered)
                 {
-                    if (j != player && j as ShPlayer is ShPlayer i && CanSeeEntity(player))
+                    if (j != player && j as ShPlayer is ShPlayer i && i.svPlayer.CanSeeEntity(player))
                     {
                         SvAddCrime(crimeIndex);
                         return;
@@ -1197,7 +1197,7 @@ public class SvPlayer : SvMovable
                 tmp = enumerator.Current;
                 foreach (ShEntity j in tmp.centered)
                 {
-                    if (j != player && j as ShPlayer is ShPlayer i && i.hasJob && CanSeeEntity(player))
+                    if (j != player && j as ShPlayer is ShPlayer i && i.hasJob && i.svPlayer.CanSeeEntity(player))
                     {
                         SvAddCrime(crimeIndex);
                         return;
@@ -1335,8 +1335,7 @@ public class SvPlayer : SvMovable
 
     public void SvSetVehicle(short vehicleID, byte state)
     {
-        ShVehicle vehicle = netMan.FindByID(vehicleID) as ShVehicle;
-        if (vehicle.owner != player)
+        if (!(netMan.FindByID(vehicleID) is ShVehicle vehicle) || vehicle.owner != player)
         {
             return;
         }

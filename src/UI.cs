@@ -131,7 +131,7 @@ public class UI : MonoBehaviour {
 
 	public void ShowMissionVoteMenu(byte missionIndex) {
 		if (missionVote) {
-			Destroy(missionVote);
+			Destroy(missionVote.gameObject);
 		}
 		missionVote = Instantiate(missionVotePrefab, UIRect, false).GetComponent<MissionVote>();
 		missionVote.Initialize(gameMan, missionIndex);
