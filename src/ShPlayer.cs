@@ -616,35 +616,36 @@ public class ShPlayer : ShMovable
 		}
 		
 		currentEffect = effectIndex;
-		StartCoroutine(RunEffect());
+		StartCoroutine(RunEffect(effectIndex));
 	}
 	
-	IEnumerator RunEffect()
+	/// <summary>
+	/// Runs the effect it was started for, though another may start meanwhile.
+	/// </summary>
+	IEnumerator RunEffect(byte effectIndex)
 	{
-		// This run keeps to the effect it was started for, though another may start meanwhile.
-		byte currentEffect = this.currentEffect;
 		// Triggering an active effect again only extends its expiry. The running coroutine picks
 		// up the new time.
-		effects[currentEffect].expire = Time.time + effects[currentEffect].maxTime;
+		effects[effectIndex].expire = Time.time + effects[effectIndex].maxTime;
 		
-		if (effects[currentEffect].active)
+		if (effects[effectIndex].active)
 		{
 			yield break;
 		}
 		
-		effects[currentEffect].active = true;
+		effects[effectIndex].active = true;
 		
 		if (gameMan.isClient)
 		{
-			gameMan.mainCamera.StartCameraEffects(currentEffect);
+			gameMan.mainCamera.StartCameraEffects(effectIndex);
 		}
 		
-		while (Time.time < effects[currentEffect].expire && !IsDead())
+		while (Time.time < effects[effectIndex].expire && !IsDead())
 		{
 			yield return new WaitForSeconds(1f);
 		}
 		
-		effects[currentEffect].active = false;
+		effects[effectIndex].active = false;
 	}
 	
 	public IEnumerator SetEquipableFinish()

@@ -51,8 +51,7 @@ public abstract class SvMovable : SvPhysical
 
         movable.health -= amount;
 
-        // ShDie runs before the health broadcast, so clients receive the final zero or negative
-        // value.
+        // ShDie runs before the health broadcast, so clients receive the final zero.
         if (movable.health <= 0)
             movable.ShDie();
 
