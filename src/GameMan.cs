@@ -92,25 +92,24 @@ public sealed class GameMan : MonoBehaviour
     };
     /// <summary>
     /// Each entry is found by position through GetCrime, so an entry's index has to match its
-    /// position in the array. The two layer constants give 10 and 12, which keeps the sequence
-    /// unbroken.
+    /// position in the array.
     /// </summary>
     CrimeType[] crimeTypes = new CrimeType[]
     {
-        new CrimeType(0, "Null", CrimeWitness.None, 0, 0, false),
-        new CrimeType(1, "Obstruction", CrimeWitness.None, 0, 20, false),
-        new CrimeType(2, "Intoxication", CrimeWitness.None, 60, 30, false),
-        new CrimeType(3, "Intimidation", CrimeWitness.None, 10, 35, false),
-        new CrimeType(4, "DUI", CrimeWitness.None, 60, 40, false),
-        new CrimeType(5, "Illegal Contraband", CrimeWitness.None, 120, 60, false),
-        new CrimeType(6, "Grand Theft Auto", CrimeWitness.None, 0, 100, false),
-        new CrimeType(7, "Robbery", CrimeWitness.None, 5, 120, true),
-        new CrimeType(8, "Assault", CrimeWitness.None, 10, 140, true),
-        new CrimeType(9, "Prison Break", CrimeWitness.None, 0, 160, true),
-        new CrimeType((int)GameMan.physicalLayer, "Armed Assault", CrimeWitness.None, 10, 180, true),
-        new CrimeType(11, "Demolition", CrimeWitness.None, 240, 200, true),
-        new CrimeType((int)GameMan.mapLayer, "Grand Larceny", CrimeWitness.None, 240, 220, true),
-        new CrimeType(13, "Murder", CrimeWitness.None, 0, 240, true)
+        new CrimeType(CrimeIndex.Null, "Null", CrimeWitness.None, 0, 0, false),
+        new CrimeType(CrimeIndex.Obstruction, "Obstruction", CrimeWitness.None, 0, 20, false),
+        new CrimeType(CrimeIndex.Intoxication, "Intoxication", CrimeWitness.None, 60, 30, false),
+        new CrimeType(CrimeIndex.Intimidation, "Intimidation", CrimeWitness.None, 10, 35, false),
+        new CrimeType(CrimeIndex.DUI, "DUI", CrimeWitness.None, 60, 40, false),
+        new CrimeType(CrimeIndex.IllegalContraband, "Illegal Contraband", CrimeWitness.None, 120, 60, false),
+        new CrimeType(CrimeIndex.GrandTheftAuto, "Grand Theft Auto", CrimeWitness.None, 0, 100, false),
+        new CrimeType(CrimeIndex.Robbery, "Robbery", CrimeWitness.None, 5, 120, true),
+        new CrimeType(CrimeIndex.Assault, "Assault", CrimeWitness.None, 10, 140, true),
+        new CrimeType(CrimeIndex.PrisonBreak, "Prison Break", CrimeWitness.None, 0, 160, true),
+        new CrimeType(CrimeIndex.ArmedAssault, "Armed Assault", CrimeWitness.None, 10, 180, true),
+        new CrimeType(CrimeIndex.Demolition, "Demolition", CrimeWitness.None, 240, 200, true),
+        new CrimeType(CrimeIndex.GrandLarceny, "Grand Larceny", CrimeWitness.None, 240, 220, true),
+        new CrimeType(CrimeIndex.Murder, "Murder", CrimeWitness.None, 0, 240, true)
     };
 
     public WaypointGroup playerWaypoints;

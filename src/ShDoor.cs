@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
-/// Shared door state. State 0 moves and turns the panel aside; every other state puts it back at
+/// Shared door state. Open moves and turns the panel aside; every other state puts it back at
 /// rest.
 /// </summary>
 public class ShDoor : ShEntity {
@@ -16,7 +16,7 @@ public class ShDoor : ShEntity {
     public void SetDoor(byte newState) {
         doorState = newState;
         switch (newState) {
-            case 0:
+            case DoorState.Open:
                 doorTransform.localPosition = Vector3.right - Vector3.forward;
                 doorTransform.localRotation = Quaternion.Euler(90, 0, 0);
                 break;

@@ -6,11 +6,11 @@ public class ShHealer : ShHitscan {
     public float healAmount;
 
     /// <summary>
-    /// A hit counts only on layer 9 colliders.
+    /// A hit counts only on player-layer colliders.
     /// </summary>
     public override bool HitCheck(out RaycastHit hit) {
         if (base.HitCheck(out hit)) {
-            return (hit.collider.gameObject.layer == 9);
+            return (hit.collider.gameObject.layer == GameMan.playerLayer);
         }
         return false;
     }
@@ -21,7 +21,7 @@ public class ShHealer : ShHitscan {
     public override void HitEffect(ShMovable hitTarget, ShPlayer source, Collider collider) {
         if (hitTarget.health < hitTarget.maxStat) {
             hitTarget.svMovable.Heal(healAmount);
-            player.inventory.TransferItem(2, ammoItem.index, 1, true);
+            player.inventory.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, true);
         }
     }
 }

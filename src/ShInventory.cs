@@ -65,41 +65,41 @@ public class ShInventory : MonoBehaviour
 				int num = UnityEngine.Random.Range(itemOption.minCount, itemOption.maxCount);
 				if (num > 0)
 				{
-					entity.inventory.TransferItem(1, itemOption.option.index, num, false);
+					entity.inventory.TransferItem(DeltaInv.AddToMe, itemOption.option.index, num, false);
 				}
 			}
 		}
 	}
 
 	/// <summary>
-	/// Maps a transfer type to the delta sent to viewers; 0 means viewers are not notified.
+	/// Maps a transfer type to the delta sent to viewers; Null means viewers are not notified.
 	/// </summary>
 	public byte GetViewerDelta(byte deltaType)
 	{
 		switch (deltaType)
 		{
-		case 1:
-			return 3;
-		case 2:
-			return 4;
-		case 5:
-			return 4;
-		case 6:
-			return 3;
-		case 11:
-			return 3;
-		case 7:
-			return 4;
-		case 8:
-			return 3;
+		case DeltaInv.AddToMe:
+			return DeltaInv.AddToOther;
+		case DeltaInv.RemoveFromMe:
+			return DeltaInv.RemoveFromOther;
+		case DeltaInv.MeToOther:
+			return DeltaInv.RemoveFromOther;
+		case DeltaInv.OtherToMe:
+			return DeltaInv.AddToOther;
+		case DeltaInv.StealFromOther:
+			return DeltaInv.AddToOther;
+		case DeltaInv.MeToTrade:
+			return DeltaInv.RemoveFromOther;
+		case DeltaInv.TradeToMe:
+			return DeltaInv.AddToOther;
 		default:
-			return 0;
+			return DeltaInv.Null;
 		}
 	}
 
 	public virtual void SendViewerDelta(byte delta, short itemIndex, int amount, ShPlayer ignorePlayer)
 	{
-		if (delta == 0)
+		if (delta == DeltaInv.Null)
 		{
 			return;
 		}
@@ -107,7 +107,7 @@ public class ShInventory : MonoBehaviour
 		{
 			if (viewer != ignorePlayer)
 			{
-				viewer.svPlayer.SendToSelf(Channel.Reliable, 11, delta, itemIndex, amount);
+				viewer.svPlayer.SendToSelf(Channel.Reliable, ClPacket.TransferItem, delta, itemIndex, amount);
 			}
 		}
 	}
@@ -118,8 +118,7 @@ public class ShInventory : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Viewers hear of the change before it is applied. Only types 1 (add) and 2 (remove) change
-	/// items.
+	/// Viewers hear of the change before it is applied. Only AddToMe and RemoveFromMe change items.
 	/// </summary>
 	public virtual void TransferItem(byte deltaType, short itemIndex, int amount, bool dispatch)
 	{
@@ -129,10 +128,10 @@ public class ShInventory : MonoBehaviour
 		}
 		switch (deltaType)
 		{
-		case 1:
+		case DeltaInv.AddToMe:
 			AddToMyItems(itemIndex, amount);
 			break;
-		case 2:
+		case DeltaInv.RemoveFromMe:
 			RemoveFromMyItems(itemIndex, amount);
 			break;
 		default:
@@ -174,7 +173,7 @@ public class ShInventory : MonoBehaviour
 		}
 		foreach (short item in list)
 		{
-			TransferItem(2, item, Mathf.CeilToInt((float)MyItemCount(item) * amount), true);
+			TransferItem(DeltaInv.RemoveFromMe, item, Mathf.CeilToInt((float)MyItemCount(item) * amount), true);
 		}
 		// Default items move toward their default count. Example: 5 of a default 10 at 0.1 gives
 		// floor(-0.5) = -1, so 1 is added.
@@ -184,12 +183,12 @@ public class ShInventory : MonoBehaviour
 			if (num > 0)
 			{
 				num = Mathf.CeilToInt((float)num * amount);
-				TransferItem(2, value.item.index, num, true);
+				TransferItem(DeltaInv.RemoveFromMe, value.item.index, num, true);
 			}
 			else if (num < 0)
 			{
 				num = Mathf.FloorToInt((float)num * amount);
-				TransferItem(1, value.item.index, -num, true);
+				TransferItem(DeltaInv.AddToMe, value.item.index, -num, true);
 			}
 		}
 	}
@@ -400,7 +399,7 @@ public class ShInventory : MonoBehaviour
 	{
 		foreach (ShPlayer viewer in viewers)
 		{
-			viewer.svPlayer.SendToSelf(Channel.Reliable, 32);
+			viewer.svPlayer.SendToSelf(Channel.Reliable, ClPacket.DestroyMenu);
 		}
 		viewers.Clear();
 	}
@@ -431,7 +430,7 @@ public class ShInventory : MonoBehaviour
 		SetRandomItems();
 		foreach (ShInventoryItem initialItem in initialItems)
 		{
-			TransferItem(1, initialItem.item.index, initialItem.count, true);
+			TransferItem(DeltaInv.AddToMe, initialItem.item.index, initialItem.count, true);
 		}
 		// Defaults are captured after random and initial items, so restocking returns to this
 		// loadout.

@@ -36,7 +36,7 @@ public abstract class ShItem : ShEntity
     {
       if (player.clPlayer.isMain && gameMan.mainCamera.onPlayer)
       {
-        gameObject.layer = 2; // don't draw item models in main camera
+        gameObject.layer = GameMan.firstPersonLayer; // don't draw item models in main camera
       }
       Destroy(svEntity);
     }

@@ -79,7 +79,7 @@ public abstract class ShMovable : ShPhysical
         // next spawn.
         input = Vector2.zero;
         forwardInput = sidewaysInput = lastForwardInput = lastSidewaysInput = 0;
-        mode = lastMode = 0;
+        mode = lastMode = MoveMode.Normal;
     }
 
     /// <summary>

@@ -33,13 +33,13 @@ public class ShPlaceable : ShUsable
   protected Vector3 colliderExtents;
 
   /// <summary>
-  /// The entity's box is tested at the hit point with the player's facing. A hit on layer mask 1
-  /// blocks placement.
+  /// The entity's box is tested at the hit point with the player's facing. A hit on the default
+  /// layer blocks placement.
   /// </summary>
   protected virtual bool CanPlace()
   {
     return !Physics.CheckBox(hit.point + colliderCenter, colliderExtents, 
-                             player.GetPositionT().rotation, 1);
+                             player.GetPositionT().rotation, GameMan.defaultMask);
   }
 
   /// <summary>
@@ -72,7 +72,7 @@ public class ShPlaceable : ShUsable
   public override bool HitCheck(out RaycastHit hit)
   {
     // The placement rule is the same as the preview's, so a green preview means a use should pass.
-    bool good = Physics.Raycast(player.originT.position, player.originT.forward, out this.hit, range, 1) && CanPlace();
+    bool good = Physics.Raycast(player.originT.position, player.originT.forward, out this.hit, range, GameMan.defaultMask) && CanPlace();
     hit = this.hit;
     
     if (player.IsClientMain() && !good)
@@ -143,7 +143,7 @@ public class ShPlaceable : ShUsable
 
     while (true)
     {
-      if (Physics.Raycast(player.originT.position, player.originT.forward, out hit, range, 1))
+      if (Physics.Raycast(player.originT.position, player.originT.forward, out hit, range, GameMan.defaultMask))
       {
         blueprintTransform.position = hit.point;
         blueprintTransform.rotation = player.GetPositionT().rotation;

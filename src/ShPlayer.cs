@@ -159,16 +159,16 @@ public class ShPlayer : ShMovable
 	public override void Initialize()
 	{
 		// Stance index must match its array position, because SetStance and GetStance use it as
-		// the key. Stances 3 and 4 carry no rotation offset or speed.
+		// the key. Ragdoll and Recovering carry no rotation offset or speed.
 		stances = new StanceType[]{
-			new StanceType(0, capsule.height, rotationT.localPosition, 1, true, true),
-			new StanceType(1, 3, rotationT.localPosition + new Vector3(0, -1.305f, 0), .6f, true, true),
-			new StanceType(2, 2.2f, rotationT.localPosition + new Vector3(0, -2.05f, 0), 1, false, true),
-			new StanceType(3, 2, Vector3.zero, 0, false, false),
-			new StanceType(4, 2, Vector3.zero, 0, false, false)
+			new StanceType(StanceIndex.Stand, capsule.height, rotationT.localPosition, 1, true, true),
+			new StanceType(StanceIndex.Crouch, 3, rotationT.localPosition + new Vector3(0, -1.305f, 0), .6f, true, true),
+			new StanceType(StanceIndex.Sit, 2.2f, rotationT.localPosition + new Vector3(0, -2.05f, 0), 1, false, true),
+			new StanceType(StanceIndex.Ragdoll, 2, Vector3.zero, 0, false, false),
+			new StanceType(StanceIndex.Recovering, 2, Vector3.zero, 0, false, false)
 			};
 		
-		stance = stances[0];
+		stance = stances[StanceIndex.Stand];
 		
 		base.Initialize();
 	}
@@ -246,12 +246,12 @@ public class ShPlayer : ShMovable
 		result *= stance.input;
 		
 		// Over the weight limit, the player is held to the slow speed even when asking for fast.
-		if (mode == 1 || playerInventory.weight > playerInventory.weightLimit)
+		if (mode == MoveMode.Slow || playerInventory.weight > playerInventory.weightLimit)
 		{
 			result *= slowInput;
 		}
 		
-		else if (mode == 2)
+		else if (mode == MoveMode.Fast)
 		{
 			result *= fastInput;
 		}
@@ -439,7 +439,7 @@ public class ShPlayer : ShMovable
 		if (curVehicle)
 		{
 			// Seat 0 is the driver. Any other seat holder is a passenger.
-			return curVehicle.riders[0] == this;
+			return curVehicle.riders[Seat.Driver] == this;
 		}
 		
 		return false;
@@ -449,7 +449,7 @@ public class ShPlayer : ShMovable
 	{
 		if (curVehicle)
 		{
-			return curVehicle.riders[0] != this;
+			return curVehicle.riders[Seat.Driver] != this;
 		}
 		
 		return false;
@@ -579,7 +579,7 @@ public class ShPlayer : ShMovable
 		
 		else
 		{
-			playerInventory.TransferItem(2, index, 1, true);
+			playerInventory.TransferItem(DeltaInv.RemoveFromMe, index, 1, true);
 			
 			if (consumable.healthBoost > 0)
 			{
@@ -754,7 +754,7 @@ public class ShPlayer : ShMovable
 			
 			if (svPlayer.IsServerside())
 			{
-				svPlayer.SetState(0);
+				svPlayer.SetState(StateIndex.Null);
 			}
 			
 			svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.Timer, svPlayer.respawnDelay);
@@ -795,7 +795,7 @@ public class ShPlayer : ShMovable
 		
 		car.riders[(int)enterSeat] = this;
 		
-		if (enterSeat == 0)
+		if (enterSeat == Seat.Driver)
 		{
 			car.ResetInputs();
 			car.ParkingBrake(false);
@@ -806,8 +806,8 @@ public class ShPlayer : ShMovable
 			}
 		}
 		
-		// While seated, colliders move to layer 8 and the body turns kinematic, so it follows the
-		// seat instead of simulating.
+		// While seated, colliders move to the only-raycast layer and the body turns kinematic, so it
+		// follows the seat instead of simulating.
 		SetOnlyRaycastLayer(true);
 		
 		ResetInputs();
@@ -828,18 +828,19 @@ public class ShPlayer : ShMovable
 			
 			if (setting)
 			{	
-				// Seated layer. Leaving uses 2 for the local player and 9 for others.
-				newLayer = 8;
+				// Seated layer. Leaving uses the first-person layer for the local player and the
+				// player layer for others.
+				newLayer = GameMan.onlyRaycastLayer;
 			}
 			
 			else if (IsClientMain())
 			{
-				newLayer = 2;
+				newLayer = GameMan.firstPersonLayer;
 			}
 			
 			else
 			{
-				newLayer = 9;
+				newLayer = GameMan.playerLayer;
 			}
 			
 			foreach(Collider col in colliders)
@@ -853,7 +854,7 @@ public class ShPlayer : ShMovable
 	
 	public void ExitVehicle()
 	{
-		if (seat == 0)
+		if (seat == Seat.Driver)
 		{
 			curVehicle.ResetInputs();
 			curVehicle.ParkingBrake(true);
@@ -881,14 +882,14 @@ public class ShPlayer : ShMovable
 			direction = curVehicleT.right;
 		}
 
-		// Probes up to three radii out against layer mask 1 and stops one radius short of any hit,
-		// so the capsule doesn't land inside geometry.
+		// Probes up to three radii out against the default layer and stops one radius short of any
+		// hit, so the capsule doesn't land inside geometry.
 		float distance = capsule.radius*3;
 		Vector3 origin = curVehicleT.position;
 
 		RaycastHit info;
 
-		if (Physics.Raycast(origin, direction, out info, distance, 1))
+		if (Physics.Raycast(origin, direction, out info, distance, GameMan.defaultMask))
 		{
 			distance = info.distance;
 		}
@@ -915,7 +916,7 @@ public class ShPlayer : ShMovable
 			// offered items go back.
 			foreach(ShInventoryItem item in otherEntity.inventory.tradeItems.Values)
 			{
-				playerInventory.TransferItem(1, item.item.index, item.count, false);
+				playerInventory.TransferItem(DeltaInv.AddToMe, item.item.index, item.count, false);
 			}
 		}
 
@@ -923,7 +924,7 @@ public class ShPlayer : ShMovable
 		{
 			foreach(ShInventoryItem item in playerInventory.tradeItems.Values)
 			{
-				playerInventory.TransferItem(1, item.item.index, item.count, false);
+				playerInventory.TransferItem(DeltaInv.AddToMe, item.item.index, item.count, false);
 			}
 		}
 		
@@ -1002,7 +1003,7 @@ public class ShPlayer : ShMovable
 				gameMan.UI.DestroyTimer();
 			}
 
-			StartCoroutine(clPlayer.ClSetStance(0));
+			StartCoroutine(clPlayer.ClSetStance(StanceIndex.Stand));
 		}
 		
 		else
@@ -1010,7 +1011,7 @@ public class ShPlayer : ShMovable
 			SetEquipable(gameMan.hands.index);
 			
 			svPlayer.jailed = false;
-			SetStance(0);
+			SetStance(StanceIndex.Stand);
 		}
 	}
 	
@@ -1077,7 +1078,7 @@ public class ShPlayer : ShMovable
 			
 			if (svPlayer.targetVehicle)
 			{
-				svPlayer.SvEnterVehicle(svPlayer.targetVehicle, 0);
+				svPlayer.SvEnterVehicle(svPlayer.targetVehicle, Seat.Driver);
 			}
 			
 			if (svPlayer.IsServerside())

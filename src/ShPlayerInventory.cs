@@ -23,8 +23,8 @@ public class ShPlayerInventory : ShInventory
     }
 
     /// <summary>
-    /// Maps a transfer to how the same move looks from the other party's side. A result of 0 means
-    /// the other party gets no message (checked below).
+    /// Maps a transfer to how the same move looks from the other party's side. A result of Null
+    /// means the other party gets no message (checked below).
     /// </summary>
     public byte GetInverse(byte deltaType)
     {
@@ -41,7 +41,7 @@ public class ShPlayerInventory : ShInventory
             case DeltaInv.StealFromOther:
                 return DeltaInv.MeToTrade;
             default:
-                return 0;
+                return DeltaInv.Null;
         }
     }
 
@@ -62,7 +62,7 @@ public class ShPlayerInventory : ShInventory
 
     public void SendSelfTransfer(byte deltaType, short itemIndex, int amount)
     {
-        player.svPlayer.SendToSelf(Channel.Reliable, 11, deltaType, itemIndex, amount);
+        player.svPlayer.SendToSelf(Channel.Reliable, ClPacket.TransferItem, deltaType, itemIndex, amount);
     }
 
     public void RemoveIllegalItems()
@@ -193,7 +193,7 @@ public class ShPlayerInventory : ShInventory
                         // job taking an illegal item.
                         if (!player.hasJob || (player.hasJob && !item.illegal))
                         {
-                            player.svPlayer.CommitCrime(7);
+                            player.svPlayer.CommitCrime(CrimeIndex.Robbery);
                         }
                     }
 
@@ -259,7 +259,7 @@ public class ShPlayerInventory : ShInventory
                 ShPlayer playerTrade = player.otherEntity as ShPlayer;
                 // Only a player partner gets a mirrored message. Other entities, and deltas with
                 // no inverse, are skipped.
-                if (playerTrade && otherDelta != 0)
+                if (playerTrade && otherDelta != DeltaInv.Null)
                 {
                     if (playerTrade.svPlayer.IsServerside() == false)
                     {
@@ -271,10 +271,10 @@ public class ShPlayerInventory : ShInventory
                 if (player.otherEntity.inventory.viewers.Count > 0)
                 {
                     // The partner's observers get the viewer form of the inverse delta. When that
-                    // is 0, nothing is sent.
+                    // is Null, nothing is sent.
                     otherDelta = GetViewerDelta(otherDelta);
 
-                    if (otherDelta != 0)
+                    if (otherDelta != DeltaInv.Null)
                     {
                         player.otherEntity.inventory.SendViewerDelta(otherDelta, itemIndex, amount, player);
                     }

@@ -22,7 +22,7 @@ public class ShProcessor : MonoBehaviour
 		{
 			if (player.playerInventory.MyItemCount(shInventoryItem.item.index) < shInventoryItem.count)
 			{
-				entity.svEntity.SendToEntity(player, Channel.Unsequenced, 10, "Don't have enough " + shInventoryItem.item.itemName);
+				entity.svEntity.SendToEntity(player, Channel.Unsequenced, ClPacket.GameMessage, "Don't have enough " + shInventoryItem.item.itemName);
 				return;
 			}
 		}
@@ -31,12 +31,12 @@ public class ShProcessor : MonoBehaviour
 		{
 			// Inputs are removed before outputs are added, so an item in both ends at the net
 			// change.
-			player.playerInventory.TransferItem(2, shInventoryItem2.item.index, shInventoryItem2.count, true);
+			player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, shInventoryItem2.item.index, shInventoryItem2.count, true);
 		}
 		array = output;
 		foreach (ShInventoryItem shInventoryItem3 in array)
 		{
-			player.playerInventory.TransferItem(1, shInventoryItem3.item.index, shInventoryItem3.count, true);
+			player.playerInventory.TransferItem(DeltaInv.AddToMe, shInventoryItem3.item.index, shInventoryItem3.count, true);
 		}
 	}
 }

@@ -15,15 +15,15 @@ public class ShRetainer : ShHitscan {
     }
 
     /// <summary>
-    /// Uses one ammo item and arrests. Cuffing a player with a job commits crime 1; otherwise a
+    /// Uses one ammo item and arrests. Cuffing a player with a job commits Obstruction; otherwise a
     /// jobholder on the server side sends the target to jail.
     /// </summary>
     public override void HitEffect(ShMovable hitTarget, ShPlayer source, Collider collider) {
         ShPlayer hitPlayer = hitTarget as ShPlayer;
-        player.inventory.TransferItem(2, ammoItem.index, 1, true);
+        player.inventory.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, true);
         hitPlayer.svPlayer.Arrest();
         if (hitPlayer.hasJob) {
-            player.svPlayer.CommitCrime(1);
+            player.svPlayer.CommitCrime(CrimeIndex.Obstruction);
         } else if (player.svPlayer.IsServerside() && player.hasJob) {
             hitPlayer.svPlayer.DelayPlaceInJailCaller(player);
         }

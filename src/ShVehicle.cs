@@ -9,7 +9,7 @@ public class ShVehicle : ShMovable
     /// <summary>Player with authority to drive this vehicle.</summary>
     [NonSerialized] public ShPlayer owner;
 
-    /// <summary>0 = no owner; 1 = has owner; 2 = for sale.</summary>
+    /// <summary>A VehicleState: unlocked, locked or for sale.</summary>
     public byte state;
 
     [NonSerialized] public ShPlayer[] riders; // The rider objects.
@@ -90,8 +90,8 @@ public class ShVehicle : ShMovable
     public override float GetSpeedLimit(byte mode)
     {
         float speedLimit = maxSpeed;
-        if (mode == 1) speedLimit *= slowInput;
-        else if (mode == 2) speedLimit *= fastInput;
+        if (mode == MoveMode.Slow) speedLimit *= slowInput;
+        else if (mode == MoveMode.Fast) speedLimit *= fastInput;
 
         return speedLimit;
     }
@@ -124,8 +124,8 @@ public class ShVehicle : ShMovable
             useInput = input.y;
             speedLimit = maxSpeed;
         }
-        if (mode == 1) speedLimit *= slowInput;
-        else if (mode == 2) speedLimit *= fastInput;
+        if (mode == MoveMode.Slow) speedLimit *= slowInput;
+        else if (mode == MoveMode.Fast) speedLimit *= fastInput;
 
         if (useInput > 0.05f)
         {
@@ -202,7 +202,7 @@ public class ShVehicle : ShMovable
             // Cars owned by real players stay locked after a reset; AI owners and unowned cars go
             // back to their initial state.
             if (owner && !owner.svPlayer.IsServerside())
-                state = 1;
+                state = VehicleState.Locked;
             else
             {
                 owner = null;
@@ -218,8 +218,7 @@ public class ShVehicle : ShMovable
     /// </summary>
     public ShPlayer GetDriver()
     {
-        // Seat 0 is always the driver's.
-        return riders[0];
+        return riders[Seat.Driver];
     }
 
     public override ShPlayer Controller()
