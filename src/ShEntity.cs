@@ -47,7 +47,7 @@ public class ShEntity : MonoBehaviour
     /// </summary>
     public override int GetHashCode()
     {
-        return (int)ID;
+        return ID;
     }
 
     protected void Start()
@@ -241,7 +241,7 @@ public class ShEntity : MonoBehaviour
             {
                 StartCoroutine(DestroyDelay(svEntity.destroyAfter));
             }
-            if ((bool)inventory)
+            if (inventory)
             {
                 if (isWorldEntity && svEntity.respawnable)
                 {

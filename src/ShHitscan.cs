@@ -32,7 +32,7 @@ public abstract class ShHitscan : ShUsable
       {
         // Only the locally controlled player sends; the rotation, burst index and timestamp go
         // with the target ID.
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (int)SvPacket.CheckHit, player.originT.rotation, target.ID, currentBurst, NetworkTransport.GetNetworkTimestamp());
+        gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.CheckHit, player.originT.rotation, target.ID, currentBurst, NetworkTransport.GetNetworkTimestamp());
       }
     }
     else

@@ -173,7 +173,7 @@ public class ShInventory : MonoBehaviour
 		}
 		foreach (short item in list)
 		{
-			TransferItem(DeltaInv.RemoveFromMe, item, Mathf.CeilToInt((float)MyItemCount(item) * amount), true);
+			TransferItem(DeltaInv.RemoveFromMe, item, Mathf.CeilToInt(MyItemCount(item) * amount), true);
 		}
 		// Default items move toward their default count. Example: 5 of a default 10 at 0.1 gives
 		// floor(-0.5) = -1, so 1 is added.
@@ -182,12 +182,12 @@ public class ShInventory : MonoBehaviour
 			int num = MyItemCount(value.item.index) - DefaultItemCount(value.item.index);
 			if (num > 0)
 			{
-				num = Mathf.CeilToInt((float)num * amount);
+				num = Mathf.CeilToInt(num * amount);
 				TransferItem(DeltaInv.RemoveFromMe, value.item.index, num, true);
 			}
 			else if (num < 0)
 			{
-				num = Mathf.FloorToInt((float)num * amount);
+				num = Mathf.FloorToInt(num * amount);
 				TransferItem(DeltaInv.AddToMe, value.item.index, -num, true);
 			}
 		}
@@ -198,7 +198,7 @@ public class ShInventory : MonoBehaviour
 		foreach (KeyValuePair<short, ShInventoryItem> myItem in myItems)
 		{
 			ShWearable shWearable = myItem.Value.item as ShWearable;
-			if ((bool)shWearable && shWearable.type == type)
+			if (shWearable && shWearable.type == type)
 			{
 				return shWearable;
 			}

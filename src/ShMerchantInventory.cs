@@ -22,7 +22,7 @@ public class ShMerchantInventory : ShPlayerInventory
 			
 			foreach(ShPlayer viewer in player.inventory.viewers)
 			{
-				viewer.svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.UpdateShopValue, itemIndex, total);
+				viewer.svPlayer.SendToSelf(Channel.Reliable, ClPacket.UpdateShopValue, itemIndex, total);
 			}
 		}
 	}

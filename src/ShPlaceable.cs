@@ -134,7 +134,7 @@ public class ShPlaceable : ShUsable
   /// </summary>
   protected IEnumerator UpdateBlueprint()
   {
-    blueprint = Instantiate(placeableEntity) as GameObject;
+    blueprint = Instantiate(placeableEntity);
     Destroy(blueprint.GetComponent<BoxCollider>());
     blueprintTransform = blueprint.GetComponent<Transform>();
     blueprintRenderer = blueprint.GetComponent<MeshRenderer>();

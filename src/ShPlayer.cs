@@ -574,7 +574,7 @@ public class ShPlayer : ShMovable
 		// and addiction.
 		if (gameMan.isClient)
 		{
-			clPlayer.netMan.SendToServer(Channel.Reliable, (byte)SvPacket.Consume, index);
+			clPlayer.netMan.SendToServer(Channel.Reliable, SvPacket.Consume, index);
 		}
 		
 		else
@@ -594,7 +594,7 @@ public class ShPlayer : ShMovable
 			if (consumable.illegal)
 			{
 				svPlayer.DeltaAddiction(.08f);
-				StartEffect((byte)EffectIndex.Intoxicated);
+				StartEffect(EffectIndex.Intoxicated);
 			}
 		}
 	}
@@ -612,7 +612,7 @@ public class ShPlayer : ShMovable
 	{
 		if (gameMan.isServer)
 		{
-			svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.Effect, effectIndex);
+			svPlayer.SendToSelf(Channel.Reliable, ClPacket.Effect, effectIndex);
 		}
 		
 		currentEffect = effectIndex;
@@ -757,7 +757,7 @@ public class ShPlayer : ShMovable
 				svPlayer.SetState(StateIndex.Null);
 			}
 			
-			svPlayer.SendToSelf(Channel.Reliable, (byte)ClPacket.Timer, svPlayer.respawnDelay);
+			svPlayer.SendToSelf(Channel.Reliable, ClPacket.Timer, svPlayer.respawnDelay);
 			
 			// On the server, death spawns a random briefcase at the body to hold a share of the
 			// dropped items.
@@ -793,7 +793,7 @@ public class ShPlayer : ShMovable
 		// Leaves any interior before taking a seat.
 		ExitPlace();
 		
-		car.riders[(int)enterSeat] = this;
+		car.riders[enterSeat] = this;
 		
 		if (enterSeat == Seat.Driver)
 		{
@@ -816,7 +816,7 @@ public class ShPlayer : ShMovable
 		recentVehicle = car;
 		seat = enterSeat;
 		
-		curVehicleT = car.seats[(int)seat];
+		curVehicleT = car.seats[seat];
 		SetToVehicle();
 	}
 	
@@ -867,7 +867,7 @@ public class ShPlayer : ShMovable
 		
 		ResetInputs();
 		
-		curVehicle.riders[(int)seat] = null;
+		curVehicle.riders[seat] = null;
 		
 		Vector3 direction;
 		
@@ -1150,7 +1150,7 @@ public class ShPlayer : ShMovable
 		
 		// Wanted level is total jail time divided by 180, rounded up and capped at maxWantedLevel.
 		// For example, 200 gives 1.11, which becomes 2. Anything above 0 gives at least 1.
-		wantedLevel = Mathf.CeilToInt(Mathf.Min(result / 180f, (float)maxWantedLevel));
+		wantedLevel = Mathf.CeilToInt(Mathf.Min(result / 180f, maxWantedLevel));
 
 		if (IsClientMain())
 		{

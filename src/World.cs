@@ -68,7 +68,7 @@ public class World : MonoBehaviour {
 				foreach(Light light in child.GetComponentsInChildren<Light>()) exteriorLights.Add(light);
 			}
 		}
-		Intersection[] intersections = (Intersection[])FindObjectsOfType(typeof(Intersection));
+		Intersection[] intersections = FindObjectsOfType<Intersection>();
 		foreach (Intersection i in intersections) {
 			lonIntersections.AddRange(i.lonFlares);
 			latIntersections.AddRange(i.latFlares);

@@ -78,14 +78,6 @@ namespace UnityEngine
             return Engine.FindAll(typeof(T)).Cast<T>().ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = Engine.FindAll(type);
-            Array array = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++)
-                array.SetValue(found[i], i);
-            return (Object[])array;
-        }
 
         public static T Instantiate<T>(T original) where T : Object
         {
