@@ -157,9 +157,9 @@ public class ShEntity : MonoBehaviour
     	}
     }
 
-    public ShPlace FindPlace(int b)
+    public ShPlace FindPlace(int spaceIndex)
     {
-    	return FindPlace(gameMan.spaces[b]);
+    	return FindPlace(gameMan.spaces[spaceIndex]);
     }
 
     /// <summary>

@@ -65,12 +65,12 @@ public class ShGun : ShWeapon
     // direction.x scales the cone radius, which accuracy and recoilFactor widen. direction.y picks
     // the angle around the aim axis.
     float dist = direction.x * accuracy * recoilFactor;
-    float sampleTest = direction.y * 2 * Mathf.PI;
-    Vector3 returnValue = ( dist * Mathf.Cos(sampleTest) * Vector3.right                      + 
-                            dist * Mathf.Sin(sampleTest) * Vector3.up                         +  
-                            Vector3.forward);
+    float angle = direction.y * 2 * Mathf.PI;
+    Vector3 localDirection = ( dist * Mathf.Cos(angle) * Vector3.right                      + 
+                               dist * Mathf.Sin(angle) * Vector3.up                         +  
+                               Vector3.forward);
     
-    return player.originT.TransformDirection(returnValue);
+    return player.originT.TransformDirection(localDirection);
   }
 
   public override bool HitCheck(out RaycastHit hit)

@@ -57,15 +57,14 @@ public class ShInventory : MonoBehaviour
 		{
 			return;
 		}
-		ItemOption[] array = itemOptions;
-		foreach (ItemOption itemOption in array)
+		foreach (ItemOption itemOption in itemOptions)
 		{
 			if (UnityEngine.Random.value < itemOption.chance)
 			{
-				int num = UnityEngine.Random.Range(itemOption.minCount, itemOption.maxCount);
-				if (num > 0)
+				int count = UnityEngine.Random.Range(itemOption.minCount, itemOption.maxCount);
+				if (count > 0)
 				{
-					entity.inventory.TransferItem(DeltaInv.AddToMe, itemOption.option.index, num, false);
+					entity.inventory.TransferItem(DeltaInv.AddToMe, itemOption.option.index, count, false);
 				}
 			}
 		}
@@ -163,32 +162,32 @@ public class ShInventory : MonoBehaviour
 	/// </summary>
 	public virtual void RestockAmount(float amount)
 	{
-		List<short> list = new List<short>();
+		List<short> extraItems = new List<short>();
 		foreach (short key in myItems.Keys)
 		{
 			if (!defaultItems.ContainsKey(key))
 			{
-				list.Add(key);
+				extraItems.Add(key);
 			}
 		}
-		foreach (short item in list)
+		foreach (short itemIndex in extraItems)
 		{
-			TransferItem(DeltaInv.RemoveFromMe, item, Mathf.CeilToInt(MyItemCount(item) * amount), true);
+			TransferItem(DeltaInv.RemoveFromMe, itemIndex, Mathf.CeilToInt(MyItemCount(itemIndex) * amount), true);
 		}
 		// Default items move toward their default count. Example: 5 of a default 10 at 0.1 gives
 		// floor(-0.5) = -1, so 1 is added.
-		foreach (ShInventoryItem value in defaultItems.Values)
+		foreach (ShInventoryItem defaultItem in defaultItems.Values)
 		{
-			int num = MyItemCount(value.item.index) - DefaultItemCount(value.item.index);
-			if (num > 0)
+			int difference = MyItemCount(defaultItem.item.index) - DefaultItemCount(defaultItem.item.index);
+			if (difference > 0)
 			{
-				num = Mathf.CeilToInt(num * amount);
-				TransferItem(DeltaInv.RemoveFromMe, value.item.index, num, true);
+				difference = Mathf.CeilToInt(difference * amount);
+				TransferItem(DeltaInv.RemoveFromMe, defaultItem.item.index, difference, true);
 			}
-			else if (num < 0)
+			else if (difference < 0)
 			{
-				num = Mathf.FloorToInt(num * amount);
-				TransferItem(DeltaInv.AddToMe, value.item.index, -num, true);
+				difference = Mathf.FloorToInt(difference * amount);
+				TransferItem(DeltaInv.AddToMe, defaultItem.item.index, -difference, true);
 			}
 		}
 	}
@@ -197,10 +196,10 @@ public class ShInventory : MonoBehaviour
 	{
 		foreach (KeyValuePair<short, ShInventoryItem> myItem in myItems)
 		{
-			ShWearable shWearable = myItem.Value.item as ShWearable;
-			if (shWearable && shWearable.type == type)
+			ShWearable wearable = myItem.Value.item as ShWearable;
+			if (wearable && wearable.type == type)
 			{
-				return shWearable;
+				return wearable;
 			}
 		}
 		return null;
@@ -211,35 +210,35 @@ public class ShInventory : MonoBehaviour
 	/// </summary>
 	private byte[] SerializeItem(short itemIndex, int count)
 	{
-		byte[] array = new byte[6];
-		int num = 0;
-		NetMan.NetworkOrder(BitConverter.GetBytes(itemIndex)).CopyTo(array, num);
-		num += 2;
-		NetMan.NetworkOrder(BitConverter.GetBytes(count)).CopyTo(array, num);
-		return array;
+		byte[] itemArray = new byte[6];
+		int offset = 0;
+		NetMan.NetworkOrder(BitConverter.GetBytes(itemIndex)).CopyTo(itemArray, offset);
+		offset += 2;
+		NetMan.NetworkOrder(BitConverter.GetBytes(count)).CopyTo(itemArray, offset);
+		return itemArray;
 	}
 
 	private ShInventoryItem DeserializeItem(byte[] itemArray)
 	{
-		int num = 0;
-		Array.ConstrainedCopy(itemArray, num, shortBytes, 0, 2);
+		int offset = 0;
+		Array.ConstrainedCopy(itemArray, offset, shortBytes, 0, 2);
 		short itemIndex = BitConverter.ToInt16(NetMan.NetworkOrder(shortBytes), 0);
-		num += 2;
-		Array.ConstrainedCopy(itemArray, num, longBytes, 0, 4);
+		offset += 2;
+		Array.ConstrainedCopy(itemArray, offset, longBytes, 0, 4);
 		int count = BitConverter.ToInt32(NetMan.NetworkOrder(longBytes), 0);
 		return new ShInventoryItem(entity.entityMan.GetEntity<ShItem>(itemIndex), count);
 	}
 
 	private ShInventoryItem DeserializeShopItem(byte[] itemArray)
 	{
-		int num = 0;
-		Array.ConstrainedCopy(itemArray, num, shortBytes, 0, 2);
+		int offset = 0;
+		Array.ConstrainedCopy(itemArray, offset, shortBytes, 0, 2);
 		short itemIndex = BitConverter.ToInt16(NetMan.NetworkOrder(shortBytes), 0);
-		num += 2;
-		Array.ConstrainedCopy(itemArray, num, longBytes, 0, 4);
+		offset += 2;
+		Array.ConstrainedCopy(itemArray, offset, longBytes, 0, 4);
 		int count = BitConverter.ToInt32(NetMan.NetworkOrder(longBytes), 0);
-		num += 4;
-		Array.ConstrainedCopy(itemArray, num, longBytes, 0, 4);
+		offset += 4;
+		Array.ConstrainedCopy(itemArray, offset, longBytes, 0, 4);
 		int valueWithTax = BitConverter.ToInt32(NetMan.NetworkOrder(longBytes), 0);
 		return new ShInventoryItem(entity.entityMan.GetEntity<ShItem>(itemIndex), count, valueWithTax);
 	}
@@ -250,15 +249,15 @@ public class ShInventory : MonoBehaviour
 	/// </summary>
 	private byte[] SerializeInventory(Dictionary<short, ShInventoryItem> inventory)
 	{
-		int num = 6;
-		byte[] array = new byte[inventory.Count * num];
-		int num2 = 0;
+		int itemSize = 6;
+		byte[] inventoryArray = new byte[inventory.Count * itemSize];
+		int offset = 0;
 		foreach (KeyValuePair<short, ShInventoryItem> myItem in myItems)
 		{
-			SerializeItem(myItem.Key, myItem.Value.count).CopyTo(array, num2);
-			num2 += num;
+			SerializeItem(myItem.Key, myItem.Value.count).CopyTo(inventoryArray, offset);
+			offset += itemSize;
 		}
-		return array;
+		return inventoryArray;
 	}
 
 	public byte[] SerializeMyItems()
@@ -276,15 +275,15 @@ public class ShInventory : MonoBehaviour
 		{
 			return;
 		}
-		int num = 6;
-		byte[] itemArray = new byte[num];
-		int num2 = 0;
-		while (num2 < inventoryArray.Length)
+		int itemSize = 6;
+		byte[] itemArray = new byte[itemSize];
+		int offset = 0;
+		while (offset < inventoryArray.Length)
 		{
-			Array.ConstrainedCopy(inventoryArray, num2, itemArray, 0, num);
-			ShInventoryItem shInventoryItem = DeserializeItem(itemArray);
-			AddToMyItems(shInventoryItem.item.index, shInventoryItem.count);
-			num2 += num;
+			Array.ConstrainedCopy(inventoryArray, offset, itemArray, 0, itemSize);
+			ShInventoryItem inventoryItem = DeserializeItem(itemArray);
+			AddToMyItems(inventoryItem.item.index, inventoryItem.count);
+			offset += itemSize;
 		}
 	}
 
@@ -296,17 +295,17 @@ public class ShInventory : MonoBehaviour
 			return;
 		}
 		// Shop entries are 10 bytes: index, count and a 4-byte value with tax.
-		int num = 10;
-		byte[] itemArray = new byte[num];
-		int num2 = 0;
-		while (num2 < inventoryArray.Length)
+		int itemSize = 10;
+		byte[] itemArray = new byte[itemSize];
+		int offset = 0;
+		while (offset < inventoryArray.Length)
 		{
-			Array.ConstrainedCopy(inventoryArray, num2, itemArray, 0, num);
-			ShInventoryItem shInventoryItem = DeserializeShopItem(itemArray);
-			AddToMyItems(shInventoryItem.item.index, shInventoryItem.count);
+			Array.ConstrainedCopy(inventoryArray, offset, itemArray, 0, itemSize);
+			ShInventoryItem shopItem = DeserializeShopItem(itemArray);
+			AddToMyItems(shopItem.item.index, shopItem.count);
 			// The value is set after adding, since adding creates the entry with value 0.
-			myItems[shInventoryItem.item.index].currentValue = shInventoryItem.currentValue;
-			num2 += num;
+			myItems[shopItem.item.index].currentValue = shopItem.currentValue;
+			offset += itemSize;
 		}
 	}
 

@@ -14,11 +14,11 @@ public class ShMerchantInventory : ShPlayerInventory
 
 		if (HasItem(itemIndex) && MerchantBuys(itemIndex))
 		{
-			int value = entity.inventory.MyItemCount(itemIndex);
+			int count = entity.inventory.MyItemCount(itemIndex);
 
 			ShItem entityToTrade = entity.entityMan.GetEntity<ShItem>(itemIndex);
 			// Price for the whole stack, with markup applied, not for one unit.
-			int total = entityToTrade.GetValue(value, true);
+			int total = entityToTrade.GetValue(count, true);
 			
 			foreach(ShPlayer viewer in player.inventory.viewers)
 			{

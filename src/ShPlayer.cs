@@ -486,7 +486,7 @@ public class ShPlayer : ShMovable
 	{
 		armorLevel = 0;
 		
-		// Only wearable types up to and including VEST add protection. The total is capped at
+		// Only wearable types up to and including Armor add protection. The total is capped at
 		// maxStat.
 		for(int i = 0; i <= (int)WearableType.Armor; i++)
 		{
@@ -503,14 +503,14 @@ public class ShPlayer : ShMovable
 	{
 		// Unknown indices and out-of-range types are ignored, so bad network data leaves the
 		// current wearables unchanged.
-		ShWearable ent = gameMan.entityMan.GetEntity<ShWearable>(wearableIndex);
+		ShWearable wearable = gameMan.entityMan.GetEntity<ShWearable>(wearableIndex);
 
-		if (!ent)
+		if (!wearable)
 		{
 			return;
 		}
 
-		int typeIndex = (int)ent.type;
+		int typeIndex = (int)wearable.type;
 
 		if (typeIndex < 0 || typeIndex >= curWearables.Length)
 		{
@@ -523,7 +523,7 @@ public class ShPlayer : ShMovable
 			Destroy(curWearables[typeIndex].gameObject);
 		}
 		
-		GameObject clone = Instantiate<GameObject>(ent.gameObject, mainT, false);
+		GameObject clone = Instantiate<GameObject>(wearable.gameObject, mainT, false);
 		
 		curWearables[typeIndex] = clone.GetComponent<ShWearable>();
 		

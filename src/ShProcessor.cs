@@ -17,26 +17,23 @@ public class ShProcessor : MonoBehaviour
 	/// </summary>
 	public void Process(ShPlayer player)
 	{
-		ShInventoryItem[] array = input;
-		foreach (ShInventoryItem shInventoryItem in array)
+		foreach (ShInventoryItem inputItem in input)
 		{
-			if (player.playerInventory.MyItemCount(shInventoryItem.item.index) < shInventoryItem.count)
+			if (player.playerInventory.MyItemCount(inputItem.item.index) < inputItem.count)
 			{
-				entity.svEntity.SendToEntity(player, Channel.Unsequenced, ClPacket.GameMessage, "Don't have enough " + shInventoryItem.item.itemName);
+				entity.svEntity.SendToEntity(player, Channel.Unsequenced, ClPacket.GameMessage, "Don't have enough " + inputItem.item.itemName);
 				return;
 			}
 		}
-		array = input;
-		foreach (ShInventoryItem shInventoryItem2 in array)
+		foreach (ShInventoryItem inputItem in input)
 		{
 			// Inputs are removed before outputs are added, so an item in both ends at the net
 			// change.
-			player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, shInventoryItem2.item.index, shInventoryItem2.count, true);
+			player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, inputItem.item.index, inputItem.count, true);
 		}
-		array = output;
-		foreach (ShInventoryItem shInventoryItem3 in array)
+		foreach (ShInventoryItem outputItem in output)
 		{
-			player.playerInventory.TransferItem(DeltaInv.AddToMe, shInventoryItem3.item.index, shInventoryItem3.count, true);
+			player.playerInventory.TransferItem(DeltaInv.AddToMe, outputItem.item.index, outputItem.count, true);
 		}
 	}
 }

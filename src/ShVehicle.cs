@@ -230,27 +230,26 @@ public class ShVehicle : ShMovable
     {
         if (array == null) return;
 
-        int riderSize = 2;
-        byte[] data = new byte[riderSize];
+        byte[] data = new byte[Sizes.IDSize];
         for (int i = 0; i < riders.Length; i++)
         {
             // Two bytes per seat in network order, with 0 for an empty seat; the array must hold
             // at least two bytes for every seat.
-            Array.ConstrainedCopy(array, i * riderSize, data, 0, riderSize);
+            Array.ConstrainedCopy(array, i * Sizes.IDSize, data, 0, Sizes.IDSize);
             riders[i] = clVehicle.netMan.FindByID<ShPlayer>(BitConverter.ToInt16(NetMan.NetworkOrder(data), 0));
         }
     }
 
     public byte[] SerializeRiders()
     {
-        byte[] array = new byte[riders.Length * 2];
+        byte[] array = new byte[riders.Length * Sizes.IDSize];
         int index = 0;
         for (int i = 0; i < riders.Length; i++)
         {
             ShPlayer rider = riders[i];
             short riderID = rider ? rider.ID : (short)0;
             NetMan.NetworkOrder(BitConverter.GetBytes(riderID)).CopyTo(array, index);
-            index += 2;
+            index += Sizes.IDSize;
         }
         return array;
     }

@@ -38,8 +38,6 @@ public class World : MonoBehaviour {
 	public static float time;
 	[SerializeField] private Material skyMat;
 
-	public World() {}
-	
 	public void DestroyExtras() {
 		Destroy(worldT.gameObject);
 		Destroy(cloudsT.gameObject);
@@ -52,9 +50,9 @@ public class World : MonoBehaviour {
 	/// </summary>
 	public void ClUpdateTime(float timescale, float t, int timestamp) {
 		gameMan.SetTimescale(timescale);
-		byte error_c;
+		byte error;
 		float delay = 0.001f*NetworkTransport
-				.GetRemoteDelayTimeMS(gameMan.clNetMan.host, 1, timestamp, out error_c);
+				.GetRemoteDelayTimeMS(gameMan.clNetMan.host, 1, timestamp, out error);
 		time = t + delay;
 	}
 
@@ -155,8 +153,8 @@ public class World : MonoBehaviour {
 				// tile mesh is mirrored about its centre.
 				for(int c = 0; c < vertices.Length; ++c) {
 					float dx = Mathf.Abs(vertices[c].x);
-					float dy = Mathf.Abs(vertices[c].z);
-					vertices[c].y = heightScale*Mathf.PerlinNoise((Time.time+dx)*timeScale, (Time.time+dy)*timeScale)-waterDepth;
+					float dz = Mathf.Abs(vertices[c].z);
+					vertices[c].y = heightScale*Mathf.PerlinNoise((Time.time+dx)*timeScale, (Time.time+dz)*timeScale)-waterDepth;
 				}
 				this.waterTile.vertices = vertices;
 				UpdateLights();
