@@ -78,7 +78,6 @@ namespace UnityEngine
             return Engine.FindAll(typeof(T)).Cast<T>().ToArray();
         }
 
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, false, null);
