@@ -1,14 +1,12 @@
 /// <summary>
-/// Chases a robbery victim along a NavMesh path; in range hands back to the robbery (11).
+/// Chases a robbery victim along a NavMesh path; in range hands back to the robbery (Rob).
 /// </summary>
 public class ChaseRob : ChaseState {
-
-	public ChaseRob() { }
 
 	public override bool UpdateState() {
 		if (base.UpdateState()) {
 			if (player.svPlayer.TargetInRange()) {   // Rob Mode
-				player.svPlayer.SetState(11);
+				player.svPlayer.SetState(StateIndex.Rob);
 				return false;
 			}
 			return true;
@@ -17,9 +15,9 @@ public class ChaseRob : ChaseState {
 	}
 
 	/// <summary>
-	/// Reaching the path end moves the bot to state 13.
+	/// Reaching the path end moves the bot to the Wait state.
 	/// </summary>
 	protected override void ReachedTarget() {
-		player.svPlayer.SetState(13);
+		player.svPlayer.SetState(StateIndex.Wait);
 	}
 }

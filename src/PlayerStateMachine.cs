@@ -20,8 +20,6 @@ public class State {
 
 	protected ShPlayer player;
 
-	public State() { }
-
 	public void Initialize(ShPlayer player, int index) {
 		this.player = player;
 		this.index = index;
@@ -35,23 +33,21 @@ public class State {
 }
 
 /// <summary>
-/// Every 2 seconds checks progress. Having input but moving less than 1 unit switches to state 1.
+/// Every 2 seconds checks progress. Having input but moving less than 1 unit switches to Unstuck.
 /// </summary>
 public abstract class MovingState : State {
 
 	Vector3 lastCheckPosition;
 	float nextCheckTime;
 
-	protected MovingState() { }
-
 	public override bool EnterTest() {
 		return player.Controlled() != null;
 	}
 
 	void UpdateChecks() {
-		ShMovable m = player.Controlled();
-		if (!m) { return; }
-		lastCheckPosition = m.GetPosition();
+		ShMovable movable = player.Controlled();
+		if (!movable) { return; }
+		lastCheckPosition = movable.GetPosition();
 		nextCheckTime = Time.time + 2;
 	}
 
@@ -60,16 +56,16 @@ public abstract class MovingState : State {
 	}
 
 	public override bool UpdateState() {
-		ShMovable m = player.Controlled();
-		if (!m) {
+		ShMovable movable = player.Controlled();
+		if (!movable) {
 			player.svPlayer.ResetAI();
 			return false;
 		}
 
 		if (Time.time > nextCheckTime) {
 			// The input check stops a deliberately idle bot from counting as stuck.
-			if (m.HasInputMovement() && Vector3.Distance(m.GetPosition(), lastCheckPosition) < 1) {
-				player.svPlayer.SetState(1);
+			if (movable.HasInputMovement() && Vector3.Distance(movable.GetPosition(), lastCheckPosition) < 1) {
+				player.svPlayer.SetState(StateIndex.Unstuck);
 				return false;
 			} else {
 				UpdateChecks();
@@ -80,14 +76,12 @@ public abstract class MovingState : State {
 	}
 
 	public override void ExitState() {
-		ShMovable m = player.Controlled();
-		if (m) { m.StopInputs(); }
+		ShMovable movable = player.Controlled();
+		if (movable) { movable.StopInputs(); }
 	}
 }
 
 public abstract class CloseDistanceState : MovingState {
-
-	protected CloseDistanceState() { }
 
 	public override bool EnterTest() {
 		return base.EnterTest() && !player.svPlayer.IsTargetInvalid();
@@ -105,10 +99,10 @@ public abstract class CloseDistanceState : MovingState {
 				return false;
 			}
 
-			float d = Vector3.Distance(player.svPlayer.targetPlayer.GetPosition(), player.GetPosition());
+			float distance = Vector3.Distance(player.svPlayer.targetPlayer.GetPosition(), player.GetPosition());
 			// Throttle from distance: 3 units gives 0, 23 or more gives 1 (full forward), and 0
 			// gives -0.15, which backs off.
-			player.input.y = Mathf.Clamp((d - 3) * 0.05f, -1, 1);
+			player.input.y = Mathf.Clamp((distance - 3) * 0.05f, -1, 1);
 			// Perlin output is about 0 to 1, so steering is about -0.5 to 0.5. The ID makes each
 			// bot weave differently.
 			player.input.x = Mathf.PerlinNoise(Time.time * 0.25f, player.ID) - 0.5f;
@@ -127,8 +121,6 @@ public abstract class CloseDistanceState : MovingState {
 public class WaypointState : MovingState {
 
 	public bool onWaypoints;
-
-	public WaypointState() { }
 
 	public override void EnterState() {
 		base.EnterState();
@@ -166,8 +158,6 @@ public class WaypointState : MovingState {
 
 public abstract class NavmeshState : MovingState {
 
-	protected NavmeshState() { }
-
 	protected abstract void ReachedTarget();
 
 	public override bool UpdateState() {
@@ -191,8 +181,6 @@ public abstract class TimedState : State {
 	float exitTime;
 	protected float runTime = 1;
 
-	protected TimedState() { }
-
 	public override bool EnterTest() {
 		// Captured in EnterTest, while currentState still holds the state being left.
 		previousState = player.svPlayer.currentState;
@@ -214,45 +202,39 @@ public abstract class TimedState : State {
 
 public class UnstuckState : TimedState {
 
-	public UnstuckState() { }
-
 	public override void EnterState() {
 		runTime = 1;
-		ShMovable m = player.Controlled();
-		m.input.y = -1;
-		m.input.x = Random.Range(-1.0f, 1.0f);
+		ShMovable movable = player.Controlled();
+		movable.input.y = -1;
+		movable.input.x = Random.Range(-1.0f, 1.0f);
 		// Called last because exitTime is computed from runTime.
 		base.EnterState();
 	}
 
 	public override void ExitState() {
-		ShMovable m = player.Controlled();
-		if (m) { m.StopInputs(); }
+		ShMovable movable = player.Controlled();
+		if (movable) { movable.StopInputs(); }
 	}
 }
 
 public class PullOverState : TimedState {
 
-	public PullOverState() { }
-
 	public override void EnterState() {
 		runTime = 3;
-		ShMovable m = player.Controlled();
-		m.input.y = 0;
-		m.input.x = 0.5f;
+		ShMovable movable = player.Controlled();
+		movable.input.y = 0;
+		movable.input.x = 0.5f;
 		base.EnterState();
 	}
 
 	public override void ExitState() {
-		ShMovable m = player.Controlled();
-		if (m) { m.StopInputs(); }
+		ShMovable movable = player.Controlled();
+		if (movable) { movable.StopInputs(); }
 	}
 }
 
 public class FreezeState : State {
 	float stopFreezeTime;
-
-	public FreezeState() { }
 
 	public override void EnterState() {
 		stopFreezeTime = Time.time + 10;
@@ -264,9 +246,9 @@ public class FreezeState : State {
 		// Frozen for at least 10 seconds, and for as long as anyone is viewing the inventory.
 		if (Time.time > stopFreezeTime && player.playerInventory.viewers.Count == 0) {
 			if (player.svPlayer.stop) {
-				player.svPlayer.SetState(7);
+				player.svPlayer.SetState(StateIndex.Stop);
 			} else {
-				player.svPlayer.SetState(4);
+				player.svPlayer.SetState(StateIndex.Flee);
 			}
 			return false;
 		}
@@ -280,8 +262,6 @@ public class FreezeState : State {
 
 public class ArrestedState : State {
 	float stopArrestTime;
-
-	public ArrestedState() { }
 
 	public override void EnterState() {
 		// Held for 60 to 180 seconds, or less if the handcuffs come off.
@@ -300,8 +280,6 @@ public class ArrestedState : State {
 
 public class FleeState : WaypointState {
 	float stopFleeTime;
-
-	public FleeState() { }
 
 	public override void EnterState() {
 		base.EnterState();
@@ -329,8 +307,6 @@ public class FleeState : WaypointState {
 public class StopState : MovingState {
 
 	bool onOrigin;
-
-	public StopState() { }
 
 	public override void EnterState() {
 		base.EnterState();
@@ -368,8 +344,6 @@ public class StopState : MovingState {
 
 public class DriveState : WaypointState {
 
-	public DriveState() { }
-
 	public override bool UpdateState() {
 		if (base.UpdateState()) {
 			if (player.curVehicle.IsDead()) {
@@ -387,18 +361,16 @@ public class AttackState : CloseDistanceState {
 
 	float aimOffset = 0.2f;
 
-	public AttackState() { }
-
 	public override void EnterState() {
 		base.EnterState();
 		player.svPlayer.SvSetEquipable(player.svPlayer.GetBestWeapon());
 		if (!player.svPlayer.TargetInRange()) {
 			// Out of range on entry means handing straight off to the chase.
-			player.svPlayer.SetState(10); // Chase
+			player.svPlayer.SetState(StateIndex.ChaseAttack);
 		} else {
 			player.svPlayer.SvExitVehicle();
 			if (player.stance.functional && player.curEquipable is ShGun && Random.value < 0.5f) {
-				player.svPlayer.SvSetStance(1);
+				player.svPlayer.SvSetStance(StanceIndex.Crouch);
 			}
 		}
 	}
@@ -407,7 +379,7 @@ public class AttackState : CloseDistanceState {
 		if (base.UpdateState()) {
 
 			if (!player.svPlayer.TargetInRange()) {
-				player.svPlayer.SetState(10);
+				player.svPlayer.SetState(StateIndex.ChaseAttack);
 				return false;
 			}
 
@@ -445,8 +417,8 @@ public class AttackState : CloseDistanceState {
 	public override void ExitState() {
 		base.ExitState();
 		// Undoes the stance that entry may have set at random.
-		if (player.GetStance() == 1) {
-			player.svPlayer.SvSetStance(0);
+		if (player.GetStance() == StanceIndex.Crouch) {
+			player.svPlayer.SvSetStance(StanceIndex.Stand);
 		}
 	}
 }
@@ -454,8 +426,6 @@ public class AttackState : CloseDistanceState {
 public abstract class ChaseState : NavmeshState {
 
 	Vector3 initialPosition;
-
-	protected ChaseState() { }
 
 	public override bool EnterTest() {
 		return base.EnterTest() && !player.svPlayer.IsTargetInvalid();
@@ -509,12 +479,10 @@ public abstract class ChaseState : NavmeshState {
 
 public class ChaseAttack : ChaseState {
 
-	public ChaseAttack() { }
-
 	public override bool UpdateState() {
 		if (base.UpdateState()) {
 			if (player.svPlayer.TargetInRange()) {   // Attack Mode
-				player.svPlayer.SetState(9);
+				player.svPlayer.SetState(StateIndex.Attack);
 				return false;
 			}
 			return true;
@@ -523,9 +491,9 @@ public class ChaseAttack : ChaseState {
 	}
 
 	/// <summary>
-	/// Reaching the path end moves the bot to state 13.
+	/// Reaching the path end moves the bot to the Wait state.
 	/// </summary>
 	protected override void ReachedTarget() {
-		player.svPlayer.SetState(13);
+		player.svPlayer.SetState(StateIndex.Wait);
 	}
 }

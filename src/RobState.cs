@@ -3,21 +3,19 @@ using UnityEngine;
 /// <summary>
 /// A criminal bot closes in on targetPlayer with its best weapon and holds it up. Two seconds
 /// later, once within pathfindRange, it robs the victim of its money, lets it go and returns to
-/// its default state. Out of range hands off to the chase (12).
+/// its default state. Out of range hands off to the chase (ChaseRob).
 /// </summary>
 public class RobState : CloseDistanceState {
 
 	bool heldUp;
 	float robTime;
 
-	public RobState() { }
-
 	public override void EnterState() {
 		base.EnterState();
 		heldUp = false;
 		player.svPlayer.SvSetEquipable(player.svPlayer.GetBestWeapon());
 		if (!player.svPlayer.TargetInRange()) {
-			player.svPlayer.SetState(12); // Chase
+			player.svPlayer.SetState(StateIndex.ChaseRob);
 		}
 	}
 
@@ -25,7 +23,7 @@ public class RobState : CloseDistanceState {
 		if (base.UpdateState()) {
 
 			if (!player.svPlayer.TargetInRange()) {
-				player.svPlayer.SetState(12);
+				player.svPlayer.SetState(StateIndex.ChaseRob);
 				return false;
 			}
 

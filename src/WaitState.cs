@@ -7,8 +7,6 @@ using UnityEngine;
 public class WaitState : State {
 	float stopWaitTime;
 
-	public WaitState() { }
-
 	public override void EnterState() {
 		// The chase being left has already stopped the inputs.
 		stopWaitTime = Time.time + 5;
