@@ -16,9 +16,9 @@ public class SvDeathZone : SvEntity {
 	IEnumerator DamageOutside() {
         while (true) {
             yield return new WaitForSeconds(3.0f);
-            foreach (ShPlayer p in netMan.missionPlayers) {
-                if (Vector3.Distance(p.GetPosition(), entity.GetPosition()) > deathZone.radius) {
-                    p.svPlayer.Damage(DamageIndex.Null, 10.0f, null, p.colliders[0]);
+            foreach (ShPlayer player in netMan.missionPlayers) {
+                if (Vector3.Distance(player.GetPosition(), entity.GetPosition()) > deathZone.radius) {
+                    player.svPlayer.Damage(DamageIndex.Null, 10.0f, null, player.colliders[0]);
                 }
             }
         }

@@ -24,27 +24,27 @@ public class SvDoor : SvEntity {
 
 
     /// <summary>
-    /// State 2 starts the bomb countdown and state 0 deals explosion damage; every change is sent
+    /// Bombing starts the bomb countdown and Open deals explosion damage; every change is sent
     /// to nearby players.
     /// </summary>
     public void SvSetDoor(byte setting) {
         door.SetDoor(setting);        
-        if (setting == 2) {
+        if (setting == DoorState.Bombing) {
             StartCoroutine(BombDoor());
         }
-        else if (setting == 0) {
+        else if (setting == DoorState.Open) {
             ExplosionDamage(15, 1000, null);
         }
-        SendToLocalPlayers(Channel.Reliable, 6, door.ID, setting);
+        SendToLocalPlayers(Channel.Reliable, ClPacket.SetDoor, door.ID, setting);
     }
 
     /// <summary>
-    /// Doors always come back in state 1 when enabled.
+    /// Doors always come back Locked when enabled.
     /// </summary>
     protected override void OnEnable() {
         base.OnEnable();
-        if(door.doorState != 1) {
-            SvSetDoor(1);
+        if(door.doorState != DoorState.Locked) {
+            SvSetDoor(DoorState.Locked);
         }
     }
 
@@ -53,12 +53,12 @@ public class SvDoor : SvEntity {
     /// </summary>
     IEnumerator BombDoor() {
         yield return new WaitForSeconds(bombTimer);
-        SvSetDoor(0);
+        SvSetDoor(DoorState.Open);
         StartCoroutine(RelockDoor());
     }
 
     IEnumerator RelockDoor() {
         yield return new WaitForSeconds(15.0f * 8.0f);
-        SvSetDoor(1);
+        SvSetDoor(DoorState.Locked);
     }
 }

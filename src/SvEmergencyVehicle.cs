@@ -17,7 +17,7 @@ public class SvEmergencyVehicle : SvVehicle
     {
         // Slot 9 follows the nine vehicle slots and matches ClEmergencyVehicle reading the siren
         // last.
-        if (args == null) args = new object[10]; // Extented from ShVehicle
+        if (args == null) args = new object[10]; // Extended from ShVehicle
         args[9] = emergencyVehicle.siren;
         base.ActivateParameters(ref args);
     }
@@ -29,16 +29,16 @@ public class SvEmergencyVehicle : SvVehicle
         while (emergencyVehicle.siren)
         {
             if (Physics.Raycast(emergencyVehicle.GetPositionT().TransformPoint(frontOffset),
-                emergencyVehicle.GetPositionT().forward, out RaycastHit hit, 50, 1024))
+                emergencyVehicle.GetPositionT().forward, out RaycastHit hit, 50, GameMan.physicalMask))
             {
-                ShVehicle shVehicle = hit.collider.GetComponent<ShVehicle>();
-                if (shVehicle)
+                ShVehicle hitVehicle = hit.collider.GetComponent<ShVehicle>();
+                if (hitVehicle)
                 {
-                    ShPlayer driver = shVehicle.GetDriver();
+                    ShPlayer driver = hitVehicle.GetDriver();
                     // Only server-run drivers are told to give way; real players are left alone,
-                    // and drivers already in state 2 are not set again.
-                    if (driver && driver.svPlayer.IsServerside() && driver.svPlayer.currentState.index != 2)
-                        driver.svPlayer.SetState(2);
+                    // and drivers already pulling over are not set again.
+                    if (driver && driver.svPlayer.IsServerside() && driver.svPlayer.currentState.index != StateIndex.PullOver)
+                        driver.svPlayer.SetState(StateIndex.PullOver);
                 }
             }
             yield return new WaitForSeconds(0.25f);

@@ -37,7 +37,7 @@ public class SvEntity : MonoBehaviour
 
 	public virtual int GetConnection()
 	{
-		return -1;
+		return Connection.Serverside;
 	}
 
 	protected virtual void ActivateParameters(ref object[] args)
@@ -57,9 +57,9 @@ public class SvEntity : MonoBehaviour
 			object[] args = null;
 			ActivateParameters(ref args);
 
-			// Packet 5 is activate. The arguments come from ActivateParameters, which subclasses
-			// can extend, with slot 0 always holding the entity ID.
-			SendToEntity(other, Channel.Reliable, (byte)5, args);
+			// The arguments come from ActivateParameters, which subclasses can extend, with slot 0
+			// always holding the entity ID.
+			SendToEntity(other, Channel.Reliable, ClPacket.ActivateEntity, args);
 		}
 	}
 
@@ -67,14 +67,14 @@ public class SvEntity : MonoBehaviour
 	{
 		if (other != entity)
 		{
-			SendToEntity(other, Channel.Reliable, (byte)4, entity.ID);
+			SendToEntity(other, Channel.Reliable, ClPacket.DeactivateEntity, entity.ID);
 		}
 	}
 
 	public virtual void AddEntityPacket()
 	{
 		object[] args = null;
-		SendToAll(Channel.Reliable, (byte)2, InitializeParameters(ref args, false));
+		SendToAll(Channel.Reliable, ClPacket.AddEntity, InitializeParameters(ref args, false));
 	}
 
 	public virtual void Initialize()
@@ -239,8 +239,7 @@ public class SvEntity : MonoBehaviour
 		
 		RemoveSectors(false);
 
-		// Send destroy packet
-		SendToAll(Channel.Reliable, (byte)3, entity.ID);
+		SendToAll(Channel.Reliable, ClPacket.DestroyEntity, entity.ID);
 
 		if (respawnable)
 			netMan.RespawnEntity(entity);
@@ -337,11 +336,11 @@ public class SvEntity : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A connection of -1 means no client, so the entity only exists on the server.
+	/// A Serverside connection means no client, so the entity only exists on the server.
 	/// </summary>
 	public bool IsServerside()
 	{
-		return GetConnection() == -1;
+		return GetConnection() == Connection.Serverside;
 	}
 
 	// Remove all effects and visibilities for clients

@@ -78,7 +78,7 @@ public class SvJail : SvEntity
       jail.blackScore = 0;
     }
 
-    SendToLocalPlayers(Channel.Reliable, (int)ClPacket.JailScores, jail.ID, jail.whiteScore, jail.blackScore);
+    SendToLocalPlayers(Channel.Reliable, ClPacket.JailScores, jail.ID, jail.whiteScore, jail.blackScore);
 
     ResetBall();
   }
@@ -100,7 +100,7 @@ public class SvJail : SvEntity
       {
         player.svPlayer.CommitCrime(CrimeIndex.PrisonBreak);
         player.svPlayer.jailed = false;
-        player.svPlayer.SendToSelf(Channel.Reliable, (int)ClPacket.StopTimer);
+        player.svPlayer.SendToSelf(Channel.Reliable, ClPacket.StopTimer);
       }
     }
   }

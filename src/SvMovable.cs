@@ -149,7 +149,7 @@ public abstract class SvMovable : SvPhysical
     {
         // Slot 5 follows ShPhysical's slots; subclasses allocate a larger array and fill their own
         // slots before calling down.
-        if (args == null) args = new object[6]; // Extented from ShPhysical
+        if (args == null) args = new object[6]; // Extended from ShPhysical
         args[5] = movable.health;
         base.ActivateParameters(ref args);
     }

@@ -1,11 +1,3 @@
-#region Includes
-using UnityEngine;
-using UnityEngine.Networking;
-using System.Net.NetworkInformation;
-using System.Runtime.Serialization.Formatters.Binary;
-using FragLabs.Audio.Codecs.Opus;
-#endregion
-
 /// <summary>
 /// Message codes clients send to the server, one byte each; values must match on both sides.
 /// </summary>

@@ -42,12 +42,12 @@ public class SvPhysical : SvEntity
 		NetState netState = new NetState(Time.time, physical.GetPosition(), physical.GetRotation(), physical.GetStance());
 		if (stateBuffer.Count > 0)
 		{
-			NetState netState2 = stateBuffer.Peek();
+			NetState oldest = stateBuffer.Peek();
 			if (hard)
 			{
-				netState2.position = netState.position;
-				netState2.rotation = netState.rotation;
-				netState2.stance = netState.stance;
+				oldest.position = netState.position;
+				oldest.rotation = netState.rotation;
+				oldest.stance = netState.stance;
 			}
 		}
 		stateBuffer.Enqueue(netState);
@@ -66,40 +66,40 @@ public class SvPhysical : SvEntity
 		{
 			return false;
 		}
-		NetState netState = stateBuffer.Peek();
-		NetState netState2 = netState;
-		int num = 0;
+		NetState earlier = stateBuffer.Peek();
+		NetState later = earlier;
+		int index = 0;
 		foreach (NetState item in stateBuffer)
 		{
-			if (num == 0)
+			if (index == 0)
 			{
 				// A single buffered state is paired with the live pose stamped at networkTime.
 				if (stateBuffer.Count > 1)
 				{
-					num++;
+					index++;
 					continue;
 				}
-				netState2 = new NetState(networkTime, physical.GetPosition(), physical.GetRotation(), physical.GetStance());
+				later = new NetState(networkTime, physical.GetPosition(), physical.GetRotation(), physical.GetStance());
 			}
 			else
 			{
-				netState2 = item;
+				later = item;
 			}
 			// Past the last state the interpolation uses the final pair, and t may exceed 1.
-			if (netState2.timestamp >= networkTime || num == stateBuffer.Count - 1)
+			if (later.timestamp >= networkTime || index == stateBuffer.Count - 1)
 			{
 				// The 0.01 floor avoids dividing by zero when two states share a timestamp.
 				// Example: states at 1.0 and 1.1 with networkTime 1.05 give t = 0.5.
-				float num2 = Mathf.Max(0.01f, netState2.timestamp - netState.timestamp);
-				float t = (networkTime - netState.timestamp) / num2;
-				position = Vector3.Lerp(netState.position, netState2.position, t);
-				rotation = Quaternion.Slerp(netState.rotation, netState2.rotation, t);
+				float interval = Mathf.Max(0.01f, later.timestamp - earlier.timestamp);
+				float t = (networkTime - earlier.timestamp) / interval;
+				position = Vector3.Lerp(earlier.position, later.position, t);
+				rotation = Quaternion.Slerp(earlier.rotation, later.rotation, t);
 				// Stance is not interpolated; the earlier state's stance is kept.
-				stance = netState.stance;
+				stance = earlier.stance;
 				return true;
 			}
-			netState = item;
-			num++;
+			earlier = item;
+			index++;
 		}
 		return false;
 	}
@@ -113,7 +113,7 @@ public class SvPhysical : SvEntity
 			yield return new WaitForSeconds(1f / Network.sendRate);
 			if (!physical.positionRB.IsSleeping())
 			{
-				SendToLocalNonControlled(Channel.Unreliable, 7, physical.ID, physical.GetPosition(), physical.GetRotation());
+				SendToLocalNonControlled(Channel.Unreliable, ClPacket.UpdateSmooth, physical.ID, physical.GetPosition(), physical.GetRotation());
 				PushStateUpdate(false);
 			}
 		}
@@ -174,7 +174,7 @@ public class SvPhysical : SvEntity
 		physical.SetTransform(position, rotation, true);
 		// Sent reliably, to the owner as well, because a teleport must not be lost as an
 		// unreliable update can be.
-		SendToLocalAndSelf(Channel.Reliable, 38, physical.ID, position, rotation);
+		SendToLocalAndSelf(Channel.Reliable, ClPacket.UpdateHard, physical.ID, position, rotation);
 	}
 
 	public void PlaceHard(Transform t)

@@ -26,11 +26,11 @@ public class SvVehicle : SvMovable
 
         base.Initialize();
 
-        BoxCollider BC = vehicle.colliders[0] as BoxCollider;
+        BoxCollider box = vehicle.colliders[0] as BoxCollider;
         frontOffset.x = 0;
         frontOffset.y = 2.5f;
         // The ray starts just inside the front face of the box collider, raised 2.5 units.
-        frontOffset.z = BC.center.z + BC.size.z * 0.49f;
+        frontOffset.z = box.center.z + box.size.z * 0.49f;
 
         foreach (Light light in vehicle.clVehicle.lights)
             Destroy(light.gameObject);
@@ -42,7 +42,7 @@ public class SvVehicle : SvMovable
             if (vehicle.GetPositionT().up.y < 0.3f && Time.time > flipDamageTime)
             {
                 Damage(DamageIndex.Null, 200, null, collision.contacts[0].thisCollider);
-                flipDamageTime = Time.time + 3-0;
+                flipDamageTime = Time.time + 3;
             }
     }
 
@@ -55,7 +55,7 @@ public class SvVehicle : SvMovable
     }
 
     /// <summary>
-    /// Runs continously and checks for when to respawn this vehicle.
+    /// Runs continuously and checks for when to respawn this vehicle.
     /// </summary>
     IEnumerator AbandonedVehicle()
     {
@@ -66,7 +66,7 @@ public class SvVehicle : SvMovable
             // Every three seconds a vehicle that has been moved and is not locked respawns once no
             // player controls its sector.
             if (Vector3.Distance(vehicle.GetPosition(), originalPosition) > 1.0f &&
-                !sector.PlayerControlled() && vehicle.state != 1)
+                !sector.PlayerControlled() && vehicle.state != VehicleState.Locked)
             {
                 Respawn();
             }
@@ -77,9 +77,9 @@ public class SvVehicle : SvMovable
     {
         // Slots 6 to 8 hold owner, state and riders, after the movable slots and before the
         // emergency slot.
-        if (args == null) args = new object[9]; // Extented from ShMovable
+        if (args == null) args = new object[9]; // Extended from ShMovable
         args[6] = vehicle.owner ? vehicle.owner.ID : (short)0;
-        args[7] = (byte)vehicle.state;
+        args[7] = vehicle.state;
         args[8] = vehicle.SerializeRiders();
         base.ActivateParameters(ref args);
     }
@@ -90,8 +90,8 @@ public class SvVehicle : SvMovable
         SendToLocalPlayers(Channel.Reliable, ClPacket.Owner, vehicle.ID, newOwner ? newOwner.ID : (short)0);
         // Setting an owner always locks the car; clearing it always unlocks, even if it was for
         // sale.
-        if (newOwner) vehicle.state = 1;
-        else vehicle.state = (byte)0;
+        if (newOwner) vehicle.state = VehicleState.Locked;
+        else vehicle.state = VehicleState.Unlocked;
 
         SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicle.ID, vehicle.state);
     }
@@ -99,19 +99,19 @@ public class SvVehicle : SvMovable
     bool IsBlocked(out RaycastHit raycastHit)
     {
         Transform rayTransform = vehicle.GetPositionT();
-        if (Physics.Raycast(rayTransform.TransformPoint(frontOffset), vehicle.Controller().GetRotationT().forward, out raycastHit, brakeDistance, 1026))
+        if (Physics.Raycast(rayTransform.TransformPoint(frontOffset), vehicle.Controller().GetRotationT().forward, out raycastHit, brakeDistance, GameMan.physicalMask | GameMan.markerMask))
         {
             Intersection intersection;
             if (intersection = raycastHit.collider.GetComponent<Intersection>())
             {
                 // A heading mostly along world Z uses the longitude light, otherwise the latitude
-                // light; any color other than 2 stops the car.
+                // light; any color other than green stops the car.
                 if (Mathf.Abs(Vector3.Dot(rayTransform.forward, Vector3.forward)) >= 0.5f)
                 {
-                    if (vehicle.gameMan.world.GetIntersectionColor(Direction.Longitude) != 2)
+                    if (vehicle.gameMan.world.GetIntersectionColor(Direction.Longitude) != LightColor.Green)
                         return true;
                 }
-                else if (vehicle.gameMan.world.GetIntersectionColor(Direction.Latitude) != 2)
+                else if (vehicle.gameMan.world.GetIntersectionColor(Direction.Latitude) != LightColor.Green)
                     return true;
             }
             else

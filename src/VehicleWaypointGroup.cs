@@ -24,10 +24,10 @@ public class VehicleWaypointGroup : WaypointGroup {
 
 		// The bound is playerPoolSize.Length, so it must not exceed the lengths of
 		// vehiclePoolSize, vehiclePrefabs and randomVehicles.
-		for (int policeType = 0; policeType < playerPoolSize.Length; policeType++) {
-			for (int i = 0; i < vehiclePoolSize[policeType]; i++) {
-				ShEntity spawn = gameMan.svNetMan.AddRandomSpawn(vehiclePrefabs[policeType].prefabArray[Random.Range(0, vehiclePrefabs[policeType].prefabArray.Length)]);
-				randomVehicles[policeType].Add(spawn as ShVehicle);
+		for (int typeIndex = 0; typeIndex < playerPoolSize.Length; typeIndex++) {
+			for (int i = 0; i < vehiclePoolSize[typeIndex]; i++) {
+				ShEntity spawn = gameMan.svNetMan.AddRandomSpawn(vehiclePrefabs[typeIndex].prefabArray[Random.Range(0, vehiclePrefabs[typeIndex].prefabArray.Length)]);
+				randomVehicles[typeIndex].Add(spawn as ShVehicle);
 			}
 		}
 	}
@@ -50,9 +50,9 @@ public class VehicleWaypointGroup : WaypointGroup {
 				ShVehicle vehicle = randomVehicles[index][vehiclePoolIndex[index]];
 
 				Bounds bounds = vehicle.svVehicle.meshFilter.mesh.bounds;
-				// 1024 selects layer 10 only. Any overlap with the vehicle's mesh bounds at the
+				// Only the physical layer counts. Any overlap with the vehicle's mesh bounds at the
 				// spawn pose skips the rest of this cell.
-				if (Physics.CheckBox(s.position + bounds.center, bounds.extents, s.rotation, 1024)) {
+				if (Physics.CheckBox(s.position + bounds.center, bounds.extents, s.rotation, GameMan.physicalMask)) {
 					return;
 				}
 

@@ -55,10 +55,10 @@ public class WaypointGroup {
 			randomPlayers[i] = new List<ShPlayer>();
 		}
 
-		for (int policeType = 0; policeType < playerPoolSize.Length; policeType++) {
-			for (int i = 0; i < playerPoolSize[policeType]; i++) {
+		for (int typeIndex = 0; typeIndex < playerPoolSize.Length; typeIndex++) {
+			for (int i = 0; i < playerPoolSize[typeIndex]; i++) {
 				ShEntity spawn = gameMan.svNetMan.AddRandomSpawn(gameMan.skinPrefabs[Random.Range(0, gameMan.skinPrefabs.Length)]);
-				randomPlayers[policeType].Add(spawn as ShPlayer);
+				randomPlayers[typeIndex].Add(spawn as ShPlayer);
 			}
 		}
 	}
