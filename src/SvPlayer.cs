@@ -18,7 +18,7 @@ public class SvPlayer : SvMovable
     [System.NonSerialized] public bool tradeConfirmed;
     [System.NonSerialized] public int bankBalance;
     public UnityAction[] serverFunction;
-    [System.NonSerialized] public int connection = -1;
+    [System.NonSerialized] public int connection = Connection.Serverside;
     float engageRange = 128;
     [System.NonSerialized] public float timeout;
     [System.NonSerialized] public BuyerType buyerType;
@@ -73,9 +73,9 @@ public class SvPlayer : SvMovable
             new WaitState()
         };
         byte index = 0;
-        foreach (State i in states)
+        foreach (State state in states)
         {
-            i.Initialize(player, index);
+            state.Initialize(player, index);
             index++;
         }
         buyerType = player.gameMan.buyerTypes[Random.Range(0, player.gameMan.buyerTypes.Length)];
@@ -116,19 +116,19 @@ public class SvPlayer : SvMovable
         {
             if (player.mode == MoveMode.Fast)
             {
-                UpdateStat((byte)ShPlayer.StatType.Energy, -0.2f);
-                UpdateStat((byte)ShPlayer.StatType.Bladder, -0.2f);
-                UpdateStat((byte)ShPlayer.StatType.Stomach, -0.3f);
+                UpdateStat(ShPlayer.StatType.Energy, -0.2f);
+                UpdateStat(ShPlayer.StatType.Bladder, -0.2f);
+                UpdateStat(ShPlayer.StatType.Stomach, -0.3f);
             }
             else
             {
-                UpdateStat((byte)ShPlayer.StatType.Energy, -0.2f);
-                UpdateStat((byte)ShPlayer.StatType.Bladder, -0.15f);
-                UpdateStat((byte)ShPlayer.StatType.Stomach, -0.1f);
+                UpdateStat(ShPlayer.StatType.Energy, -0.2f);
+                UpdateStat(ShPlayer.StatType.Bladder, -0.15f);
+                UpdateStat(ShPlayer.StatType.Stomach, -0.1f);
             }
 
             DeltaAddiction(-0.002f);
-            UpdateStat((byte)ShPlayer.StatType.Addiction, -addictionRate);
+            UpdateStat(ShPlayer.StatType.Addiction, -addictionRate);
             yield return new WaitForSeconds(3);
         }
     }
@@ -192,7 +192,7 @@ public class SvPlayer : SvMovable
         }
         else if (player.IsPassenger())
         {
-            SetState(0);
+            SetState(StateIndex.Null);
         }
         else
         {
@@ -203,16 +203,13 @@ public class SvPlayer : SvMovable
 
     void TryFindCriminal()
     {
-        Sector tmp;
-        MultiDictionaryEnum<Transform, int, int, Sector> enumerator = localSectors.GetEnumerator();
-        while (enumerator.MoveNext())
+        foreach (Sector localSector in localSectors)
         {
-            tmp = enumerator.Current;
-            foreach (ShEntity j in tmp.centered)
+            foreach (ShEntity other in localSector.centered)
             {
-                if (j as ShPlayer is ShPlayer i && !i.IsHandcuffed() && i.offenses.Count > 0 && CanSeeEntity(i))
+                if (other is ShPlayer criminal && !criminal.IsHandcuffed() && criminal.offenses.Count > 0 && CanSeeEntity(criminal))
                 {
-                    targetPlayer = i;
+                    targetPlayer = criminal;
                     SetState(StateIndex.Attack);
                     return;
                 }
@@ -222,16 +219,13 @@ public class SvPlayer : SvMovable
 
     void TryFindVictim()
     {
-        Sector tmp;
-        MultiDictionaryEnum<Transform, int, int, Sector> enumerator = localSectors.GetEnumerator();
-        while (enumerator.MoveNext())
+        foreach (Sector localSector in localSectors)
         {
-            tmp = enumerator.Current;
-            foreach (ShEntity j in tmp.centered)
+            foreach (ShEntity other in localSector.centered)
             {
-                if (j as ShPlayer is ShPlayer i && !i.curVehicle && !i.IsHandcuffed() && CanSeeEntity(i))
+                if (other is ShPlayer victim && !victim.curVehicle && !victim.IsHandcuffed() && CanSeeEntity(victim))
                 {
-                    targetPlayer = i;
+                    targetPlayer = victim;
                     SetState(StateIndex.Rob);
                     return;
                 }
@@ -257,7 +251,7 @@ public class SvPlayer : SvMovable
         yield return new WaitForSeconds(10);
         while (!player.IsDead())
         {
-            if (player.svPlayer.currentState != null && player.svPlayer.currentState.index == 6 && Random.value < 0.5f)
+            if (player.svPlayer.currentState != null && player.svPlayer.currentState.index == StateIndex.Waypoint && Random.value < 0.5f)
             {
                 TryFindVictim();
             }
@@ -331,12 +325,11 @@ public class SvPlayer : SvMovable
         Vector3 playerPosition = movable.GetPosition();
         WaypointNode[] nodes = waypoints.waypointT.GetComponentsInChildren<WaypointNode>();
         WaypointNode closestNode = nodes[0];
-        foreach (WaypointNode i in nodes)
+        foreach (WaypointNode node in nodes)
         {
-            float distance;
-            if ((distance = Vector3.Distance(playerPosition, i.t.position)) < Vector3.Distance(playerPosition, closestNode.t.position))
+            if (Vector3.Distance(playerPosition, node.t.position) < Vector3.Distance(playerPosition, closestNode.t.position))
             {
-                closestNode = i;
+                closestNode = node;
             }
         }
         SetNextWaypoint(closestNode);
@@ -357,7 +350,7 @@ public class SvPlayer : SvMovable
         }
         foreach (ShInventoryItem invItem in player.playerInventory.myItems.Values)
         {
-            if (invItem.item as ShWeapon is ShWeapon invWeapon && invWeapon.damage * invWeapon.burstSize > weapon.damage && player.playerInventory.HaveAmmo(invWeapon))
+            if (invItem.item is ShWeapon invWeapon && invWeapon.damage * invWeapon.burstSize > weapon.damage && player.playerInventory.HaveAmmo(invWeapon))
             {
                 weapon = invWeapon;
             }
@@ -478,8 +471,8 @@ public class SvPlayer : SvMovable
                 }
             }
         }
-        object[] args2 = null;
-        netMan.SendToConnection(GetConnection(), Channel.Reliable, ClPacket.AddEntity, InitializeParameters(ref args2, true));
+        object[] playerArgs = null;
+        netMan.SendToConnection(GetConnection(), Channel.Reliable, ClPacket.AddEntity, InitializeParameters(ref playerArgs, true));
         SendToSelf(Channel.Fragmented, ClPacket.ServerInfo, File.ReadAllText(netMan.serverInfoFile));
         ReleasePackets();
     }
@@ -508,7 +501,7 @@ public class SvPlayer : SvMovable
                 index = Random.Range(0, wearableOptions.options.Length);
             }
             short wearableIndex = player.wearableOptions[i].options[index].index;
-            player.playerInventory.TransferItem(1, wearableIndex, 1, true);
+            player.playerInventory.TransferItem(DeltaInv.AddToMe, wearableIndex, 1, true);
             SvSetWearable(wearableIndex);
             i++;
         }
@@ -544,17 +537,17 @@ public class SvPlayer : SvMovable
         Destroy(player.clPlayer.textTransform.gameObject);
         Destroy(player.clPlayer.animator);
         Transform skeleton = player.clPlayer.skinnedMeshRenderer.rootBone;
-        foreach (CharacterJoint i in skeleton.GetComponentsInChildren<CharacterJoint>())
+        foreach (CharacterJoint joint in skeleton.GetComponentsInChildren<CharacterJoint>())
         {
-            Destroy(i);
+            Destroy(joint);
         }
-        foreach (Rigidbody i in skeleton.GetComponentsInChildren<Rigidbody>())
+        foreach (Rigidbody body in skeleton.GetComponentsInChildren<Rigidbody>())
         {
-            Destroy(i);
+            Destroy(body);
         }
-        foreach (Collider i in skeleton.GetComponentsInChildren<Collider>())
+        foreach (Collider bone in skeleton.GetComponentsInChildren<Collider>())
         {
-            Destroy(i);
+            Destroy(bone);
         }
     }
 
@@ -565,9 +558,9 @@ public class SvPlayer : SvMovable
         {
             Save();
         }
-        foreach (ShEntity i in netMan.entities)
+        foreach (ShEntity other in netMan.entities)
         {
-            if (i as ShVehicle is ShVehicle vehicle && vehicle.owner == player)
+            if (other is ShVehicle vehicle && vehicle.owner == player)
             {
                 vehicle.RemoveOwnership();
             }
@@ -615,14 +608,11 @@ public class SvPlayer : SvMovable
         if (!IsServerside() && !player.currentPlace)
         {
             oldSector.GetSectorLimits(sectorRange, out int minX, out int maxX, out int minZ, out int maxZ);
-            Sector tmp;
-            MultiDictionaryEnum<Transform, int, int, Sector> enumerator = localSectors.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (Sector localSector in localSectors)
             {
-                tmp = enumerator.Current;
-                if (tmp.x == minX || tmp.x == maxX - 1 || tmp.z == minZ || tmp.z == maxZ - 1)
+                if (localSector.x == minX || localSector.x == maxX - 1 || localSector.z == minZ || localSector.z == maxZ - 1)
                 {
-                    SpawnSector(tmp.x, tmp.z);
+                    SpawnSector(localSector.x, localSector.z);
                 }
             }
         }
@@ -740,30 +730,30 @@ public class SvPlayer : SvMovable
             return;
         }
         int sign;
-        bool isVal2MinusVal1;
-        ShEntity val1;
-        ShEntity val2;
-        if (deltaType == 5)
+        bool markup;
+        ShEntity seller;
+        ShEntity buyer;
+        if (deltaType == DeltaInv.MeToOther)
         {
             sign = 1;
-            isVal2MinusVal1 = false;
-            val1 = player;
-            val2 = merchantInventory.entity;
+            markup = false;
+            seller = player;
+            buyer = merchantInventory.entity;
         }
         else
         {
             sign = -1;
-            isVal2MinusVal1 = true;
-            val1 = merchantInventory.entity;
-            val2 = player;
+            markup = true;
+            seller = merchantInventory.entity;
+            buyer = player;
         }
         int totalValue = 0;
         int myStock = merchantInventory.MyItemCount(itemIndex);
         for (int i = 0; i< amount; i++)
         {
-            totalValue += val2.entityMan.GetEntity<ShItem>(itemIndex).GetValue(myStock + sign * i, isVal2MinusVal1);
+            totalValue += buyer.entityMan.GetEntity<ShItem>(itemIndex).GetValue(myStock + sign * i, markup);
         }
-        if (val1.inventory.MyItemCount(itemIndex) >= amount && val2.inventory.MyMoneyCount() >= totalValue)
+        if (seller.inventory.MyItemCount(itemIndex) >= amount && buyer.inventory.MyMoneyCount() >= totalValue)
         {
             player.inventory.TransferItem(deltaType, itemIndex, amount, true);
             player.inventory.TransferMoney(player.playerInventory.GetInverse(deltaType), totalValue, true);
@@ -801,11 +791,11 @@ public class SvPlayer : SvMovable
             paymentRequired = Mathf.Min(paymentRequired, other.playerInventory.MyMoneyCount());
             if (paymentRequired > 0)
             {
-                other.playerInventory.TransferMoney(7, paymentRequired, true);
+                other.playerInventory.TransferMoney(DeltaInv.MeToTrade, paymentRequired, true);
             }
             else if (paymentRequired < 0)
             {
-                other.playerInventory.TransferMoney(8, -paymentRequired, true);
+                other.playerInventory.TransferMoney(DeltaInv.TradeToMe, -paymentRequired, true);
             }
         }
     }
@@ -821,7 +811,7 @@ public class SvPlayer : SvMovable
             player.svPlayer.SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Must be empty to collect");
             return;
         }
-        player.playerInventory.TransferItem(1, collected.index, 1, true);
+        player.playerInventory.TransferItem(DeltaInv.AddToMe, collected.index, 1, true);
         if (collected.svEntity.respawnable)
         {
             CommitCrime(CrimeIndex.Obstruction);
@@ -831,7 +821,7 @@ public class SvPlayer : SvMovable
 
     public void SvStopInventory()
     {
-        if (player.otherEntity as ShPlayer is ShPlayer other)
+        if (player.otherEntity is ShPlayer other)
         {
             if (IsTrading())
             {
@@ -862,9 +852,9 @@ public class SvPlayer : SvMovable
         }
         else if (player.playerInventory.viewers.Count > 0)
         {
-            foreach (ShPlayer i in player.playerInventory.viewers)
+            foreach (ShPlayer viewer in player.playerInventory.viewers)
             {
-                if (i.hasJob)
+                if (viewer.hasJob)
                 {
                     // commit theft if they were caught by a police officer
                     CommitCrime(CrimeIndex.GrandLarceny);
@@ -918,7 +908,7 @@ public class SvPlayer : SvMovable
             if (otherPlayer.svPlayer.buyerType.type != null)
             {
                 SetOtherEntity(otherPlayer);
-                otherPlayer.svPlayer.SetState(0);
+                otherPlayer.svPlayer.SetState(StateIndex.Null);
                 SendToSelf(Channel.Reliable, ClPacket.ShowTradeInventory, otherPlayer.ID);
             }
         }
@@ -1024,7 +1014,7 @@ public class SvPlayer : SvMovable
         }
         byte error;
         float rtt = NetworkTransport.GetRemoteDelayTimeMS(netMan.host, GetConnection(), timestamp, out error) * 0.001f;
-        float playerTime = Time.time - rtt - (float)1 / Network.sendRate;
+        float playerTime = Time.time - rtt - 1f / Network.sendRate;
         if (movable.svMovable.GetPastState(playerTime, out Vector3 position, out Quaternion rotation, out byte stance))
         {
             //Create snapshot of player's current state
@@ -1069,7 +1059,7 @@ public class SvPlayer : SvMovable
         {
             vehicle.Repair();
             vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.Repair, vehicle.ID);
-            player.playerInventory.TransferItem(2, player.gameMan.toolkit.index, 1, true);
+            player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, player.gameMan.toolkit.index, 1, true);
         }
     }
 
@@ -1106,7 +1096,7 @@ public class SvPlayer : SvMovable
         }
         if (attacker && attacker != player && player.offenses.Count == 0)
         {
-            if (attacker.curEquipable as ShGun is ShGun)
+            if (attacker.curEquipable is ShGun)
             {
                 attacker.svPlayer.CommitCrime(CrimeIndex.ArmedAssault);
             }
@@ -1147,10 +1137,10 @@ public class SvPlayer : SvMovable
     public void CommitCrime(byte crimeIndex)
     {
         CrimeType crimeType;
-        foreach (ShOffense i in player.offenses)
+        foreach (ShOffense offense in player.offenses)
         {
-            crimeType = i.GetCrime();
-            if (crimeType.index == crimeIndex && i.GetCrime().timeLimit - i.GetTimeLeft() < crimeType.repeatDelay)
+            crimeType = offense.GetCrime();
+            if (crimeType.index == crimeIndex && offense.GetCrime().timeLimit - offense.GetTimeLeft() < crimeType.repeatDelay)
             {
                 // Guard duration of crime to prevent repetition of offense (such as theft)
                 return;
@@ -1173,14 +1163,11 @@ public class SvPlayer : SvMovable
         }
         if (crimeType.witness == CrimeWitness.Any)
         {
-            Sector tmp;
-            MultiDictionaryEnum<Transform, int, int, Sector> enumerator = localSectors.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (Sector localSector in localSectors)
             {
-                tmp = enumerator.Current;
-                foreach (ShEntity j in tmp.centered)
+                foreach (ShEntity other in localSector.centered)
                 {
-                    if (j != player && j as ShPlayer is ShPlayer i && i.svPlayer.CanSeeEntity(player))
+                    if (other != player && other is ShPlayer witness && witness.svPlayer.CanSeeEntity(player))
                     {
                         SvAddCrime(crimeIndex);
                         return;
@@ -1190,14 +1177,11 @@ public class SvPlayer : SvMovable
         }
         else if (crimeType.witness == CrimeWitness.Police)
         {
-            Sector tmp;
-            MultiDictionaryEnum<Transform, int, int, Sector> enumerator = localSectors.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (Sector localSector in localSectors)
             {
-                tmp = enumerator.Current;
-                foreach (ShEntity j in tmp.centered)
+                foreach (ShEntity other in localSector.centered)
                 {
-                    if (j != player && j as ShPlayer is ShPlayer i && i.hasJob && i.svPlayer.CanSeeEntity(player))
+                    if (other != player && other is ShPlayer witness && witness.hasJob && witness.svPlayer.CanSeeEntity(player))
                     {
                         SvAddCrime(crimeIndex);
                         return;
@@ -1317,7 +1301,7 @@ public class SvPlayer : SvMovable
         }
         if (netMan.FindByID(vehicleID) is ShVehicle vehicle && !player.curVehicle && vehicle && !vehicle.GetDriver() && Vector3.Distance(vehicle.GetPosition(), player.GetPosition()) < 16)
         {
-            SvEnterVehicle(vehicle, 0);
+            SvEnterVehicle(vehicle, Seat.Driver);
         }
     }
 
@@ -1343,11 +1327,11 @@ public class SvPlayer : SvMovable
         vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicleID, vehicle.state);
     }
 
-    bool BuyVehicle(ShVehicle v)
+    bool BuyVehicle(ShVehicle vehicle)
     {
-        if (player.playerInventory.MyMoneyCount() >= v.value)
+        if (player.playerInventory.MyMoneyCount() >= vehicle.value)
         {
-            player.playerInventory.TransferMoney(2, v.value, true);
+            player.playerInventory.TransferMoney(DeltaInv.RemoveFromMe, vehicle.value, true);
             return true;
         }
         SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Not enough funds");
@@ -1372,7 +1356,7 @@ public class SvPlayer : SvMovable
             {
                 if (player.inventory.HasItem(portal.svPortal.key.index))
                 {
-                    player.inventory.TransferItem(2, portal.svPortal.key.index, 1, true);
+                    player.inventory.TransferItem(DeltaInv.RemoveFromMe, portal.svPortal.key.index, 1, true);
                     return true;
                 }
                 SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Need Prison Key from Guard");
@@ -1429,10 +1413,10 @@ public class SvPlayer : SvMovable
         }
         if (netMan.FindByID(vehicleID) is ShVehicle vehicle && !player.curVehicle && vehicle && !vehicle.GetDriver() && Vector3.Distance(vehicle.GetPosition(), player.GetPosition()) < 16 && player.playerInventory.MyItemCount(player.gameMan.lockpick.index) > 0)
         {
-            player.playerInventory.TransferItem(2, player.gameMan.lockpick.index, 1, true);
-            vehicle.state = 0;
+            player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, player.gameMan.lockpick.index, 1, true);
+            vehicle.state = VehicleState.Unlocked;
             vehicle.svVehicle.SendToLocalPlayers(Channel.Reliable, ClPacket.VehicleState, vehicleID, vehicle.state);
-            SvEnterVehicle(vehicle, 0);
+            SvEnterVehicle(vehicle, Seat.Driver);
             CommitCrime(CrimeIndex.GrandTheftAuto);
         }
     }
@@ -1536,9 +1520,9 @@ public class SvPlayer : SvMovable
         }
         if (player.hasJob)
         {
-            foreach (ShInventoryItem i in searchee.playerInventory.myItems.Values)
+            foreach (ShInventoryItem item in searchee.playerInventory.myItems.Values)
             {
-                if (i.item.illegal)
+                if (item.item.illegal)
                 {
                     searchee.svPlayer.CommitCrime(CrimeIndex.IllegalContraband);
                     SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Illegal Contraband Found - Confiscate and Arrest");
@@ -1560,7 +1544,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        merchant.svPlayer.SetState(0);
+        merchant.svPlayer.SetState(StateIndex.Null);
         player.otherEntity = merchant;
         shop.viewers.Add(player);
         SendToSelf(Channel.Fragmented, ClPacket.Shopping, merchant.ID, shop.SerializeShop());
@@ -1594,15 +1578,15 @@ public class SvPlayer : SvMovable
                     SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "You need $" + jobCost + " for equipment");
                     return;
                 }
-                player.playerInventory.TransferMoney(2, jobCost, true);
+                player.playerInventory.TransferMoney(DeltaInv.RemoveFromMe, jobCost, true);
             }
             foreach (ShInventoryItem item in newItems)
             {
                 if (item.count > 0)
                 {
-                    player.playerInventory.TransferItem(1, item.item.index, item.count, true);
+                    player.playerInventory.TransferItem(DeltaInv.AddToMe, item.item.index, item.count, true);
                 }
-                if (item.item as ShWearable is ShWearable)
+                if (item.item is ShWearable)
                 {
                     SvSetWearable(item.item.index);
                 }
@@ -1664,7 +1648,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        player.playerInventory.TransferItem(1, player.gameMan.handcuffs.index, 1, true);
+        player.playerInventory.TransferItem(DeltaInv.AddToMe, player.gameMan.handcuffs.index, 1, true);
         arrested.svPlayer.Unhandcuff();
     }
 
@@ -1731,8 +1715,8 @@ public class SvPlayer : SvMovable
             SendToSelf(Channel.Unsequenced, ClPacket.GameMessage, "Not enough Funds");
             return;
         }
-        criminal.playerInventory.TransferMoney(2, fine, true);
-        player.playerInventory.TransferMoney(1, fine, true);
+        criminal.playerInventory.TransferMoney(DeltaInv.RemoveFromMe, fine, true);
+        player.playerInventory.TransferMoney(DeltaInv.AddToMe, fine, true);
         SendToSelf(Channel.Reliable, ClPacket.DestroyMenu);
         criminal.ClearCrimes();
         criminal.svPlayer.SendToSelf(Channel.Reliable, ClPacket.ClearCrimes, criminal.ID);
@@ -1784,7 +1768,7 @@ public class SvPlayer : SvMovable
         {
             if (!player.playerInventory.HasItem(jailClothing.index))
             {
-                player.playerInventory.TransferItem(1, jailClothing.index, 1, true);
+                player.playerInventory.TransferItem(DeltaInv.AddToMe, jailClothing.index, 1, true);
             }
             SvSetWearable(jailClothing.index);
         }
@@ -1831,7 +1815,7 @@ public class SvPlayer : SvMovable
             int payout = criminal.svPlayer.SvSendToJail();
             if (payout > 0)
             {
-                player.playerInventory.TransferMoney(1, Mathf.CeilToInt(0.5f * payout), true);
+                player.playerInventory.TransferMoney(DeltaInv.AddToMe, Mathf.CeilToInt(0.5f * payout), true);
                 return;
             }
         }
@@ -1858,7 +1842,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        player.playerInventory.TransferMoney(2, amount, true);
+        player.playerInventory.TransferMoney(DeltaInv.RemoveFromMe, amount, true);
         bankBalance += amount;
         SendToSelf(Channel.Reliable, ClPacket.UpdateBalance, bankBalance);
     }
@@ -1869,7 +1853,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        player.playerInventory.TransferMoney(1, amount, true);
+        player.playerInventory.TransferMoney(DeltaInv.AddToMe, amount, true);
         bankBalance -= amount;
         SendToSelf(Channel.Reliable, ClPacket.UpdateBalance, bankBalance);
     }
@@ -1912,15 +1896,15 @@ public class SvPlayer : SvMovable
     public void SvBombDoor(short doorID)
     {
         ShDoor door = netMan.FindByID<ShDoor>(doorID);
-        if (door.doorState != 1 || player.playerInventory.MyItemCount(player.gameMan.bomb.index) == 0)
+        if (door.doorState != DoorState.Locked || player.playerInventory.MyItemCount(player.gameMan.bomb.index) == 0)
         {
             // Only works when door is closed, has bomb
             return;
         }
-        player.playerInventory.TransferItem(2, player.gameMan.bomb.index, 1, true);
+        player.playerInventory.TransferItem(DeltaInv.RemoveFromMe, player.gameMan.bomb.index, 1, true);
         SendToSelf(Channel.Reliable, ClPacket.Timer, door.serverDoor.bombTimer);
         CommitCrime(CrimeIndex.Demolition);
-        door.serverDoor.SvSetDoor(2); // Syncs with clients
+        door.serverDoor.SvSetDoor(DoorState.Bombing); // Syncs with clients
     }
 
     public void SvVoiceChat(byte[] data)
@@ -1939,14 +1923,14 @@ public class SvPlayer : SvMovable
         SendToAll(Channel.Reliable, ClPacket.Timescale, timescale);
     }
 
-    public void SvStartVote(byte missionIndox)
+    public void SvStartVote(byte missionIndex)
     {
         if (player.gameMan.currentMission != null)
         {
             return;
         }
-        player.gameMan.currentMission = player.gameMan.missions[missionIndox];
-        SendToAll(Channel.Reliable, ClPacket.StartVote, missionIndox);
+        player.gameMan.currentMission = player.gameMan.missions[missionIndex];
+        SendToAll(Channel.Reliable, ClPacket.StartVote, missionIndex);
         StartCoroutine(netMan.StartVote());
     }
 
@@ -2055,7 +2039,7 @@ public class SvPlayer : SvMovable
         {
             return;
         }
-        if (testee.effects[0].active)
+        if (testee.effects[EffectIndex.Intoxicated].active)
         {
             if (testee.recentVehicle)
             {
