@@ -441,7 +441,7 @@ public sealed class GameMan : MonoBehaviour
         // Missions
         missions = new Mission[]
         {
-            new BattleRoyale(this, 0, "Battle Royale"),
+            new BattleRoyale(this, MissionIndex.BattleRoyale, "Battle Royale"),
         };
 
         // Only direct children of spacesT are collected; InitializeClient later shows just the
