@@ -18,14 +18,14 @@ public class ATMMenu : Menu {
         // Empty or non-numeric text sends nothing, and the amount is sent without a range check
         // here.
         if (int.TryParse(inputField.text, out int amount)) {
-            gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Deposit, amount);
+            gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Deposit, amount);
         }
         inputField.text = "0";
     }
     
     public void Withdraw() {
         if (int.TryParse(inputField.text, out int amount)) {
-            gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Withdraw, amount);
+            gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Withdraw, amount);
         }
         inputField.text = "0";
     }

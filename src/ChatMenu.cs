@@ -29,10 +29,10 @@ public class ChatMenu : Menu {
                 //Show the message client side
                     if (gameMan.clNetMan.myPlayer.clPlayer.typingState == TypingState.Local) {
                         gameMan.UI.ShowGameMessage(inputField.text);
-                        gameMan.clNetMan.SendToServer(Channel.Unsequenced, (byte)SvPacket.LocalMessage, inputField.text);
+                        gameMan.clNetMan.SendToServer(Channel.Unsequenced, SvPacket.LocalMessage, inputField.text);
                     } else {
                         gameMan.UI.ShowChatMessage(gameMan.clNetMan.myPlayer, inputField.text);
-                        gameMan.clNetMan.SendToServer(Channel.Unsequenced, (byte)SvPacket.GlobalMessage, inputField.text);
+                        gameMan.clNetMan.SendToServer(Channel.Unsequenced, SvPacket.GlobalMessage, inputField.text);
                     }
                 }
                 DestroyMenu();

@@ -24,13 +24,14 @@ public class ClDoor : ClEntity {
     }
 
     /// <summary>
-    /// States: 1 ends the bomb and alarm, 2 shows the bomb and beeps, 0 sounds the alarm. The
-    /// explosion effects play only when newAction is set, so joining clients do not replay them.
+    /// States: Locked ends the bomb and alarm, Bombing shows the bomb and beeps, Open sounds the
+    /// alarm. The explosion effects play only when newAction is set, so joining clients do not
+    /// replay them.
     /// </summary>
     public void ClSetDoor(byte doorState, bool newAction) {
         door.SetDoor(doorState);
         switch (door.doorState) {
-            case 1:
+            case DoorState.Locked:
                 bomb.enabled = false;
                 if (beepSound.isPlaying) {
                     beepSound.Stop();
@@ -39,7 +40,7 @@ public class ClDoor : ClEntity {
                     alarmSound.Stop();
                 }
                 break;
-            case 2:
+            case DoorState.Bombing:
                 bomb.enabled = true;
                 if (!beepSound.isPlaying) {
                     beepSound.Play();
@@ -48,7 +49,7 @@ public class ClDoor : ClEntity {
                     alarmSound.Stop();
                 }
                 break;
-            case 0:
+            case DoorState.Open:
                 bomb.enabled = false;
                 if (newAction) {
                     explosionParticles.Play();
@@ -67,13 +68,13 @@ public class ClDoor : ClEntity {
     }
 
     /// <summary>
-    /// Requires a state 1 door and at least one bomb item held.
+    /// Requires a Locked door and at least one bomb item held.
     /// </summary>
     public bool PlantBombTest() {
-        return door.doorState == 1 && (netMan.myPlayer.playerInventory.MyItemCount(entity.gameMan.bomb.index) > 0);
+        return door.doorState == DoorState.Locked && (netMan.myPlayer.playerInventory.MyItemCount(entity.gameMan.bomb.index) > 0);
     }
     public void PlantBombAction() {
-        netMan.SendToServer(Channel.Reliable, 36, door.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.BombDoor, door.ID);
     }
 
 }

@@ -13,7 +13,7 @@ public class ClEntity : ClActionable {
     [System.NonSerialized]
     public UI UI;
 
-    protected Material[] originalMaterals;
+    protected Material[] originalMaterials;
     protected Material[] highlightedMaterials;
     [System.NonSerialized]
     public ClNetMan netMan;
@@ -23,7 +23,7 @@ public class ClEntity : ClActionable {
     /// while the shared originals are kept for restoring.
     /// </summary>
     private void InitializeMaterials() {
-        originalMaterals = entity.meshRenderer.sharedMaterials;
+        originalMaterials = entity.meshRenderer.sharedMaterials;
         highlightedMaterials = entity.meshRenderer.materials;
         foreach(Material mat in highlightedMaterials) {
             mat.shader = entity.gameMan.outlineShader;
@@ -46,7 +46,7 @@ public class ClEntity : ClActionable {
     /// renderer.
     /// </summary>
     private void CleanUpMaterials() {
-        entity.meshRenderer.sharedMaterials = originalMaterals;
+        entity.meshRenderer.sharedMaterials = originalMaterials;
         foreach(Material mat in highlightedMaterials) {
             Object.Destroy(mat);
         }
@@ -75,23 +75,23 @@ public class ClEntity : ClActionable {
         return entity.isWorldEntity;
     }
     public void ViewAction() {
-        netMan.SendToServer(Channel.Reliable, 8, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.View, entity.ID);
     }
     public void RobAction() {
-        netMan.SendToServer(Channel.Reliable, 9, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Rob, entity.ID);
     }
     public void GetEntityValueAction() {
-        netMan.SendToServer(Channel.Reliable, 24, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.GetEntityValue, entity.ID);
     }
     public void BuyAction() {
-        netMan.SendToServer(Channel.Reliable, 23, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.BuyEntity, entity.ID);
     }
 
     public bool ProcessTest() {
         return entity.isWorldEntity && entity.processor;
     }
     public void ProcessAction() {
-        netMan.SendToServer(Channel.Reliable, 50, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Process, entity.ID);
     }
 
     /// <summary>
@@ -99,14 +99,14 @@ public class ClEntity : ClActionable {
     /// </summary>
     public void AccessATMAction() {
         if(netMan.myPlayer.wantedLevel == 0) {
-            netMan.SendToServer(Channel.Reliable, 44, entity.ID);
+            netMan.SendToServer(Channel.Reliable, SvPacket.AccessATM, entity.ID);
         } else {
             UI.ShowGameMessage("Criminal Activity: Account Locked");
         }
     }
 
     public void CollectAction() {
-        netMan.SendToServer(Channel.Reliable, 10, entity.ID);
+        netMan.SendToServer(Channel.Reliable, SvPacket.Collect, entity.ID);
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ public class ClEntity : ClActionable {
             if (setting) {
                 entity.meshRenderer.sharedMaterials = highlightedMaterials;
             } else {
-                entity.meshRenderer.sharedMaterials = originalMaterals;
+                entity.meshRenderer.sharedMaterials = originalMaterials;
             }
         }
     }

@@ -5,7 +5,7 @@ public class ClExit : ClPortal
 	public bool ExitPlaceTest()
 	{
 		// Exiting is not allowed in a vehicle or when the player is not inside any place.
-		if ((bool)entity.gameMan.clNetMan.myPlayer.curVehicle || !netMan.myPlayer.currentPlace)
+		if (entity.gameMan.clNetMan.myPlayer.curVehicle || !netMan.myPlayer.currentPlace)
 		{
 			return false;
 		}
@@ -14,6 +14,6 @@ public class ClExit : ClPortal
 
 	public void ExitPlaceAction()
 	{
-		netMan.SendToServer(Channel.Reliable, 60, entity.ID);
+		netMan.SendToServer(Channel.Reliable, SvPacket.ExitPlace, entity.ID);
 	}
 }

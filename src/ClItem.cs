@@ -118,31 +118,31 @@ public abstract class ClItem : ClEntity {
         return ButtonTest() && buttonInfo.type == ButtonType.Sellable;
     }
     public void GetItemValueAction() {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 16, entity.index);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.GetItemValue, entity.index);
     }
     /// <summary>
-    /// Each call sends the entity index and amount; the channel and byte codes differ per menu
-    /// type.
+    /// Each call sends the transfer type, the entity index and the amount; the packet and transfer
+    /// type differ per menu type.
     /// </summary>
     public void ViewGiveCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 4, (byte)5, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferView, DeltaInv.MeToOther, entity.index, amount);
     }
     public void TradeGiveCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 7, (byte)7, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferTrade, DeltaInv.MeToTrade, entity.index, amount);
     }
     public void ShopGiveCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 6, (byte)5, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferShop, DeltaInv.MeToOther, entity.index, amount);
     }
     public void ViewTakeCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 4, (byte)6, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferView, DeltaInv.OtherToMe, entity.index, amount);
     }
     public void TradeTakeCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 7, (byte)8, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferTrade, DeltaInv.TradeToMe, entity.index, amount);
     }
     public void SearchTakeCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 5, (byte)11, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferSearch, DeltaInv.StealFromOther, entity.index, amount);
     }
     public void ShopTakeCall(int amount) {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 6, (byte)6, entity.index, amount);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.TransferShop, DeltaInv.OtherToMe, entity.index, amount);
     }
 }

@@ -54,7 +54,7 @@ public abstract class ClMovable : ClPhysical
     // reliable traffic low.
     if (movable.forwardInput != movable.lastForwardInput || movable.sidewaysInput != movable.lastSidewaysInput || movable.mode != movable.lastMode)
     {
-      netMan.SendToServer(Channel.Reliable, (int)SvPacket.UpdateInput, movable.forwardInput, movable.sidewaysInput, movable.mode);
+      netMan.SendToServer(Channel.Reliable, SvPacket.UpdateInput, movable.forwardInput, movable.sidewaysInput, movable.mode);
       movable.lastForwardInput = movable.forwardInput;
       movable.lastSidewaysInput = movable.sidewaysInput;
       movable.lastMode = movable.mode;

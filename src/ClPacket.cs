@@ -1,11 +1,3 @@
-#region Includes
-using UnityEngine;
-using UnityEngine.Networking;
-using System.Net.NetworkInformation;
-using System.Runtime.Serialization.Formatters.Binary;
-using FragLabs.Audio.Codecs.Opus;
-#endregion
-
 /// <summary>
 /// Message codes the server sends to clients, one byte each; values must match on both sides.
 /// </summary>

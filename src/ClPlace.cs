@@ -9,7 +9,7 @@ public class ClPlace : ClPortal
 	public bool EnterPlaceTest()
 	{
 		// Entry is refused from a vehicle or when already inside this place.
-		if ((bool)entity.gameMan.clNetMan.myPlayer.curVehicle || netMan.myPlayer.currentPlace == entity)
+		if (entity.gameMan.clNetMan.myPlayer.curVehicle || netMan.myPlayer.currentPlace == entity)
 		{
 			return false;
 		}
@@ -18,7 +18,7 @@ public class ClPlace : ClPortal
 
 	public void EnterPlaceAction()
 	{
-		netMan.SendToServer(Channel.Reliable, 59, place.ID);
+		netMan.SendToServer(Channel.Reliable, SvPacket.EnterPlace, place.ID);
 	}
 
 	public override void ClEntityData(NetworkReader reader)

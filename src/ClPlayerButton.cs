@@ -29,11 +29,11 @@ public class ClPlayerButton : ClButton {
     }
 
     public void KickPlayerAction() {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 53, playerInfo.player.ID);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.KickPlayer, playerInfo.player.ID);
     }
 
     public void BanPlayerAction() {
-        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, 54, playerInfo.player.ID);
+        buttonInfo.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.BanPlayer, playerInfo.player.ID);
     }
     
 }

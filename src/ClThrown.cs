@@ -7,7 +7,7 @@ public class ClThrown : ClPhysical
 
 	public override void Destroy()
 	{
-		if ((bool)destroyPrefab)
+		if (destroyPrefab)
 		{
 			// The effect object is cleaned up after 5 seconds.
 			Object.Destroy(Object.Instantiate(destroyPrefab, entity.GetPosition(), entity.GetRotation()), 5f);

@@ -46,7 +46,7 @@ public class ClVehicle : ClMovable
 
     public bool DriveTest()
     {
-        return (vehicle.state == 0 || vehicle.owner == netMan.myPlayer) &&
+        return (vehicle.state == VehicleState.Unlocked || vehicle.owner == netMan.myPlayer) &&
             !netMan.myPlayer.IsHandcuffed() && !vehicle.IsDead() && !netMan.myPlayer.curVehicle && !vehicle.GetDriver();
     }
 
@@ -57,7 +57,7 @@ public class ClVehicle : ClMovable
 
     public bool PassengerTest()
     {
-        if (vehicle.state == 0 || vehicle.owner == netMan.myPlayer)
+        if (vehicle.state == VehicleState.Unlocked || vehicle.owner == netMan.myPlayer)
             if (!netMan.myPlayer.IsRestrained() && !vehicle.IsDead() && !netMan.myPlayer.curVehicle)
                 if (vehicle.EmptyPassenger(out byte seatID))
                     return true;
@@ -81,35 +81,35 @@ public class ClVehicle : ClMovable
 
     public bool LockTest()
     {
-        return vehicle.state == 0 && netMan.myPlayer == vehicle.owner;
+        return vehicle.state == VehicleState.Unlocked && netMan.myPlayer == vehicle.owner;
     }
 
     public bool UnlockTest()
     {
-        return vehicle.state == 1 && netMan.myPlayer == vehicle.owner;
+        return vehicle.state == VehicleState.Locked && netMan.myPlayer == vehicle.owner;
     }
 
     public void LockAction()
     {
         // The state is set locally at once so the lock tests flip before the server answers.
-        vehicle.state = 1;
+        vehicle.state = VehicleState.Locked;
         netMan.SendToServer(Channel.Reliable, SvPacket.SetVehicle, entity.ID, vehicle.state);
     }
 
     public void UnlockAction()
     {
-        vehicle.state = 0;
+        vehicle.state = VehicleState.Unlocked;
         netMan.SendToServer(Channel.Reliable, SvPacket.SetVehicle, entity.ID, vehicle.state);
     }
 
     public bool BuyTest()
     {
-        return vehicle.state == 2;
+        return vehicle.state == VehicleState.ForSale;
     }
 
     public bool StealTest()
     {
-        return vehicle.state != 0 && netMan.myPlayer != vehicle.owner && !vehicle.GetDriver() &&
+        return vehicle.state != VehicleState.Unlocked && netMan.myPlayer != vehicle.owner && !vehicle.GetDriver() &&
             !netMan.myPlayer.IsHandcuffed() && netMan.myPlayer.playerInventory.MyItemCount(vehicle.gameMan.lockpick.index) > 0;
     }
 

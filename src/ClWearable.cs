@@ -21,6 +21,6 @@ public class ClWearable : ClItem
   public void TakeOffAction()
   {
     // Taking off equips the empty wearable for that slot rather than leaving the slot unset.
-    buttonInfo.myPlayer.clPlayer.SendWearable((short) buttonInfo.gameMan.nullWearable[(int) wearable.type].index);
+    buttonInfo.myPlayer.clPlayer.SendWearable(buttonInfo.gameMan.nullWearable[(int) wearable.type].index);
   }
 }

@@ -10,25 +10,25 @@ public class CrimeMenu : ListMenu {
     [NonSerialized] public ShPlayer player;
 
     public override void ClearButtons(params object[] args) {
-        byte id;
+        byte crimeIndex;
         
-        // An id of 0 means every offense; any other id limits the change to that crime index.
+        // Null means every offense; any other crime index limits the change to that crime.
         if (args.Length > 0) { 
-            id = (byte)args[0];
+            crimeIndex = (byte)args[0];
         } else {
-            id = 0;
+            crimeIndex = CrimeIndex.Null;
         }
         
         // Walks backwards so RemoveAt does not shift entries still to be visited.
         for (int i = buttonList.Count-1; i >= 0; i--) {
             ClButton button = buttonList[i];
             
-            if (id != 0) {
+            if (crimeIndex != CrimeIndex.Null) {
                 //Filter out the buttons of a certain type
                 ClCrimeButton crimeButton = button as ClCrimeButton;
                 // Non-crime buttons and other crime types are kept, only matching ones are
                 // destroyed.
-                if (!crimeButton || crimeButton.crimeInfo.offense.GetCrimeIndex() != id) {
+                if (!crimeButton || crimeButton.crimeInfo.offense.GetCrimeIndex() != crimeIndex) {
                     continue;
                 }
             }
@@ -39,16 +39,16 @@ public class CrimeMenu : ListMenu {
     }
 
     public override void FillButtons(params object[] args) {
-        byte id;
+        byte crimeIndex;
         
         if (args.Length > 0) { 
-            id = (byte)args[0];
+            crimeIndex = (byte)args[0];
         } else {
-            id = 0;
+            crimeIndex = CrimeIndex.Null;
         }
 
         foreach (ShOffense offense in player.offenses) {
-            if (id == 0 || offense.GetCrimeIndex() == id) {
+            if (crimeIndex == CrimeIndex.Null || offense.GetCrimeIndex() == crimeIndex) {
                 CreateButton(new CrimeInfo(gameMan, contentPanel, player, offense));
             }
         }
@@ -85,6 +85,6 @@ public class CrimeMenu : ListMenu {
     }
 
     public void OfferTicket() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Ticket, player.ID);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Ticket, player.ID);
     }
 }

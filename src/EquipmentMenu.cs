@@ -10,7 +10,7 @@ public class EquipmentMenu : InventoryMenu {
     public override void CloseMenu() { DestroyMenu(); /*No server call since we never left the inventory*/ }
     
     public void DropInventory() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Drop, new object[0]);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Drop);
         DestroyMenu();
     }
     
@@ -21,21 +21,21 @@ public class EquipmentMenu : InventoryMenu {
     protected override void FillOtherItems(ShItem item) {
         UpdateArmorText();
         //Equipped items
-        foreach (ShEquipable e in gameMan.clNetMan.myPlayer.clPlayer.equipable) {
+        foreach (ShEquipable equipable in gameMan.clNetMan.myPlayer.clPlayer.equipable) {
             //Filter out buttons of other types
-            if (item == null || e.index == item.index) {
+            if (item == null || equipable.index == item.index) {
                 //Don't show hidden items
-                if (e.clItem.showInventory) {
-                    CreateButton(new ItemInfo(gameMan, otherPanel, new ShInventoryItem(e), false, ButtonType.Equipped));
+                if (equipable.clItem.showInventory) {
+                    CreateButton(new ItemInfo(gameMan, otherPanel, new ShInventoryItem(equipable), false, ButtonType.Equipped));
                 }
             }
         }
         //Wearable items
-        foreach (ShWearable w in gameMan.clNetMan.myPlayer.curWearables) {
+        foreach (ShWearable wearable in gameMan.clNetMan.myPlayer.curWearables) {
             //Filter out buttons of other types
-            if (item == null || w.index == item.index) {
-                if (w.clItem.showInventory) {
-                    CreateButton(new ItemInfo(gameMan, otherPanel, new ShInventoryItem(w), false, ButtonType.Equipped));
+            if (item == null || wearable.index == item.index) {
+                if (wearable.clItem.showInventory) {
+                    CreateButton(new ItemInfo(gameMan, otherPanel, new ShInventoryItem(wearable), false, ButtonType.Equipped));
                 }
             }
         }

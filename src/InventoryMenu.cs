@@ -120,7 +120,7 @@ public abstract class InventoryMenu : ListMenu {
     }
 
     public override void CloseMenu() {
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.StopInventory);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.StopInventory);
         base.CloseMenu();
     }
     

@@ -9,7 +9,7 @@ public class LoginMenu : CredentialMenu {
         // Register stays locked with confirm until Fail.
         registerButton.interactable = false;
         // The local version is sent with the credentials on login.
-        gameMan.clNetMan.SendToServer(Channel.Reliable, (byte)SvPacket.Login, gameMan.version, usernameField.text, passwordField.text);
+        gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Login, gameMan.version, usernameField.text, passwordField.text);
     }
     
     public override void Fail() {

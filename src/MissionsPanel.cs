@@ -11,10 +11,7 @@ public class MissionsPanel : MonoBehaviour
 
 		public void BattleRoyale()
 		{
-				// Requests the mission at index 0.
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.StartVote, new object[] {
-						(byte)0
-				});
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.StartVote, MissionIndex.BattleRoyale);
 				this.gameMan.UI.CloseCurrentMenu();
 		}
 
