@@ -105,8 +105,8 @@ public class ClEquipable : ClItem {
     /// <summary>
     /// Slots are zero based: BindKey1 uses slot 0.
     /// </summary>
-    private void Equip(int i) {
-        buttonInfo.myPlayer.clPlayer.ChangeEquipment(i, buttonInfo.gameMan.entityMan.GetEntity<ShEquipable>(entity.index));
+    private void Equip(int slot) {
+        buttonInfo.myPlayer.clPlayer.ChangeEquipment(slot, buttonInfo.gameMan.entityMan.GetEntity<ShEquipable>(entity.index));
         inventoryMenu.Refill();
     }
     public void BindKey1Action() {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class Counter : MonoBehaviour {
     [SerializeField] private Text counterText = null;
 
-    public void UpdateTimer(short count) {
+    public void UpdateCount(short count) {
         counterText.text = count.ToString();
     }
 }

@@ -187,8 +187,8 @@ public class MainCamera: MonoBehaviour {
         //Stop sweep
         StopAllCoroutines();
         //Destroy main menu components
-        foreach (Component t in mainMenuComponents) {
-            Destroy(t);
+        foreach (Component component in mainMenuComponents) {
+            Destroy(component);
         }
         //Destroy camera hints
         DestroyExtras();
@@ -198,8 +198,8 @@ public class MainCamera: MonoBehaviour {
         defaultFOV = worldCamera.fieldOfView;
     }
 
-    public void SetToPlayer(ShPlayer p) {
-        player = p;
+    public void SetToPlayer(ShPlayer player) {
+        this.player = player;
     }
     
     public void SetCamera(bool onPlayer) {
@@ -252,13 +252,13 @@ public class MainCamera: MonoBehaviour {
     IEnumerator SweepDirection() {
         for(;;) {
             //Position sweeping stuff
-            Transform t1 = cameraLocations.GetChild(cameraIndex).GetChild(0);
-            Transform t2 = cameraLocations.GetChild(cameraIndex).GetChild(1);
+            Transform start = cameraLocations.GetChild(cameraIndex).GetChild(0);
+            Transform end = cameraLocations.GetChild(cameraIndex).GetChild(1);
             // Runs 0 to 1 over each sweep, because stopTime is set sweepTime ahead in
             // ChangeCamera; with sweepTime 10 and 4 seconds left it gives 0.6.
             float normalTime = 1-(stopTime - Time.time)/sweepTime;
-            worldCameraT.position = Vector3.Lerp(t1.position, t2.position, normalTime);
-            worldCameraT.rotation = Quaternion.Slerp(t1.rotation, t2.rotation, normalTime);
+            worldCameraT.position = Vector3.Lerp(start.position, end.position, normalTime);
+            worldCameraT.rotation = Quaternion.Slerp(start.rotation, end.rotation, normalTime);
             yield return null;
         }
     }

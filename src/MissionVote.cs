@@ -21,7 +21,7 @@ public class MissionVote : MonoBehaviour
 		{
 				this.gameMan = gameMan;
 				// missionIndex must be a valid index into gameMan.missions.
-				this.missionText.text = gameMan.missions[(int)missionIndex].name;
+				this.missionText.text = gameMan.missions[missionIndex].name;
 				this.timeOut = Time.time + gameMan.voteTime;
 				base.StartCoroutine(this.UpdateTimer());
 				base.StartCoroutine(this.GetVote());
@@ -34,7 +34,7 @@ public class MissionVote : MonoBehaviour
 						// F1 votes once and stops listening, but the panel stays until the timer
 						// expires.
 						if (Input.GetKeyDown(KeyCode.F1)) {
-								this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.VoteYes, new object[0]);
+								this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.VoteYes);
 								this.missionText.color = Color.green;
 								yield break;
 						}

@@ -20,16 +20,16 @@ public class PauseMenu : Menu
 		public void Suicide()
 		{
 				// Reliable channel with an empty payload, so the request is not silently dropped.
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Suicide, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Suicide);
 		}
 
 		public void Controls()
 		{
-				this.gameMan.UI.ShowMenu(this.controlsMenu, new object[0]);
+				this.gameMan.UI.ShowMenu(this.controlsMenu);
 		}
 
 		public void Settings()
 		{
-				this.gameMan.UI.ShowMenu(this.settingsMenu, new object[0]);
+				this.gameMan.UI.ShowMenu(this.settingsMenu);
 		}
 }

@@ -49,21 +49,20 @@ public class PlayersMenu : ListMenu
 
 		public override void ClearButtons(params object[] args)
 		{
-				ShPlayer shPlayer;
+				ShPlayer onlyPlayer;
 				// With a player argument only that player's buttons are removed; with none, every
 				// button goes.
 				if (args.Length > 0) {
-						shPlayer = (args[0] as ShPlayer);
+						onlyPlayer = (args[0] as ShPlayer);
 				} else {
-						shPlayer = null;
+						onlyPlayer = null;
 				}
 				// Walks backwards so RemoveAt does not shift entries that are still to be visited.
 				for (int i = this.buttonList.Count - 1; i >= 0; i--) {
 						ClButton clButton = this.buttonList[i];
-						if (shPlayer) {
+						if (onlyPlayer) {
 								ClPlayerButton clPlayerButton = clButton as ClPlayerButton;
-								ClPlayerButton clPlayerButton2 = clPlayerButton;
-								if (!clPlayerButton || clPlayerButton2.playerInfo.player != shPlayer) {
+								if (!clPlayerButton || clPlayerButton.playerInfo.player != onlyPlayer) {
 										continue;
 								}
 						}
@@ -74,18 +73,18 @@ public class PlayersMenu : ListMenu
 
 		public override void FillButtons(params object[] args)
 		{
-				ShPlayer shPlayer;
+				ShPlayer onlyPlayer;
 				// Mirrors ClearButtons: a player argument rebuilds just that player's row.
 				if (args.Length > 0) {
-						shPlayer = (args[0] as ShPlayer);
+						onlyPlayer = (args[0] as ShPlayer);
 				} else {
-						shPlayer = null;
+						onlyPlayer = null;
 				}
-				foreach (ShEntity current in this.gameMan.clNetMan.entities) {
-						ShPlayer shPlayer2 = current as ShPlayer;
-						if (shPlayer2) {
-								if (!shPlayer || shPlayer2 == shPlayer) {
-										this.CreateButton(new PlayerInfo(this.gameMan, this.contentPanel, shPlayer2));
+				foreach (ShEntity entity in this.gameMan.clNetMan.entities) {
+						ShPlayer player = entity as ShPlayer;
+						if (player) {
+								if (!onlyPlayer || player == onlyPlayer) {
+										this.CreateButton(new PlayerInfo(this.gameMan, this.contentPanel, player));
 								}
 						}
 				}

@@ -35,13 +35,11 @@ public class RemapPanel : MonoBehaviour
 		private IEnumerator GetInput()
 		{
 				while (true) {
-						KeyCode[] array = RemapPanel.validKeyCodes;
-						for (int i = 0; i < array.Length; i++) {
-								KeyCode keyCode = array[i];
+						foreach (KeyCode keyCode in RemapPanel.validKeyCodes) {
 								// A left mouse click is never accepted as a binding.
 								if (Input.GetKeyDown(keyCode) && keyCode != KeyCode.Mouse0) {
 										this.keyInput.SetKey(keyCode);
-										this.controlsMenu.Refill(new object[0]);
+										this.controlsMenu.Refill();
 										this.Cancel();
 								}
 						}

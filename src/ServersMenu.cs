@@ -31,7 +31,7 @@ public class ServersMenu : ListMenu
 
 		public void RefreshHosts()
 		{
-				this.Refill(new object[0]);
+				this.Refill();
 		}
 
 		public void Localhost()
@@ -54,7 +54,7 @@ public class ServersMenu : ListMenu
 				serverInfo.ping = 500;
 				// The ping starts at 500 ms, so the wait is 500 * 0.001 = 0.5 s; a server that
 				// does not answer in time keeps 500.
-				float endTime = Time.time + (float)serverInfo.ping * 0.001f;
+				float endTime = Time.time + serverInfo.ping * 0.001f;
 				while (Time.time < endTime) {
 						if (serverPing.isDone) {
 								serverInfo.ping = serverPing.time;
@@ -80,9 +80,9 @@ public class ServersMenu : ListMenu
 				if (this.reader != null) {
 						this.reader.Close();
 				}
-				foreach (Ping current in this.serverPings) {
-						if (current != null) {
-								current.DestroyPing();
+				foreach (Ping serverPing in this.serverPings) {
+						if (serverPing != null) {
+								serverPing.DestroyPing();
 						}
 				}
 		}

@@ -39,10 +39,7 @@ public class SettingsMenu : ListMenu
 		public override void FillButtons(params object[] args)
 		{
 				// Two entries per resolution, one for each value of the final flag.
-				Resolution[] resolutions = Screen.resolutions;
-				Resolution[] array = resolutions;
-				for (int i = 0; i < array.Length; i++) {
-						Resolution resolution = array[i];
+				foreach (Resolution resolution in Screen.resolutions) {
 						this.CreateButton(new ResolutionInfo(this.gameMan, this.contentPanel, resolution.width, resolution.height, true));
 						this.CreateButton(new ResolutionInfo(this.gameMan, this.contentPanel, resolution.width, resolution.height, false));
 				}
@@ -52,22 +49,22 @@ public class SettingsMenu : ListMenu
 		{
 				// Waits one frame before rebuilding the list.
 				yield return null;
-				this.Refill(new object[0]);
+				this.Refill();
 				yield break;
 		}
 
 		public void Confirm()
 		{
-				float num;
+				float value;
 				// Sensitivity is applied and saved only when the text parses.
-				if (float.TryParse(this.sensitivityField.text, out num)) {
-						this.gameMan.sensitivity = num;
+				if (float.TryParse(this.sensitivityField.text, out value)) {
+						this.gameMan.sensitivity = value;
 						PlayerPrefs.SetFloat(this.gameMan.sensitivityKey, this.gameMan.sensitivity);
 				}
 				// Volume is applied and saved only when the text parses; otherwise the current
 				// volume stays.
-				if (float.TryParse(this.volumeField.text, out num)) {
-						AudioListener.volume = num;
+				if (float.TryParse(this.volumeField.text, out value)) {
+						AudioListener.volume = value;
 						PlayerPrefs.SetFloat(this.gameMan.volumeKey, AudioListener.volume);
 				}
 				this.gameMan.mainCamera.fogComponent.enabled = this.fogToggle.isOn;

@@ -7,12 +7,10 @@ public class TimescaleMenu : Menu
 
 		public void SendTimescale()
 		{
-				float num;
+				float timescale;
 				// When the text fails to parse, nothing is sent and the menu stays open.
-				if (float.TryParse(this.inputField.text, out num)) {
-						this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Timescale, new object[] {
-								num
-						});
+				if (float.TryParse(this.inputField.text, out timescale)) {
+						this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.Timescale, timescale);
 						this.CloseMenu();
 				}
 		}

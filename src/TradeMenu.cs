@@ -12,14 +12,14 @@ public class TradeMenu : InventoryMenu
 
 		public void FinalizeTrade()
 		{
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.FinalizeTrade, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.FinalizeTrade);
 		}
 
 		public void ConfirmTrade()
 		{
 				// Buttons are locked before the confirmation is sent.
 				this.gameMan.clNetMan.myPlayer.clPlayer.ClLockButtons();
-				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.ConfirmTrade, new object[0]);
+				this.gameMan.clNetMan.SendToServer(Channel.Reliable, SvPacket.ConfirmTrade);
 		}
 
 		public override void CloseMenu()
@@ -33,19 +33,19 @@ public class TradeMenu : InventoryMenu
 		{
 				// Own offered items go in myTradePanel; the other party's go in otherPanel as
 				// disabled buttons.
-				foreach (ShInventoryItem current in this.gameMan.clNetMan.myPlayer.playerInventory.tradeItems.Values) {
+				foreach (ShInventoryItem myTradeItem in this.gameMan.clNetMan.myPlayer.playerInventory.tradeItems.Values) {
 						// A null item lists everything; otherwise only items with a matching
 						// index.
-						if (!item || current.item.index == item.index) {
-								if (current.item.clItem.showInventory) {
-										this.CreateButton(new ItemInfo(this.gameMan, this.myTradePanel, current, false, ButtonType.Others));
+						if (!item || myTradeItem.item.index == item.index) {
+								if (myTradeItem.item.clItem.showInventory) {
+										this.CreateButton(new ItemInfo(this.gameMan, this.myTradePanel, myTradeItem, false, ButtonType.Others));
 								}
 						}
 				}
-				foreach (ShInventoryItem current2 in this.gameMan.clNetMan.myPlayer.otherEntity.inventory.tradeItems.Values) {
-						if (!item || current2.item.index == item.index) {
-								if (current2.item.clItem.showInventory) {
-										this.CreateButton(new ItemInfo(this.gameMan, this.otherPanel, current2, false, ButtonType.Disabled));
+				foreach (ShInventoryItem otherTradeItem in this.gameMan.clNetMan.myPlayer.otherEntity.inventory.tradeItems.Values) {
+						if (!item || otherTradeItem.item.index == item.index) {
+								if (otherTradeItem.item.clItem.showInventory) {
+										this.CreateButton(new ItemInfo(this.gameMan, this.otherPanel, otherTradeItem, false, ButtonType.Disabled));
 								}
 						}
 				}

@@ -89,9 +89,9 @@ public class UI : MonoBehaviour {
 	public void EntityActionMenu() {
 		if (!currentActionMenu) {
 			GameObject menu = Instantiate(entityActionMenu,UIRect, false);
-			EntityActionMenu ma = menu.GetComponent<EntityActionMenu>();
-			ma.InitializeEntityActionMenu(gameMan, gameMan.clNetMan.myPlayer.clPlayer.targetEntity);
-			currentActionMenu = ma;
+			EntityActionMenu actionMenu = menu.GetComponent<EntityActionMenu>();
+			actionMenu.InitializeEntityActionMenu(gameMan, gameMan.clNetMan.myPlayer.clPlayer.targetEntity);
+			currentActionMenu = actionMenu;
 		}
 	}
 
@@ -123,7 +123,7 @@ public class UI : MonoBehaviour {
 			if (counter == null) {
 				counter = Instantiate(counterPrefab, UIRect, false).GetComponent<Counter>();
 			}
-			counter.UpdateTimer(count);
+			counter.UpdateCount(count);
 		} else if (counter) {
 			Destroy(counter.gameObject);
 		}
